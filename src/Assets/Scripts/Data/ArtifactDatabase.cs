@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ArtifactDatabase : SerializableDatabase<ArtifactDefinition>
+{
+    public const string ResourcesDataFile = "Data/ArtifactDatabase";
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RestrictionsDatabase : SerializableDatabase<RestrictionsDefinition>
+{    
+    public const string ResourcesDataFile = "Data/RestrictionDatabase";
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EnvironmentDarkenator : MonoBehaviour 
+{
+    public void SetActive(bool active)
+    {
+        gameObject.SetActive(active);
+    }
+
+}

@@ -1,0 +1,8 @@
+public class PVPDefenseLevelOffsetDatabase : SerializableDatabase<PVPDefenseLevelOffsetDefinition>
+{
+	public PVPDefenseLevelOffsetDatabase()
+	{
+	}
+
+	public const string ResourcesDataFile = "Data/PVPDefenseLevelOffsetDatabase";
+}

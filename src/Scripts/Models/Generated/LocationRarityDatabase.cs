@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LocationRarityDatabase : SerializableDatabase<LocationRarityDefinition>
+{
+	public const string ResourcesDataFile = "Data/LocationRarityDatabase";
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerLevelDatabase : SerializableDatabase<PlayerLevelDefinition>
+{
+	public const string ResourcesDataFile = "Data/PlayerLevelDatabase";
+}

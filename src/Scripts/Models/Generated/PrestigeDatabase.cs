@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PrestigeDatabase : SerializableDatabase<PrestigeDataDefinition>
+{
+	public const string ResourcesDataFile = "Data/PrestigeDatabase";
+}

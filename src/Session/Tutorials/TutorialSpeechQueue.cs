@@ -1,0 +1,6 @@
+public class TutorialSpeechData
+{
+	public string ID;
+	public string Character;
+	public string Face;
+}

@@ -1,0 +1,4 @@
+public class SpellCardDatabase : SerializableDatabase<SpellCardDefinition>
+{
+	public const string ResourcesDataFile = "Data/SpellCardDatabase";
+}

@@ -1,0 +1,4 @@
+public class SpellDatabase : SerializableDatabase<SpellDefinition>
+{
+	public const string ResourcesDataFile = "Data/SpellDatabase";
+}
