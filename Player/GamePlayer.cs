@@ -1,0 +1,118 @@
+// The host's part: runs the engine stand-in's frames and turns typed commands into what a touch screen would do.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public sealed class GamePlayer
+    {
+        public bool HasQuit => Engine.QuitRequested;
+
+        public void Start()
+        {
+            Engine.Reset();
+            Engine.RunFrame();
+        }
+
+        public string Execute(string line)
+        {
+            string[] parts = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return string.Empty;
+            }
+            try
+            {
+                switch (parts[0])
+                {
+                    case "wait":
+                        Engine.RunSeconds(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : Engine.FrameStep);
+                        return string.Empty;
+                    case "press":
+                        return Press(parts[1], parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 0);
+                    case "show":
+                        return Show();
+                    case "quit":
+                        Application.Quit();
+                        return string.Empty;
+                    default:
+                        return "Unknown command: " + parts[0] + " (wait SECONDS, press Component.Method [index], show, quit)\n";
+                }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
+            {
+                return "Bad command: " + line + "\n";
+            }
+        }
+
+        private static string Press(string target, int index)
+        {
+            int dot = target.LastIndexOf('.');
+            if (dot <= 0)
+            {
+                return "press needs Component.Method\n";
+            }
+            string typeName = target.Substring(0, dot);
+            string methodName = target.Substring(dot + 1);
+            Type type = FindType(typeName);
+            if (type == null)
+            {
+                return "No component type " + typeName + "\n";
+            }
+            List<Component> instances = Engine.FindAll<Component>().Where(c => type.IsInstanceOfType(c)).ToList();
+            if (index >= instances.Count)
+            {
+                return "No active " + typeName + " [" + index + "]\n";
+            }
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName && m.GetParameters().All(p => p.HasDefaultValue));
+            if (method == null)
+            {
+                return "No public handler " + target + "()\n";
+            }
+            object[] args = method.GetParameters().Select(p => p.DefaultValue).ToArray();
+            try
+            {
+                method.Invoke(instances[index], args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Debug.LogException(ex.InnerException);
+            }
+            Engine.RunFrame();
+            return string.Empty;
+        }
+
+        private static Type FindType(string name)
+        {
+            Assembly.Load("Game");
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type type = assembly.GetTypes().FirstOrDefault(t => (t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t));
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            return null;
+        }
+
+        private static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (Text text in Engine.FindAll<Text>())
+            {
+                if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))
+                {
+                    sb.Append(text.name).Append(": ").Append(text.text).Append('\n');
+                }
+            }
+            return sb.ToString();
+        }
+    }
+}

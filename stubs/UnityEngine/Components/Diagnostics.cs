@@ -1,0 +1,21 @@
+// Stand-in for Unity's UnityEngine.Profiling.Profiler and UnityEngine.Assertions.Assert: samples are ignored.
+namespace UnityEngine.Profiling
+{
+    public static class Profiler
+    {
+        public static void BeginSample(string name)
+        {
+        }
+
+        public static void EndSample()
+        {
+        }
+    }
+}
+
+namespace UnityEngine.Assertions
+{
+    public static class Assert
+    {
+    }
+}

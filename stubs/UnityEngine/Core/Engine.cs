@@ -1,0 +1,380 @@
+// The engine stand-in's host side: runs frames on a fixed step, registers scene builders and places objects.
+// Used by the Player and the tests only; the game's code never calls it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        public const float FrameStep = 1f / 30f;
+
+        private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+        private static readonly List<(Object target, float at)> s_destroys = new List<(Object, float)>();
+        private static readonly List<Invocation> s_invokes = new List<Invocation>();
+        internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
+        internal static readonly Dictionary<string, Action<Scene>> SceneBuilders = new Dictionary<string, Action<Scene>>();
+        internal static readonly List<SceneData> LoadedScenes = new List<SceneData>();
+        internal static SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad");
+        internal static SceneData ActiveSceneData;
+        internal static SceneData BuildingScene;
+
+        internal static SceneData NewObjectScene => BuildingScene ?? ActiveSceneData;
+        internal static bool BuildingPrefab;
+        internal static bool Suspended;
+        internal static readonly List<Action> PendingLoads = new List<Action>();
+
+        private sealed class Invocation
+        {
+            public MonoBehaviour Target;
+            public string Method;
+            public float At;
+            public float Repeat;
+        }
+
+        static Engine()
+        {
+            Reset();
+        }
+
+        /// <summary>True once the game has called Application.Quit.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        /// <summary>Registers the builder that makes a scene's objects when the game loads that scene.</summary>
+        public static void RegisterScene(string sceneName, Action<Scene> builder)
+        {
+            SceneBuilders[sceneName] = builder;
+        }
+
+        /// <summary>Empties every scene and resets the clock; for a fresh start in the same process.</summary>
+        public static void Reset()
+        {
+            foreach (SceneData scene in LoadedScenes.ToArray())
+            {
+                foreach (GameObject root in scene.Roots.ToArray())
+                {
+                    root.DestroyNow();
+                }
+            }
+            s_behaviours.Clear();
+            s_destroys.Clear();
+            s_invokes.Clear();
+            Coroutines.Clear();
+            LoadedScenes.Clear();
+            PendingLoads.Clear();
+            DontDestroyScene = new SceneData("DontDestroyOnLoad");
+            LoadedScenes.Add(DontDestroyScene);
+            ActiveSceneData = new SceneData("Untitled");
+            LoadedScenes.Add(ActiveSceneData);
+            Time.Reset();
+            QuitRequested = false;
+        }
+
+        /// <summary>Loads a scene as the first one, as the player does with its boot scene.</summary>
+        public static void Boot(string sceneName)
+        {
+            SceneManager.LoadScene(sceneName);
+        }
+
+        /// <summary>Creates a prefab asset: an object outside every scene, which gets no messages until instantiated.</summary>
+        public static GameObject CreatePrefab(string name, params Type[] components)
+        {
+            BuildingPrefab = true;
+            try
+            {
+                GameObject go = new GameObject(name);
+                foreach (Type type in components)
+                {
+                    go.AddComponentSilently(type);
+                }
+                Fill(go);
+                return go;
+            }
+            finally
+            {
+                BuildingPrefab = false;
+            }
+        }
+
+        /// <summary>Places an object in the scene being built, its null serialized fields filled as a scene file would, then wakes it.</summary>
+        public static GameObject Place(string name, Transform parent, params Type[] components)
+        {
+            bool wasSuspended = Suspended;
+            Suspended = true;
+            GameObject go;
+            try
+            {
+                go = new GameObject(name);
+                if (parent != null)
+                {
+                    go.transform.SetParent(parent, false);
+                }
+                foreach (Type type in components)
+                {
+                    go.AddComponentSilently(type);
+                }
+                Fill(go);
+            }
+            finally
+            {
+                Suspended = wasSuspended;
+            }
+            if (!Suspended)
+            {
+                go.Wake();
+            }
+            return go;
+        }
+
+        /// <summary>Adds an object to a prefab or placed object without messages, filling its fields.</summary>
+        public static GameObject AddChild(GameObject parent, string name, params Type[] components)
+        {
+            bool wasBuilding = BuildingPrefab;
+            BuildingPrefab = true;
+            try
+            {
+                GameObject go = new GameObject(name);
+                go.transform.SetParent(parent.transform, false);
+                foreach (Type type in components)
+                {
+                    go.AddComponentSilently(type);
+                }
+                Fill(go);
+                return go;
+            }
+            finally
+            {
+                BuildingPrefab = wasBuilding;
+            }
+        }
+
+        private static void Fill(GameObject go, int depth = 0)
+        {
+            foreach (Component c in go.Components.ToArray())
+            {
+                if (!(c is MonoBehaviour))
+                {
+                    continue;
+                }
+                foreach (FieldInfo field in Object.SerializedFields(c.GetType(), typeof(MonoBehaviour)))
+                {
+                    if (field.GetValue(c) is Object existing && existing != null)
+                    {
+                        continue;
+                    }
+                    Object value = MakeFieldValue(go, field.FieldType, field.Name, depth);
+                    if (value != null)
+                    {
+                        field.SetValue(c, value);
+                    }
+                }
+            }
+        }
+
+        private static Object MakeFieldValue(GameObject owner, Type type, string name, int depth)
+        {
+            if (type.IsAbstract || type.IsInterface || type.ContainsGenericParameters)
+            {
+                return null;
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                if (depth >= 6)
+                {
+                    return null;
+                }
+                bool wasBuilding = BuildingPrefab;
+                BuildingPrefab = true;
+                GameObject child = new GameObject(name);
+                BuildingPrefab = wasBuilding;
+                child.transform.SetParent(owner.transform, false);
+                Component component = type == typeof(GameObject) ? null : child.AddComponentSilently(type);
+                Fill(child, depth + 1);
+                return (Object)component ?? child;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                return ScriptableObject.CreateInstance(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                var asset = (Object)Activator.CreateInstance(type);
+                asset.name = name;
+                return asset;
+            }
+            return null;
+        }
+
+        /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame, destroys, scene loads.</summary>
+        public static void RunFrame()
+        {
+            Time.Advance(FrameStep);
+
+            foreach (Action load in PendingLoads.ToArray())
+            {
+                PendingLoads.Remove(load);
+                load();
+            }
+
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (!mb.m_started && mb.Runs)
+                {
+                    mb.m_started = true;
+                    mb.Call("Start");
+                }
+            }
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (mb.m_started && mb.Runs)
+                {
+                    mb.Call("Update");
+                }
+            }
+            RunCoroutines(false);
+            foreach (Invocation inv in s_invokes.Where(i => i.At <= Time.time).ToArray())
+            {
+                if (inv.Repeat > 0f)
+                {
+                    inv.At += inv.Repeat;
+                }
+                else
+                {
+                    s_invokes.Remove(inv);
+                }
+                if (inv.Target.Runs)
+                {
+                    inv.Target.Call(inv.Method);
+                }
+            }
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (mb.m_started && mb.Runs)
+                {
+                    mb.Call("LateUpdate");
+                }
+            }
+            RunCoroutines(true);
+            foreach ((Object target, float at) in s_destroys.Where(d => d.at <= Time.time).ToArray())
+            {
+                s_destroys.Remove((target, at));
+                if (Object.IsAlive(target))
+                {
+                    target.DestroyNow();
+                }
+            }
+            s_behaviours.RemoveAll(mb => mb.m_destroyed);
+            Coroutines.RemoveAll(c => c.IsDone);
+        }
+
+        /// <summary>Runs frames for the given game time.</summary>
+        public static void RunSeconds(float seconds)
+        {
+            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / FrameStep));
+            for (int i = 0; i < frames && !QuitRequested; i++)
+            {
+                RunFrame();
+            }
+        }
+
+        /// <summary>Runs frames until the condition holds or the game time runs out; returns whether it holds.</summary>
+        public static bool RunUntil(Func<bool> condition, float maxSeconds)
+        {
+            float end = Time.time + maxSeconds;
+            while (!condition())
+            {
+                if (Time.time >= end || QuitRequested)
+                {
+                    return false;
+                }
+                RunFrame();
+            }
+            return true;
+        }
+
+        /// <summary>Every live, active component of the given type in the loaded scenes, in creation order.</summary>
+        public static List<T> FindAll<T>()
+        {
+            var result = new List<T>();
+            foreach (SceneData scene in LoadedScenes)
+            {
+                foreach (GameObject root in scene.Roots.ToArray())
+                {
+                    result.AddRange(root.GetComponentsInChildren<T>());
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Quits as the platform would on closing the app: OnApplicationQuit, then every object destroyed.</summary>
+        public static void Shutdown()
+        {
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (!mb.m_destroyed)
+                {
+                    mb.Call("OnApplicationQuit");
+                }
+            }
+            foreach (SceneData scene in LoadedScenes.ToArray())
+            {
+                foreach (GameObject root in scene.Roots.ToArray())
+                {
+                    root.DestroyNow();
+                }
+            }
+            QuitRequested = true;
+        }
+
+        /// <summary>Sends OnApplicationPause to every live behaviour, as the platform does on pausing or resuming.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            {
+                if (mb.Runs)
+                {
+                    mb.Call("OnApplicationPause", paused);
+                }
+            }
+        }
+
+        internal static void Register(MonoBehaviour mb)
+        {
+            s_behaviours.Add(mb);
+        }
+
+        private static void RunCoroutines(bool endOfFrame)
+        {
+            foreach (Coroutine c in Coroutines.ToArray())
+            {
+                if (c.IsReady(endOfFrame))
+                {
+                    c.Step();
+                }
+            }
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            s_destroys.Add((obj, Time.time + delay));
+        }
+
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        {
+            s_invokes.Add(new Invocation { Target = target, Method = method, At = Time.time + delay, Repeat = repeat });
+        }
+
+        internal static void CancelInvokes(MonoBehaviour target, string method = null)
+        {
+            s_invokes.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
+        }
+
+        internal static bool IsInvoking(MonoBehaviour target, string method)
+        {
+            return s_invokes.Any(i => i.Target == target && i.Method == method);
+        }
+    }
+}
