@@ -477,7 +477,7 @@ public class InboxManager : MonoBehaviour, IProfileDelegate, IInitialised
         if (message.Data.TryGetValue(Fields.RaidedScore, out val))
         {
             int score = Convert.ToInt32(val);
-            LeaderboardEventManager eventManager = MelriLor.Core.ManagerCollection.Get<LeaderboardEventManager>();
+            LeaderboardEventManager eventManager = ManagerCollection.Get<LeaderboardEventManager>();
             starManager.AttackStarWallet.Add(score, EconomyTracking.Context.PvP_Defence, eventManager.CurrentEventID.ToString());
         }
 

@@ -1,0 +1,9 @@
+namespace MelriLor.Core.Scripting
+{
+    /// <summary>
+    /// Game files import this namespace but use none of its types; this keeps the import valid.
+    /// </summary>
+    internal static class ScriptingNamespace
+    {
+    }
+}

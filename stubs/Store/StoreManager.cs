@@ -1,0 +1,113 @@
+// Stand-in for the app store client: catalogue from a shipped file; every purchase answers unpaid (PurchaseFailed "PaymentDeclined").
+// Only a test's own call may make purchases pay: StoreManager.TestPaymentsSucceed (default false); nothing in the game or the Player sets it.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MelriLor.Store
+{
+    public class StoreManager
+    {
+        public const string PaymentDeclined = "PaymentDeclined";
+        public const string NoDeferredPurchase = "NoDeferredPurchase";
+
+        // Every instance is a view of the one store: Singleton<StoreManager> and StoreManager.Instance may each make one.
+        private static readonly ProductCatalogue s_catalogue = new ProductCatalogue();
+        private static readonly List<Transaction> s_unfinished = new List<Transaction>();
+        private static StoreManager s_instance;
+        private static bool s_restoring;
+        private static bool s_purchasing;
+
+        public static event Action StoreUpdated;
+        public static event Action<Transaction> PurchaseSucceeded;
+        public static event Action<string> PurchaseFailed;
+        public static event Action<Transaction> PurchaseFinished;
+        public static event Action RestorePurchasesFinished;
+        public static event Action<string> RestorePurchasesFailed;
+
+        public StoreManager()
+        {
+            if (s_instance == null)
+            {
+                s_instance = this;
+            }
+            if (!s_catalogue.IsLoaded)
+            {
+                s_catalogue.Load();
+            }
+        }
+
+        public static StoreManager Instance => s_instance ?? new StoreManager();
+
+        public static bool TestPaymentsSucceed { get; set; }
+
+        public ProductCatalogue Catalogue => s_catalogue;
+
+        public bool RestoringPurchases => s_restoring;
+
+        public void UpdateCatalogue(bool force)
+        {
+            if (force || !s_catalogue.IsLoaded)
+            {
+                s_catalogue.Load();
+            }
+            s_catalogue.NotifyUpdated();
+            StoreUpdated?.Invoke();
+        }
+
+        public bool PurchaseProduct(StoreProduct product, Purchasing purchasing)
+        {
+            if (s_purchasing || product == null || purchasing == null || purchasing.Pricing == null
+                || !product.ProductPurchasing.Contains(purchasing) || !s_catalogue.TryGetProduct(product.Identifier, out StoreProduct listed) || listed != product)
+            {
+                return false;
+            }
+            s_purchasing = true;
+            try
+            {
+                Debug.Log("StoreManager: buying " + product.Identifier + " (" + purchasing.Name + ", " + purchasing.Pricing.GetLocalisedPrice() + ")");
+                if (!TestPaymentsSucceed)
+                {
+                    Debug.Log("StoreManager: " + product.Identifier + " was not paid: " + PaymentDeclined);
+                    PurchaseFailed?.Invoke(PaymentDeclined);
+                    return true;
+                }
+                var transaction = new Transaction(Guid.NewGuid().ToString("N"), product, purchasing, DateTime.UtcNow);
+                s_unfinished.Add(transaction);
+                product.CountPurchase();
+                PurchaseSucceeded?.Invoke(transaction);
+                return true;
+            }
+            finally
+            {
+                s_purchasing = false;
+            }
+        }
+
+        public void ContinueAppStorePurchase()
+        {
+            Debug.Log("StoreManager: no purchase started from the store is waiting");
+            PurchaseFailed?.Invoke(NoDeferredPurchase);
+        }
+
+        public void FinishTransaction(Transaction transaction)
+        {
+            if (transaction != null && s_unfinished.Remove(transaction))
+            {
+                PurchaseFinished?.Invoke(transaction);
+            }
+        }
+
+        public void RestorePurchases()
+        {
+            if (s_restoring)
+            {
+                return;
+            }
+            s_restoring = true;
+            Debug.Log("StoreManager: restoring purchases: the store holds none to restore");
+            s_restoring = false;
+            RestorePurchasesFinished?.Invoke();
+        }
+    }
+}
