@@ -14,10 +14,27 @@ namespace Player
     {
         public bool HasQuit => Engine.QuitRequested;
 
+        private static string s_serverUrl;
+
+        /// <summary>Builds the boot scene and runs frames until App has finished loading (or the time runs out).</summary>
         public void Start()
         {
             Engine.Reset();
-            Engine.RunFrame();
+            StartServer();
+            SceneBuilders.Register();
+            Engine.Boot("AppStart");
+            Engine.RunUntil(() => App.HasInitialized && App.CurrentLoadStep == App.LoadStep.Completed, 120f);
+        }
+
+        // The app server stand-in, once a process; the game finds it through the GAME_SERVER_URL setting.
+        private static void StartServer()
+        {
+            if (s_serverUrl == null)
+            {
+                string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+                s_serverUrl = GameServerStandIn.GameServer.Start(string.IsNullOrEmpty(port) ? 0 : int.Parse(port), Application.persistentDataPath);
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_serverUrl);
+            }
         }
 
         public string Execute(string line)

@@ -119,7 +119,7 @@ public class CourierPopup : Popup
 
         // Check online.
         OnlineServiceManager onlineServiceManager = ManagerCollection.Get<OnlineServiceManager>();
-        bool isOnline = onlineServiceManager.IsInternetConnected(popErrorMessage: true);
+        bool isOnline = onlineServiceManager.IsInternetConnected();
         if (isOnline == false)
         {
             // Show the failed screen.

@@ -116,7 +116,7 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
             ManagerCollection.Get<GameAreaManager>().GetArea(GameAreas.IAPStore).IsAvailable &&
             !ManagerCollection.Get<TutorialManager>().IsTutorialActive() &&
             !ManagerCollection.Get<RaidManager>().IsInRaid() &&
-            ManagerCollection.Get<DefenseSetupManager>().SetupType == SetupType.None)
+            ManagerCollection.Get<DefenseSetupManager>().SetupType == DefenseSetupType.OwnAuditDefense)
         {
             StartCoroutine(DisplayLimitedTimeOfferPopupsCoroutine(LimitedTimeOfferPopup.Origin.none));
         }

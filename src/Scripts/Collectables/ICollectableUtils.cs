@@ -90,7 +90,7 @@ public static class ICollectableUtils
         return weight;
     }
 
-    public static ICollectable GetCollectable(LimitedTimeOfferDefinition.LimitedTimeOfferType type, string id)
+    public static ICollectable GetCollectable(this LimitedTimeOfferDefinition.LimitedTimeOfferType type, string id)
     {
         switch (type)
         {

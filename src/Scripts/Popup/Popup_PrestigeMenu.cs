@@ -150,7 +150,7 @@ public class PrestigeMenuScreen : Popup
         bool isIAPAreaAvailable = ManagerCollection.Get<GameAreaManager>().GetArea(GameAreas.IAPStore).IsAvailable;
         InvestorManager investorManager = ManagerCollection.Get<InvestorManager>();
         if (!investorManager.IsInvestor && isIAPAreaAvailable)
-            CTAAnalyticGenerator.SendSubscriptionEvent("Prestige [Get Now]", CTAAnalyticGenerator.CountType.Impression, null);
+            CTAAnalyticGenerator.SendSubscriptionEvent("Prestige [Get Now]", CTAAnalyticGenerator.CountType.Impression);
     }
 
     private void InitializePrestigeSetup()
@@ -597,7 +597,7 @@ public class PrestigeMenuScreen : Popup
 
         if (!investorManager.IsInvestor)
         {
-            CTAAnalyticGenerator.SendSubscriptionEvent("Prestige [Get Now]", CTAAnalyticGenerator.CountType.Conversion, null);
+            CTAAnalyticGenerator.SendSubscriptionEvent("Prestige [Get Now]", CTAAnalyticGenerator.CountType.Conversion);
             // Enter store with impression
             ManagerCollection.Get<SceneTransitionManager>().StartCoroutine(StorePopup.ShowCoroutineWithImpression("Prestige [Buy Now]", CTAAnalyticGenerator.CTACategory.Subscription, null));
         }

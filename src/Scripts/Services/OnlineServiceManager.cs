@@ -44,6 +44,8 @@ public sealed class OnlineServiceManager : MonoBehaviour, IInitialised
     private PVPAttackRaidManager m_attackRaidManager;
     [SerializeField]
     private string m_requestFailedPopupScene;
+    [SerializeField]
+    private UIServerRequestIndicator m_contextUI;
 
     private PCubedManager m_pcubedServer;
     private ServerManager m_appServer;
@@ -118,6 +120,15 @@ public sealed class OnlineServiceManager : MonoBehaviour, IInitialised
         get
         {
             return m_pcubedServer;
+        }
+    }
+
+    // The waiting-for-server indicator of the current context
+    public UIServerRequestIndicator CurrentContextUI
+    {
+        get
+        {
+            return m_contextUI;
         }
     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DKCore;
 using MelriLor.Compatibility;
 using MelriLor.Core.FileSystem;
 using MelriLor.Core.Storage;
@@ -179,7 +178,7 @@ public class PurchaseStats : IInitialised, IProfileDelegate
         else
         {
             string name = purchasing != null ? purchasing.Name : "null";
-            DKCore.DKCLog.Error("Could not find IAPStoreDefinition for StoreProduct {0}.{1}", product.Identifier, name);
+            DKCLog.Error("Could not find IAPStoreDefinition for StoreProduct {0}.{1}", product.Identifier, name);
             return 0;
         }
     }

@@ -100,6 +100,11 @@ namespace UnityEngine
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
+        public void GetComponentsInChildren<T>(List<T> result)
+        {
+            m_gameObject.GetComponentsInChildren(false, result);
+        }
+
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
         {
             m_gameObject.GetComponentsInChildren(includeInactive, result);

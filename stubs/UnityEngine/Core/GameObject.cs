@@ -225,6 +225,11 @@ namespace UnityEngine
             return result.ToArray();
         }
 
+        public void GetComponentsInChildren<T>(List<T> result)
+        {
+            GetComponentsInChildren(false, result);
+        }
+
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
         {
             result.Clear();
@@ -278,12 +283,28 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value)
         {
+            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        }
+
+        public void SendMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+        }
+
+        // As in Unity, a message nobody receives is an error unless the sender says it needs no receiver.
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
             foreach (Component c in m_components.ToArray())
             {
-                if (c is MonoBehaviour mb)
+                if (c is MonoBehaviour mb && mb.Call(methodName, value))
                 {
-                    mb.Call(methodName, value);
+                    received = true;
                 }
+            }
+            if (!received && options == SendMessageOptions.RequireReceiver)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
 

@@ -219,6 +219,22 @@ namespace UnityEngine
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
+        // Bottom-left, top-left, top-right, bottom-right of the rect around the world position (no rotation or scale: positions are plain)
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            if (fourCornersArray == null || fourCornersArray.Length < 4)
+            {
+                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
+                return;
+            }
+            Rect r = rect;
+            Vector3 p = position;
+            fourCornersArray[0] = new Vector3(p.x + r.x, p.y + r.y, p.z);
+            fourCornersArray[1] = new Vector3(p.x + r.x, p.y + r.y + r.height, p.z);
+            fourCornersArray[2] = new Vector3(p.x + r.x + r.width, p.y + r.y + r.height, p.z);
+            fourCornersArray[3] = new Vector3(p.x + r.x + r.width, p.y + r.y, p.z);
+        }
+
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);

@@ -18,6 +18,8 @@ namespace UnityEngine
             this.height = height;
         }
 
+        public float xMin => x;
+
         public float yMin
         {
             get { return y; }

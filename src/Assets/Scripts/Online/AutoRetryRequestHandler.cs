@@ -90,7 +90,7 @@ namespace DKC.Online
             }
         }
 
-        private IEnumerator HandleRetryErrorDialogAndDarkenator(UiServerRequestDarkenator darkenator)
+        private IEnumerator HandleRetryErrorDialogAndDarkenator(MelriLor.PCubed.UIServerRequestDarkenator darkenator)
         {
             m_retryingConnection = true;
             yield return new WaitWhile(() => { return m_retryingConnection; });

@@ -116,7 +116,7 @@ public class PVPHubRaidingTab : PVPTabContent, IAnimationStateCompleteListener
         RefreshDefenseButton();
         m_fomoStore.Refresh();
 
-        if (ManagerCollection.Get<PurchaseManager>().QueuedPvpStoreState != PurchaseManager.PVPHubPosition.None)
+        if (ManagerCollection.Get<PurchaseManager>().QueuedPvpStoreState != PurchaseManager.PVPHubPosition.Top)
         {
             StartCoroutine(RespositionToKeys());
         }
@@ -386,13 +386,13 @@ public class PVPHubRaidingTab : PVPTabContent, IAnimationStateCompleteListener
         if (leftGoblin)
         {
             // left goblin
-            m_soundManager.PlayPokeSound(SFXAudioKey.RaidPVPHub_LeftGoblin, null, throttle: false);
+            m_soundManager.PlayPokeSound(SFXAudioKey.RaidPVPHub_LeftGoblin, null, canPlayMultiple: true);
             
         }
         else
         {
             // right goblin
-            m_soundManager.PlayPokeSound(SFXAudioKey.RaidPVPHub_RightGoblin, null, throttle: false);
+            m_soundManager.PlayPokeSound(SFXAudioKey.RaidPVPHub_RightGoblin, null, canPlayMultiple: true);
         }
     }
 

@@ -114,7 +114,7 @@ public abstract class Popup : MonoBehaviour, IAnimationStateCompleteListener {
 				CloseNow ();
 			}
 		} else {
-			VALVANIALog.Error ("Something has gone wrong with the order of popups. {0} is at the top but {1} is expected.", ManagerCollection.Get<SceneTransitionManager> ().CurrentPopUpName, this.name);
+			DKCLog.Error ("Something has gone wrong with the order of popups. {0} is at the top but {1} is expected.", ManagerCollection.Get<SceneTransitionManager> ().CurrentPopUpName, this.name);
 		}
 	}
 

@@ -14,8 +14,9 @@ namespace MelriLor.Core.Collections
         [SerializeField]
         private List<TKey> m_keys = new List<TKey>();
 
+        // Read directly by callers that go through the stored values (e.g. to hide every image of a set)
         [SerializeField]
-        private List<TValue> m_values = new List<TValue>();
+        public List<TValue> m_values = new List<TValue>();
 
         public void OnBeforeSerialize()
         {

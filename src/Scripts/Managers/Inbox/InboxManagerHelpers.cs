@@ -86,7 +86,7 @@ public class InboxManagerHelpers {
             multipliedType += " - " + online + " " + offline;
         }
 
-        return string.Format("Multiplier: {0}\nMultiplier Now: {1}\n{2}\n{3}\nIsDone: {4}", string.Format("{0} ({1})", value.CurrencyToString(2, dontUseCompact: false, useShortened: false), value.ToString("0.##")), string.Format("{0} ({1})", valueNow.CurrencyToString(2, dontUseCompact: false, useShortened: false), valueNow.ToString("0.##")), multipliedType, timeRange, isDone);
+        return string.Format("Multiplier: {0}\nMultiplier Now: {1}\n{2}\n{3}\nIsDone: {4}", string.Format("{0} ({1})", value.CurrencyToString(2), value.ToString("0.##")), string.Format("{0} ({1})", valueNow.CurrencyToString(2), valueNow.ToString("0.##")), multipliedType, timeRange, isDone);
     }
 
     static List<string> DebugMultipliersString(List<CurrencyGeneratorMultiplier> multipliers, double now) {
@@ -179,7 +179,7 @@ public class InboxManagerHelpers {
     public static IInboxMessage FakeExportKVSLocallyMessage() {
         IDictionary<string, object> data = new Dictionary<string, object>();
         data.Add(InboxManager.Fields.Title, "Fake Export KVS Message");
-        data.Add(InboxManager.Fields.Command, (int)InboxManager.InboxMessageCommand.SaveKVS);
+        data.Add(InboxManager.Fields.Command, (int)InboxManager.InboxMessageCommand.ExportKVS);
         data.Add(InboxManager.Fields.AutoClaim, InboxManager.Fields.ToggleOn);
         data.Add(InboxManager.Fields.RemoveOnCollect, InboxManager.Fields.ToggleOff);
         data.Add(InboxManager.Fields.Body, "Press Collect to save Profile to device\nPress GO! to remove message from Inbox.\nSave Directory: " + UnityEngine.Application.persistentDataPath);
@@ -193,7 +193,7 @@ public class InboxManagerHelpers {
     public static IInboxMessage FakeExportGeneratorInfoLocallyMessage() {
         IDictionary<string, object> data = new Dictionary<string, object>();
         data.Add(InboxManager.Fields.Title, "Fake Export Generator Info Message");
-        data.Add(InboxManager.Fields.Command, (int)InboxManager.InboxMessageCommand.SaveGeneratorInfo);
+        data.Add(InboxManager.Fields.Command, (int)InboxManager.InboxMessageCommand.ExportGeneratorInfo);
         data.Add(InboxManager.Fields.AutoClaim, InboxManager.Fields.ToggleOn);
         data.Add(InboxManager.Fields.RemoveOnCollect, InboxManager.Fields.ToggleOff);
         data.Add(InboxManager.Fields.Body, "Press Collect to save Profile to device\nPress GO! to remove message from Inbox.\nSave Directory: " + UnityEngine.Application.persistentDataPath);
@@ -340,7 +340,7 @@ public class InboxManagerHelpers {
     }
 
     public static IEnumerator UploadKVS() {
-        if (App.CurrentLoadStep < App.StepLoadState.Lobby) {
+        if (App.CurrentLoadStep < App.LoadStep.CurrentPlayerSceneLoaded) {
             DKCLog.Error("Require everything to be loaded first");
             yield break;
         }

@@ -27,6 +27,7 @@ public class LimitedTimeOfferDefinition : DatabaseDefinition
 		Normal,
 		AutoOverride,
 		ManualOverride,
+		Off,
 	}
 
 	[Serializable]

@@ -25,9 +25,9 @@ public class SpellVisualTemplateData
 	[SerializeField] private bool m_canBeFlipped = false;
 	public bool CanBeFlipped { get { return m_canBeFlipped; } }
 
-	[SerializeField] private SFXAudioKey m_castSound = null;
+	[SerializeField] private SFXAudioKey m_castSound;
 	public SFXAudioKey SpellCastSound { get { return m_castSound; } }
 
-	[SerializeField] private SFXAudioKey m_hitSound = null;
+	[SerializeField] private SFXAudioKey m_hitSound;
 	public SFXAudioKey HitSound { get { return m_hitSound; } }
 }

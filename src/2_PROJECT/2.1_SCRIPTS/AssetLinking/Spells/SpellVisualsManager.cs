@@ -169,7 +169,7 @@ public class SpellVisualsManager : MonoBehaviour
 		}
 	}
 
-	public void SpawnSpellVisuals(OngoingEffect ongoingEffect, ISpellTarget target, SpellVisualTriggers trigger, string text)
+	public void SpawnSpellVisuals(OngoingEffect ongoingEffect, ISpellTarget target, SpellVisualTriggers trigger, string text = "")
 	{
 		// Early out if environment manager is not initialised.
 		if (SingletonInstance<EnvironmentManager>.Instance == null || !EnvironmentManager.IsInitialised)

@@ -51,6 +51,7 @@ public sealed class App : MonoBehaviour, IManagerCollection
         LoadRemoteLanguageData,
 
         StartGame,
+        CurrentPlayerSceneLoaded,
 
         // Always keep 'Completed' last in this enum
         Completed,

@@ -57,7 +57,7 @@ public static class ArrayExtensions
 		Shuffle(values, 0, values.Length);
 	}
 
-	public static void Shuffle<T> (T[] values, int index, int length)
+	public static void Shuffle<T> (this T[] values, int index, int length)
 	{
 		var end = Mathf.Min(values.Length, index + length);
 

@@ -745,7 +745,7 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
 
             // This tends not to save normally while in PvP
             // Generally intended for single scores, not bulk offline scoring
-            SingletonInstance<Profile>.Instance.ProcessSaveQueueNow(forceTotalSave: false, trackMetaData: false);
+            SingletonInstance<Profile>.Instance.ProcessSaveQueueNow(false, false);
         }
 
         Tracking.FirePvpRaidScoreUpdated();

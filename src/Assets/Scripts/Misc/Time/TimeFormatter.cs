@@ -146,4 +146,24 @@ public static class TimeFormatterExtensions
     {
         return TimeFormatter.TimeToString(time, precision);
     }
+
+    public static string TimeToString(this float time, int precision = 0)
+    {
+        return TimeFormatter.TimeToString(time, precision);
+    }
+
+    public static string TimeToString(this int time, int precision = 0)
+    {
+        return TimeFormatter.TimeToString(time, precision);
+    }
+
+    public static string TimeToString(this TimeSpan time, int precision = 0)
+    {
+        return TimeFormatter.TimeToString(time, precision);
+    }
+
+    public static string TimeToString(this double time, UnitDisplay.DisplayNames displayNames, int precision = 0)
+    {
+        return displayNames == UnitDisplay.DisplayNames.Abbreviated ? TimeFormatter.TimeToString(time, precision) : TimeFormatter.TimeToStringLong(TimeSpan.FromSeconds(time), precision);
+    }
 }

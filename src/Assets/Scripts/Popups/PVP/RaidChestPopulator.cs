@@ -55,7 +55,7 @@ public class RaidChestPopulator : MonoBehaviour
         if(m_chest != chest)
         {
             m_chest = chest;
-            m_buyButton.SetText("<img=attack_key/> " + m_chest.Definition.PurchaseCost.CurrencyToString(numberOfDecimalPlaces: 0));
+            m_buyButton.SetText("<img=attack_key/> " + m_chest.Definition.PurchaseCost.CurrencyToString(0));
             m_chestPopulator.SetChest(m_chest.Definition.Type);
             Color color = ManagerCollection.Get<ChestManager>().Visuals.GetColourForChestType(m_chest.Definition.Type);
             m_nameText.text = LocalisationStrings.GetFullChestName(m_chest);

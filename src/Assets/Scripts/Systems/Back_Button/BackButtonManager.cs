@@ -97,7 +97,7 @@ public class BackButtonManager : MonoBehaviour
             }
 
             // Tell the scene manager to respond
-            if (sceneManager.BackPressed() == PopupCloseType.Closed) { return; }
+            if (sceneManager.BackPressed() != BackPressedResult.NotHandled) { return; }
 
             //Check if we're trying to back out of a raid
             if (ShouldPauseRaids())

@@ -35,6 +35,11 @@ public static class DKCTime
     /// </summary>
     /// <param name="seconds"></param>
     /// <returns></returns>
+    public static DateTime ToDateTime(this long seconds)
+    {
+        return ToDateTime((double)seconds);
+    }
+
     public static DateTime ToDateTime(double seconds)
     {
         if(seconds < 0)

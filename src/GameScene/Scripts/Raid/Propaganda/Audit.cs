@@ -1,4 +1,3 @@
-using DKCore;
 using Clicker.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;

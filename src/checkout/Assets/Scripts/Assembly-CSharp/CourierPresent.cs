@@ -92,7 +92,7 @@ public class CourierPresent : BasePresent
 
 		public override void PresentTapped()
 		{
-				if (ManagerCollection.Get<SceneTransitionManager> ().CurrentPopupOrSectionType != DSectionStackTypes.None)
+				if (ManagerCollection.Get<SceneTransitionManager> ().CurrentPopupOrSectionType != PopupType.None)
 						return;
 
 				base.PresentTapped();

@@ -48,7 +48,7 @@ public class RaiderPickerItem : APickerItem<Character>
         {
             m_defender.NewStatusChanged += UpdateNewBadge;
 
-            MelriLor.CharacterManager characterManager = ManagerCollection.Get<MelriLor.CharacterManager>();
+            CharacterManager characterManager = ManagerCollection.Get<CharacterManager>();
             characterManager.OnDefenderPurchased += RefreshForLevelUp;
             m_hasRegisteredEvents = true;
         }
@@ -60,7 +60,7 @@ public class RaiderPickerItem : APickerItem<Character>
         {
             m_defender.NewStatusChanged -= UpdateNewBadge;
 
-            MelriLor.CharacterManager characterManager = ManagerCollection.Get<MelriLor.CharacterManager>();
+            CharacterManager characterManager = ManagerCollection.Get<CharacterManager>();
             characterManager.OnDefenderPurchased -= RefreshForLevelUp;
             m_hasRegisteredEvents = false;
         }

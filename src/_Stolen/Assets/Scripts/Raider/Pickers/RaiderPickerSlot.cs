@@ -21,7 +21,7 @@ public class RaiderPickerSlot : ARaidingPickerSlot<Character>
         {
             m_character.HealthChanged += Refresh;
 
-            MelriLor.CharacterManager characterManager = ManagerCollection.Get<MelriLor.CharacterManager>();
+            CharacterManager characterManager = ManagerCollection.Get<CharacterManager>();
             characterManager.OnDefenderPurchased += RefreshLevel;
         }
     }
@@ -31,7 +31,7 @@ public class RaiderPickerSlot : ARaidingPickerSlot<Character>
         {
             m_character.HealthChanged -= Refresh;
 
-            MelriLor.CharacterManager characterManager = ManagerCollection.Get<MelriLor.CharacterManager>();
+            CharacterManager characterManager = ManagerCollection.Get<CharacterManager>();
             characterManager.OnDefenderPurchased -= RefreshLevel;
         }
     }

@@ -48,7 +48,7 @@ public class SpellCardPickerItem : APickerItem<SpellCard>
         {
             m_spellCard.NewStatusChanged += UpdateNewBadge;
 
-            MelriLor.SpellCardManager spellCardManager = ManagerCollection.Get<MelriLor.SpellCardManager>();
+            SpellCardManager spellCardManager = ManagerCollection.Get<SpellCardManager>();
             spellCardManager.OnSpellCardPurchased += RefreshForLevelUp;
             m_hasRegisteredEvents = true;
         }
@@ -60,7 +60,7 @@ public class SpellCardPickerItem : APickerItem<SpellCard>
         {
             m_spellCard.NewStatusChanged -= UpdateNewBadge;
 
-            MelriLor.SpellCardManager spellCardManager = ManagerCollection.Get<MelriLor.SpellCardManager>();
+            SpellCardManager spellCardManager = ManagerCollection.Get<SpellCardManager>();
             spellCardManager.OnSpellCardPurchased -= RefreshForLevelUp;
             m_hasRegisteredEvents = false;
         }

@@ -14,7 +14,7 @@ public class SpellCardPickerSlot : ARaidingPickerSlot<SpellCard>
     {
         if(m_character != null)
         {
-            MelriLor.SpellCardManager spellCardManager = ManagerCollection.Get<MelriLor.SpellCardManager>();
+            SpellCardManager spellCardManager = ManagerCollection.Get<SpellCardManager>();
             spellCardManager.OnSpellCardPurchased += RefreshForLevelUp;
         }
     }
@@ -23,7 +23,7 @@ public class SpellCardPickerSlot : ARaidingPickerSlot<SpellCard>
     {
         if (m_character != null)
         {
-            MelriLor.SpellCardManager spellCardManager = ManagerCollection.Get<MelriLor.SpellCardManager>();
+            SpellCardManager spellCardManager = ManagerCollection.Get<SpellCardManager>();
             spellCardManager.OnSpellCardPurchased -= RefreshForLevelUp;
         }
     }

@@ -21,7 +21,7 @@ public class RaidChestManager : MonoBehaviour, IInitialised, IProfileDelegate, I
 
     const double NO_TIMER = -1;
 
-    public Clicker.Core.Chest CurrentChest
+    public Chest CurrentChest
     {
         get
         {
@@ -162,14 +162,14 @@ public class RaidChestManager : MonoBehaviour, IInitialised, IProfileDelegate, I
 
     public bool CanAffordPurchase()
     {
-        Clicker.Core.Chest chest = CurrentChest;
+        Chest chest = CurrentChest;
         double value = chest.Definition.PurchaseCost;
         Wallet wallet = Profile.Instance.GetWallet(chest.Definition.PurchaseCurrency);
 
         return wallet.CanAfford(value);
     }
 
-    public IEnumerator PurchaseChestRoutine(Clicker.Core.Chest chest)
+    public IEnumerator PurchaseChestRoutine(Chest chest)
     {
         var events = ManagerCollection.Get<OnlineServiceManager>().GetService<EventService >();
         AsyncOperation<EventService.OpenChestResult> asyncOp = events.OpenChest(EventID, GetNextChestDefinition().KeyChestCooldownSeconds);
@@ -192,7 +192,7 @@ public class RaidChestManager : MonoBehaviour, IInitialised, IProfileDelegate, I
         }
     }
 
-    void _PurchaseChest(Clicker.Core.Chest chest)
+    void _PurchaseChest(Chest chest)
     {
         double value = chest.Definition.PurchaseCost;
         Wallet wallet = Profile.Instance.GetWallet(chest.Definition.PurchaseCurrency);

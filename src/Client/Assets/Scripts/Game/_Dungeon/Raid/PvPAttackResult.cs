@@ -25,7 +25,7 @@ public sealed class PvPAttackResult
 
     /// <summary> Used to assign values directly off the back of the server request </summary>
     /// <param name="defender"> Defender data </param>
-    public void SetValuesFromDefender(AppServer.LeaderboardEntry defender)
+    public void SetValuesFromDefender(LeaderboardEntry defender)
     {
         DefenderPlayerName = defender.@alias != null ? defender.@alias : string.Empty;
 

@@ -13,7 +13,7 @@ public sealed class PvPDefenseResult
     public string AttackerMonsterId;
     public bool AttackerSubscribed;
 
-    public PvPDefenseResult(IInboxMessage message, AppServer.LeaderboardEntry opponentLB)
+    public PvPDefenseResult(IInboxMessage message, LeaderboardEntry opponentLB)
     {
         Message = message;
         if (opponentLB != null)

@@ -52,7 +52,7 @@ public class ChestInfoPopup : Popup
         ManagerCollection.Get<SoundManager>().PlaySoundType(SFXAudioKey.UI_Generic_PopupOpen);
     }
 
-    public static void ShowPopup(MonoBehaviour coroutineRunner, Chest chest, ChestInfoDisplayType displayType, Action purchasedCallback, ICollectable collectable = null)
+    public static void ShowPopup(MonoBehaviour coroutineRunner, Chest chest, ChestInfoDisplayType displayType = ChestInfoDisplayType.InfoOnly, Action purchasedCallback = null, ICollectable collectable = null)
     {
         coroutineRunner.StartCoroutine(ShowCoroutine(coroutineRunner, chest, displayType, purchasedCallback, collectable));
     }

@@ -179,7 +179,7 @@ public sealed class RaidAttacker : RaidCharacter {
       if ( m_soundController) {
         m_soundController.PlayHitSound();
       } else {
-          VALVANIALog.Warning( "No SoundController found for " + name );
+          DKCLog.Warning( "No SoundController found for " + name );
       }
     }
 

@@ -1,0 +1,10 @@
+/// <summary>
+/// What SceneTransitionManager.BackPressed did with a press of the back button.
+/// </summary>
+public enum BackPressedResult
+{
+    NotHandled,
+    ConsumedByCustomHandler,
+    PopupPopped,
+    SectionExited
+}

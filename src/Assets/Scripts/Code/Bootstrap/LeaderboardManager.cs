@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Platform leaderboards of the player's scores.
+/// </summary>
+public class LeaderboardManager : MonoBehaviour
+{
+}

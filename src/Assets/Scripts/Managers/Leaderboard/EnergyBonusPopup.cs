@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// Shown once the player has earned every key their energy allows: collecting gives the energy bonus chest
+/// (once per refill).
+/// </summary>
+public class EnergyBonusPopup : Popup
+{
+    private bool m_isCollected = false;
+
+    private void OnEnable()
+    {
+        ManagerCollection.Get<SoundManager>().PlaySoundType(SFXAudioKey.UI_Generic_PopupOpen);
+    }
+
+    /// <summary>Collect button: gives the bonus chest and shows what it held.</summary>
+    public void _Collect()
+    {
+        if (m_isCollected)
+        {
+            return;
+        }
+        m_isCollected = true;
+
+        EnergyManager energy = ManagerCollection.Get<EnergyManager>();
+        Chest chest = energy.HasCollectedBonus ? null : ManagerCollection.Get<ChestManager>().MakeChest(energy.BonusChestId);
+        energy.MarkBonusCollected();
+
+        CloseNow();
+
+        if (chest != null)
+        {
+            ManagerCollection.Get<ChestRewardManager>().ObtainChest(chest, EconomyTracking.Context.PvP_Event);
+        }
+        else
+        {
+            DKCLog.Warning("EnergyBonusPopup: no bonus chest to give ('{0}')", energy.BonusChestId);
+        }
+    }
+
+    /// <summary>The back button collects too, so the bonus is not lost.</summary>
+    public override bool BackPressed()
+    {
+        _Collect();
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GemToGoldDatabase : SerializableDatabase<GemToGoldDefinition>
+{
+	public const string ResourcesDataFile = "Data/GemToGoldDatabase";
+}

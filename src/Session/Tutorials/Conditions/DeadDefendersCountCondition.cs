@@ -1,0 +1,25 @@
+public class DeadDefendersCountCondition : TutorialCondition
+{
+    private int m_requiredCount = -1;
+
+    public DeadDefendersCountCondition(int requiredCount)
+    {
+        m_requiredCount = requiredCount;
+    }
+
+    public override bool IsConditionMet()
+    {
+        int result = 0;
+
+        var ownedDefenders = ManagerCollection.Get<CharacterManager>().GetOwnedDefenders();
+        for (int i = 0; i < ownedDefenders.Count; i++)
+        {
+            if (!ownedDefenders[i].IsAlive())
+            {
+                result++;
+            }
+        }
+
+        return result >= m_requiredCount;
+    }
+}

@@ -1,0 +1,47 @@
+/// <summary>
+/// The kinds of condition a data tutorial can wait on (TutorialConditionFactory makes each one);
+/// the value is stored in the tutorial data, so keep them stable.
+/// </summary>
+public enum TutorialConditionTypes
+{
+    GoldAmount = 0,
+    CurrencyAmount = 1,
+    TutorialCompleted = 2,
+    UpgradeCount = 3,
+    RoomLevel = 4,
+    RoomsOwned = 5,
+    PurchasesMadeCondition = 6,
+    Platform = 7,
+    WheelSpun = 8,
+    CurrentPopup = 9,
+    AssignedDefenders = 10,
+    RaidStatus = 11,
+    LocationUnlocked = 12,
+    RaidsCompleted = 13,
+    UpgradesSinceLastStep = 14,
+    RaidPastPoint = 15,
+    OwnedMonsters = 16,
+    OwnDefendersOfRarity = 17,
+    AssignedDefendersOfRarity = 18,
+    InOwnDungeon = 19,
+    OnlineStatus = 20,
+    DeadDefenders = 21,
+    PVPRaidsWon = 22,
+    PVPEventStatus = 23,
+    CanAffordLocation = 24,
+    CurrentLocation = 25,
+    PlaytimeSeconds = 26,
+    AfterTutorialCompleted = 27,
+    CanAffordChestCondition = 28,
+    FullyAssignedDefenders = 29,
+    InDefenseSetup = 30,
+    TrapsCount = 31,
+    SpellCardsCount = 32,
+    WaitForPvpHubPage = 33,
+    CanAffordRoomCondition = 34,
+    RelicCount = 35,
+    LifetimePrestiges = 36,
+    CanAffordRelic = 37,
+    PrestigeState = 38,
+    PoisonRaining = 39
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// The game's web links that depend on the build (platform, version).
+/// </summary>
+public static class Links
+{
+    private const string c_customerSupportUrl = "http://links.example/dkc/support";
+    private const string c_moreGamesUrl = "http://links.example/dkc/moregames";
+
+    /// <summary>The support page, with the build's details as query arguments that callers append to.</summary>
+    public static string CustomerSupport()
+    {
+        return string.Format("{0}?platform={1}&version={2}", c_customerSupportUrl, Application.platform, Application.version);
+    }
+
+    public static string MoreGames()
+    {
+        return string.Format("{0}?platform={1}", c_moreGamesUrl, Application.platform);
+    }
+}
