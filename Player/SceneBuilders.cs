@@ -9,15 +9,16 @@ namespace Player
 {
     public static class SceneBuilders
     {
-        // The boot scene's manager prefabs, one a manager, in the order App creates them.
+        // The boot scene's manager prefabs, one a manager, in the order App creates them. The leaderboard event and
+        // PVP attack managers are children of the online service manager's prefab (its fields point at them).
         private static readonly Type[] s_managers =
         {
             typeof(Profile), typeof(Clicker.Core.DataManager), typeof(Clicker.Core.UpdatableManager), typeof(RestrictionsManager),
             typeof(Clicker.Core.CurrencyGeneratorManager), typeof(GameAreaManager), typeof(PrestigeManager), typeof(OnlineServiceManager),
-            typeof(SceneTransitionManager), typeof(LeaderboardEventManager), typeof(CharacterManager), typeof(TrapManager),
+            typeof(SceneTransitionManager), typeof(CharacterManager), typeof(TrapManager),
             typeof(SpellCardManager), typeof(ArtifactManager), typeof(CharacterEffectManager), typeof(ChestManager),
             typeof(SpellVisualsManager), typeof(RaidManager), typeof(RewardManager), typeof(DefenseSetupManager),
-            typeof(AuditManager), typeof(PVPAttackRaidManager), typeof(AudioManager), typeof(MusicManager), typeof(SoundManager),
+            typeof(AuditManager), typeof(AudioManager), typeof(MusicManager), typeof(SoundManager),
             typeof(LifetimeStats), typeof(MissionManager), typeof(BackButtonManager), typeof(IntroPopupManager),
             typeof(AchievementManager), typeof(InboxManager), typeof(PresentManager), typeof(DamageNumberUI.DamageNumbersManager),
             typeof(CollectionSoundManager), typeof(LeaderboardManager), typeof(NotificationsManager), typeof(RateGameTrigger),
@@ -43,7 +44,9 @@ namespace Player
             var prefabs = new List<GameObject>();
             foreach (Type type in s_managers)
             {
-                GameObject prefab = Engine.CreatePrefab(type.Name, type);
+                GameObject prefab = type == typeof(OnlineServiceManager)
+                    ? Engine.CreatePrefab(type.Name, type, typeof(RemoteConfigManager))
+                    : Engine.CreatePrefab(type.Name, type);
                 if (type == typeof(OnlineServiceManager))
                 {
                     Engine.AddChild(prefab, "PCubedManager", typeof(MelriLor.PCubed.PCubedManager));
@@ -51,7 +54,7 @@ namespace Player
                 }
                 prefabs.Add(prefab);
             }
-            GameObject app = Engine.Place("App", null, typeof(App));
+            GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
         }
 

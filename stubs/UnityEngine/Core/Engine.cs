@@ -82,6 +82,12 @@ namespace UnityEngine
         /// <summary>Creates a prefab asset: an object outside every scene, which gets no messages until instantiated.</summary>
         public static GameObject CreatePrefab(string name, params Type[] components)
         {
+            return CreatePrefab(name, components, 0);
+        }
+
+        private static GameObject CreatePrefab(string name, Type[] components, int depth)
+        {
+            bool wasBuilding = BuildingPrefab;
             BuildingPrefab = true;
             try
             {
@@ -90,12 +96,12 @@ namespace UnityEngine
                 {
                     go.AddComponentSilently(type);
                 }
-                Fill(go);
+                Fill(go, depth);
                 return go;
             }
             finally
             {
-                BuildingPrefab = false;
+                BuildingPrefab = wasBuilding;
             }
         }
 
@@ -185,6 +191,12 @@ namespace UnityEngine
                 if (depth >= 6)
                 {
                     return null;
+                }
+                if (name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("Template", StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    // A prefab or template field refers to an asset, not to an object of the scene.
+                    GameObject prefab = CreatePrefab(name, type == typeof(GameObject) ? Type.EmptyTypes : new[] { type }, depth + 1);
+                    return type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
                 }
                 bool wasBuilding = BuildingPrefab;
                 BuildingPrefab = true;

@@ -403,10 +403,6 @@ namespace UnityEngine
                 return;
             }
             bool wasActive = activeInHierarchy;
-            foreach (Transform child in transform.Children.ToArray())
-            {
-                child.gameObject.DestroyNow();
-            }
             foreach (Component c in m_components.ToArray())
             {
                 if (c is MonoBehaviour mb)
@@ -414,6 +410,10 @@ namespace UnityEngine
                     mb.Destroyed(wasActive);
                 }
                 c.m_destroyed = true;
+            }
+            foreach (Transform child in transform.Children.ToArray())
+            {
+                child.gameObject.DestroyNow();
             }
             m_destroyed = true;
             transform.SetParent(null, false);
