@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 namespace Player
 {
@@ -34,9 +35,63 @@ namespace Player
             typeof(AutoTapManager)
         };
 
+        // Each popup the code opens, and the popup class its scene holds.
+        private static readonly Dictionary<PopupType, Type> s_popups = new Dictionary<PopupType, Type>
+        {
+            { PopupType.Store, typeof(StorePopup) }, { PopupType.PvPHub, typeof(PVPHubPopupNew) },
+            { PopupType.Prestige, typeof(PrestigeMenuScreen) }, { PopupType.Settings, typeof(SettingsPopup) },
+            { PopupType.DailyRewards, typeof(DailyRewardsPopup) }, { PopupType.DefenderSelect, typeof(DefenderSelection) },
+            { PopupType.ArtifactConjured, typeof(ArtifactConjuredPopup) }, { PopupType.ChestInfo, typeof(ChestInfoPopup) },
+            { PopupType.ChestSummary, typeof(ChestOpenScreen) }, { PopupType.CloudConflict, typeof(CloudConflictPopup) },
+            { PopupType.CollectableInfo, typeof(CollectableInfoPopup) }, { PopupType.CourierIVI, typeof(CourierPopup) },
+            { PopupType.Credits, typeof(CreditsPopup) }, { PopupType.EnergyBonus, typeof(EnergyBonusPopup) },
+            { PopupType.EnergyPurchase, typeof(EnergyPurchasePopup) }, { PopupType.ErrorMessage, typeof(GenericErrorPopup) },
+            { PopupType.ExitConfirmation, typeof(ExitConfirmationPopup) }, { PopupType.LanguageSelection, typeof(LanguageSelectionPopup) },
+            { PopupType.LimitedTimeOffer, typeof(LimitedTimeOfferPopup) }, { PopupType.NotEnoughGems, typeof(NotEnoughGemsPopup) },
+            { PopupType.NotEnoughRaidKeys, typeof(NotEnoughRaidKeysPopup) }, { PopupType.OfferwallLoadingPopup, typeof(OfferwallLoadingPopup) },
+            { PopupType.PVPNameEntry, typeof(PVPNameEntryPopup) }, { PopupType.PvPAttackResults, typeof(AttackResultsPopup) },
+            { PopupType.PvPBattlePause, typeof(PVPBattlePausePopup) }, { PopupType.PvPConflict, typeof(PVPConflictPopup) },
+            { PopupType.PvPDefenseResults, typeof(DefenseResultsPopup) }, { PopupType.PvPMatchmaking, typeof(PVPMatchmakingPopup) },
+            { PopupType.PvPTournamentResults, typeof(TopEmployeeEventResultPopup) }, { PopupType.RaidSummary, typeof(RaidSummaryScreen) },
+            { PopupType.SuperCharger, typeof(SuperChargerPopup) }, { PopupType.ThankYou, typeof(ThankYouPopup) },
+            { PopupType.WelcomeBackMessage, typeof(WelcomeBackMessagePopup) }, { PopupType.MonthlyCardUpsell, typeof(MonthlyCardUpsellPopup) }
+        };
+
+        private const string RequestFailedScene = "RequestFailedPopup";
+
         public static void Register()
         {
             Engine.RegisterScene("AppStart", BuildAppStart);
+            Engine.RegisterScene(RequestFailedScene, scene => Engine.Place(RequestFailedScene, null, typeof(RequestFailedPopup)));
+            foreach (KeyValuePair<PopupType, Type> popup in s_popups)
+            {
+                Type popupClass = popup.Value;
+                Engine.RegisterScene(popup.Key.ToString(), scene => BuildPopup(popupClass));
+            }
+        }
+
+        // A popup scene: the popup on a canvas. It has no open/close animation here, so it closes at once.
+        private static void BuildPopup(Type popupClass)
+        {
+            GameObject root = Engine.Place(popupClass.Name, null, typeof(Canvas), popupClass);
+            SetField(root.GetComponent<Popup>(), "m_popAnimator", null);
+        }
+
+        // The scene transition manager's lists of screens and popups, as set in its prefab.
+        private static void ConfigureSceneTransitions(SceneTransitionManager manager)
+        {
+            var screens = new List<SceneTransitionManager.ScreenName>
+            {
+                new SceneTransitionManager.ScreenName { Name = "AppStart", Type = SceneTransitionManager.ScreenType.Loading },
+                new SceneTransitionManager.ScreenName { Name = "Game", Type = SceneTransitionManager.ScreenType.Game }
+            };
+            var popups = new List<SceneTransitionManager.PopupName>();
+            foreach (PopupType type in s_popups.Keys)
+            {
+                popups.Add(new SceneTransitionManager.PopupName { Name = type.ToString(), Type = type, UIState = SceneTransitionManager.UIState.DontChange, Sorting = SceneTransitionManager.PopupSort.InfrontUiFrame });
+            }
+            SetField(manager, "m_screens", screens);
+            SetField(manager, "m_popups", popups);
         }
 
         private static void BuildAppStart(Scene scene)
@@ -52,16 +107,55 @@ namespace Player
                     Engine.AddChild(prefab, "PCubedManager", typeof(MelriLor.PCubed.PCubedManager));
                     Engine.AddChild(prefab, "ServerManager", typeof(ServerManager));
                 }
+                if (type == typeof(SceneTransitionManager))
+                {
+                    ConfigureSceneTransitions(prefab.GetComponent<SceneTransitionManager>());
+                }
+                if (type == typeof(OnlineServiceManager))
+                {
+                    SetField(prefab.GetComponent<OnlineServiceManager>(), "m_requestFailedPopupScene", RequestFailedScene);
+                }
+                AssignDataAssets(prefab);
                 prefabs.Add(prefab);
             }
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
         }
 
+        // A database the scene points at is the shipped asset of its type, where there is one (src/Resources/Data).
+        private static void AssignDataAssets(GameObject root)
+        {
+            foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+                {
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
+                        {
+                            Object asset = Resources.Load("Data/" + field.FieldType.Name, field.FieldType);
+                            if (asset != null)
+                            {
+                                field.SetValue(component, asset);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
         // Sets a serialized field as the scene file would.
         private static void SetField(object target, string name, object value)
         {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
         }
     }
 }

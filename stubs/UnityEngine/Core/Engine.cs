@@ -26,6 +26,11 @@ namespace UnityEngine
         internal static bool BuildingPrefab;
         internal static bool Suspended;
         internal static readonly List<Action> PendingLoads = new List<Action>();
+        private static readonly List<(System.Threading.Tasks.Task task, DateTime started)> s_requests = new List<(System.Threading.Tasks.Task, DateTime)>();
+
+        // How long a frame waits, in real time, for a web request in flight: a reply from this machine comes within
+        // the frame, as game time here runs faster than the clock.
+        private static readonly TimeSpan s_requestWait = TimeSpan.FromSeconds(5);
 
         private sealed class Invocation
         {
@@ -224,6 +229,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.Advance(FrameStep);
+            WaitForRequests();
 
             foreach (Action load in PendingLoads.ToArray())
             {
@@ -349,6 +355,32 @@ namespace UnityEngine
                 if (mb.Runs)
                 {
                     mb.Call("OnApplicationPause", paused);
+                }
+            }
+        }
+
+        internal static void TrackRequest(System.Threading.Tasks.Task task)
+        {
+            lock (s_requests)
+            {
+                s_requests.Add((task, DateTime.UtcNow));
+            }
+        }
+
+        private static void WaitForRequests()
+        {
+            (System.Threading.Tasks.Task task, DateTime started)[] requests;
+            lock (s_requests)
+            {
+                s_requests.RemoveAll(r => r.task.IsCompleted || DateTime.UtcNow - r.started > s_requestWait);
+                requests = s_requests.ToArray();
+            }
+            foreach ((System.Threading.Tasks.Task task, DateTime started) in requests)
+            {
+                TimeSpan left = s_requestWait - (DateTime.UtcNow - started);
+                if (left > TimeSpan.Zero)
+                {
+                    task.Wait(left);
                 }
             }
         }

@@ -183,7 +183,7 @@ namespace UnityEngine.Networking
             string contentType = uploadHandler?.contentType;
             DownloadHandler download = downloadHandler;
             CancellationToken token = m_cancel.Token;
-            Task.Run(() => Run(target, verb, headers, body, contentType, download, token));
+            Engine.TrackRequest(Task.Run(() => Run(target, verb, headers, body, contentType, download, token)));
             m_poll = PollOnMainThread;
             Engine.PendingLoads.Add(m_poll);
             return m_operation;

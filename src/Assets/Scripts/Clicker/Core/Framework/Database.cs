@@ -36,7 +36,7 @@ public abstract class Database<T> : ScriptableObject where T : DatabaseDefinitio
             }
         }
 
-        if (logIfMissing)
+        if (logIfMissing && !string.IsNullOrEmpty(id))
         {
             Debug.LogError(GetType().Name + ": no definition with ID '" + id + "'");
         }
