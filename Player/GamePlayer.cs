@@ -55,11 +55,15 @@ namespace Player
                         return Press(parts[1], parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 0);
                     case "show":
                         return Show();
+                    case "back":
+                        Engine.PressKey(KeyCode.Escape);
+                        Engine.RunFrame();
+                        return string.Empty;
                     case "quit":
                         Application.Quit();
                         return string.Empty;
                     default:
-                        return "Unknown command: " + parts[0] + " (wait SECONDS, press Component.Method [index], show, quit)\n";
+                        return "Unknown command: " + parts[0] + " (wait SECONDS, press Component.Method [index], back, show, quit)\n";
                 }
             }
             catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
@@ -122,6 +126,11 @@ namespace Player
         private static string Show()
         {
             var sb = new StringBuilder();
+            SceneTransitionManager transitions = SingletonInstance<SceneTransitionManager>.Instance;
+            if (transitions != null && transitions.CurrentPopupOrSectionType != PopupType.None)
+            {
+                sb.Append("Popup: ").Append(transitions.CurrentPopupOrSectionType).Append('\n');
+            }
             foreach (Text text in Engine.FindAll<Text>())
             {
                 if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text))

@@ -62,6 +62,7 @@ namespace Player
         public static void Register()
         {
             Engine.RegisterScene("AppStart", BuildAppStart);
+            Engine.RegisterScene("Game", GameScene.Build);
             Engine.RegisterScene(RequestFailedScene, scene => Engine.Place(RequestFailedScene, null, typeof(RequestFailedPopup)));
             foreach (KeyValuePair<PopupType, Type> popup in s_popups)
             {
@@ -115,11 +116,30 @@ namespace Player
                 {
                     SetField(prefab.GetComponent<OnlineServiceManager>(), "m_requestFailedPopupScene", RequestFailedScene);
                 }
+                if (type == typeof(AudioManager))
+                {
+                    ConfigureEnvironmentSounds(prefab.GetComponent<AudioManager>());
+                }
                 AssignDataAssets(prefab);
                 prefabs.Add(prefab);
             }
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
+        }
+
+        // The audio manager's ambient sound per location, as set in its prefab.
+        private static void ConfigureEnvironmentSounds(AudioManager manager)
+        {
+            Type entryType = typeof(AudioManager).GetNestedType("EnvironmentSound", BindingFlags.NonPublic);
+            var sounds = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
+            foreach (EnvironmentIndex environment in Enum.GetValues(typeof(EnvironmentIndex)))
+            {
+                object entry = Activator.CreateInstance(entryType, true);
+                entryType.GetField("Environment").SetValue(entry, environment);
+                entryType.GetField("Sound").SetValue(entry, SFXAudioKey.SceneList);
+                sounds.Add(entry);
+            }
+            SetField(manager, "m_environmentSounds", sounds);
         }
 
         // A database the scene points at is the shipped asset of its type, where there is one (src/Resources/Data).

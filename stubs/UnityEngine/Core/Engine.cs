@@ -347,6 +347,12 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
+        /// <summary>Presses a device key (the Android back button is Escape) for the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.Press(key);
+        }
+
         /// <summary>Sends OnApplicationPause to every live behaviour, as the platform does on pausing or resuming.</summary>
         public static void Pause(bool paused)
         {

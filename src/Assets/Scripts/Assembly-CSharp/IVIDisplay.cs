@@ -81,6 +81,12 @@ public class IVIDisplay : MonoBehaviour, IAnimationStateCompleteListener
 
     void Update ()
 	{
+        // No look chosen yet: the wheel's area is still locked (RefreshIVIUI picks one once it opens)
+        if (m_currentState == null)
+        {
+            return;
+        }
+
         if (m_displayedMultiplierRaw > 1)
         {
             double timeLeft = m_superChargerManager.MultiplierTimeRemaining;
@@ -159,6 +165,7 @@ public class IVIDisplay : MonoBehaviour, IAnimationStateCompleteListener
     {
         if (state.GameArea == GameAreas.IVIWheel)
         {
+            RefreshIVIUI();
         }
     }
 
