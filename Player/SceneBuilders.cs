@@ -47,7 +47,7 @@ namespace Player
             { PopupType.Credits, typeof(CreditsPopup) }, { PopupType.EnergyBonus, typeof(EnergyBonusPopup) },
             { PopupType.EnergyPurchase, typeof(EnergyPurchasePopup) }, { PopupType.ErrorMessage, typeof(GenericErrorPopup) },
             { PopupType.ExitConfirmation, typeof(ExitConfirmationPopup) }, { PopupType.LanguageSelection, typeof(LanguageSelectionPopup) },
-            { PopupType.LimitedTimeOffer, typeof(LimitedTimeOfferPopup) }, { PopupType.NotEnoughGems, typeof(NotEnoughGemsPopup) },
+            { PopupType.LimitedTimeOffer, typeof(LimitedTimeOfferPopup) }, { PopupType.LimitedTimeEvent, typeof(LimitedTimeOfferPopup) }, { PopupType.NotEnoughGems, typeof(NotEnoughGemsPopup) },
             { PopupType.NotEnoughRaidKeys, typeof(NotEnoughRaidKeysPopup) }, { PopupType.OfferwallLoadingPopup, typeof(OfferwallLoadingPopup) },
             { PopupType.PVPNameEntry, typeof(PVPNameEntryPopup) }, { PopupType.PvPAttackResults, typeof(AttackResultsPopup) },
             { PopupType.PvPBattlePause, typeof(PVPBattlePausePopup) }, { PopupType.PvPConflict, typeof(PVPConflictPopup) },
@@ -116,6 +116,12 @@ namespace Player
                 {
                     SetField(prefab.GetComponent<OnlineServiceManager>(), "m_requestFailedPopupScene", RequestFailedScene);
                 }
+                if (type == typeof(PresentManager))
+                {
+                    PresentFactory factory = prefab.GetComponentInChildren<PresentFactory>(true);
+                    SetField(factory, "m_courierPresentTemplate", CourierPrefab(typeof(BasicCourierPresent)));
+                    SetField(factory, "m_iviCourierPresentTemplate", CourierPrefab(typeof(IVIPresent)));
+                }
                 if (type == typeof(AudioManager))
                 {
                     ConfigureEnvironmentSounds(prefab.GetComponent<AudioManager>());
@@ -125,6 +131,12 @@ namespace Player
             }
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
+        }
+
+        // A courier's prefab.
+        private static BasePresent CourierPrefab(Type courierType)
+        {
+            return (BasePresent)Engine.CreatePrefab(courierType.Name, courierType).GetComponent(courierType);
         }
 
         // The audio manager's ambient sound per location, as set in its prefab.

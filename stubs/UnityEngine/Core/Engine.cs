@@ -176,6 +176,12 @@ namespace UnityEngine
                     {
                         continue;
                     }
+                    if (field.GetValue(c) == null && MakeEmptyData(field.FieldType) is object data)
+                    {
+                        // Unity's serializer never leaves a serialized array, list or serializable class null.
+                        field.SetValue(c, data);
+                        continue;
+                    }
                     Object value = MakeFieldValue(go, field.FieldType, field.Name, depth);
                     if (value != null)
                     {
@@ -183,6 +189,24 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        private static object MakeEmptyData(Type type)
+        {
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (!typeof(Object).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && type != typeof(string)
+                && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type);
+            }
+            return null;
         }
 
         private static Object MakeFieldValue(GameObject owner, Type type, string name, int depth)
