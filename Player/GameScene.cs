@@ -184,6 +184,8 @@ namespace Player
             {
                 GameObject pip = Engine.AddChild(levelGroup, "Pip" + i, typeof(Image));
                 GameObject top = Engine.AddChild(pip, "Top", typeof(Image));
+                // The lit star's art; a label here, so that show lists the room's stars
+                Label(top, "Star").text = "*";
                 pips[i] = new RoomUIInfo.Pip();
                 Set(pips[i], "m_top", top);
             }

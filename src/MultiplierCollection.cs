@@ -90,12 +90,10 @@ namespace Clicker.Core
             }
         }
 
+        // One that has already ended is kept too: restored at boot, it still counts for the away time it covered
+        // (the manager clears the finished ones each frame).
         private CurrencyGeneratorMultiplier Add(CurrencyGeneratorMultiplier multiplier)
         {
-            if (multiplier.IsDone())
-            {
-                return null;
-            }
             m_timedMultipliers.Add(multiplier);
             Changed();
             return multiplier;
