@@ -16,15 +16,11 @@ public class Trap : Character, ICollectable
     private TrapVisualDefinition m_visuals;
     private TrapUnlockDefinition m_unlock;
     private bool m_ownedByPlayer;
-    private bool m_isUnlocked;
-    private bool m_isNew;
-    private int m_duplicates;
-    private int m_totalDuplicatesAcquired;
+    private CollectionState m_collection;
     private int m_charges;
     private double m_rechargeElapsed;
     private double m_retriggerRemaining;
     private bool m_wasAssigned;
-    private string m_profileKey;
 
     public event Action AssignedStateChanged;
 
@@ -44,7 +40,7 @@ public class Trap : Character, ICollectable
         m_unlock = unlock;
         m_ownedByPlayer = ownedByPlayer;
         m_roomPosition = DEFAULT_ROOM_POSITION;
-        m_profileKey = ownedByPlayer ? "TRAP-" + definition.ID : null;
+        m_collection = new CollectionState(trapManager, ownedByPlayer ? "TRAP-" + definition.ID : null, ownedByPlayer, () => m_trapManager.RaiseNewStatusChanged(), () => m_trapManager.RaiseNewStatusChanged());
     }
 
     public new TrapDefinition Definition
@@ -71,12 +67,12 @@ public class Trap : Character, ICollectable
 
     public bool IsNew
     {
-        get { return m_isNew; }
+        get { return m_collection.IsNew; }
     }
 
     public bool IsUnlocked
     {
-        get { return m_isUnlocked; }
+        get { return m_collection.IsUnlocked; }
     }
 
     public bool IsLimitedEdition
@@ -96,7 +92,7 @@ public class Trap : Character, ICollectable
 
     public int CalculateTotalDuplicatesAcquired()
     {
-        return m_totalDuplicatesAcquired;
+        return m_collection.TotalDuplicatesAcquired;
     }
 
     #endregion
@@ -108,12 +104,12 @@ public class Trap : Character, ICollectable
 
     public bool CanBeUnlocked
     {
-        get { return !m_isUnlocked && m_trapDefinition.CanBeOwned; }
+        get { return !m_collection.IsUnlocked && m_trapDefinition.CanBeOwned; }
     }
 
     public int Duplicates
     {
-        get { return m_duplicates; }
+        get { return m_collection.Duplicates; }
     }
 
     public bool IsMaxLevel
@@ -123,21 +119,14 @@ public class Trap : Character, ICollectable
 
     public bool IsReadyToLevel
     {
-        get { return IsOwned && !IsMaxLevel && m_duplicates >= DuplicatesRequiredForNextLevel(); }
+        get { return IsOwned && !IsMaxLevel && m_collection.Duplicates >= DuplicatesRequiredForNextLevel(); }
     }
 
     #region Collection
 
     public bool Unlock()
     {
-        if (!CanBeUnlocked)
-        {
-            return false;
-        }
-        m_isUnlocked = true;
-        SetNew(true);
-        SaveChange();
-        return true;
+        return CanBeUnlocked && m_collection.Unlock();
     }
 
     public bool Adopt()
@@ -147,14 +136,12 @@ public class Trap : Character, ICollectable
             return false;
         }
 
-        m_isUnlocked = true;
         m_level = 1;
         m_health = MaxHealth;
         m_charges = MaxCharges;
         m_rechargeElapsed = 0.0;
         m_activeSpell.RecalculateLevelMultipliers();
-        SetNew(true);
-        SaveChange();
+        m_collection.Adopt();
         m_trapManager.OnTrapAdopted(this);
         return true;
     }
@@ -162,20 +149,7 @@ public class Trap : Character, ICollectable
     // The first copy of an unowned trap adopts it, the others are duplicates towards its next levels
     public void AddDuplicates(int amount)
     {
-        if (amount <= 0)
-        {
-            return;
-        }
-
-        m_totalDuplicatesAcquired += amount;
-        if (!IsOwned)
-        {
-            Adopt();
-            amount--;
-        }
-        m_duplicates += amount;
-        SaveChange();
-        m_trapManager.RaiseNewStatusChanged();
+        m_collection.AddDuplicates(amount, IsOwned, Adopt);
     }
 
     public int DuplicatesRequiredForNextLevel()
@@ -185,29 +159,12 @@ public class Trap : Character, ICollectable
         {
             return int.MaxValue;
         }
-        switch (m_trapDefinition.Rarity)
-        {
-            case Rarity.Epic:
-                return level.NextLevelCostEpic;
-            case Rarity.Rare:
-                return level.NextLevelCostRare;
-            default:
-                return level.NextLevelCostCommon;
-        }
+        return CollectionState.DuplicatesByRarity(m_trapDefinition.Rarity, level.NextLevelCostCommon, level.NextLevelCostRare, level.NextLevelCostEpic);
     }
 
     public bool LevelUp()
     {
-        if (!IsOwned || IsMaxLevel)
-        {
-            return false;
-        }
-
-        m_duplicates = Mathf.Max(0, m_duplicates - DuplicatesRequiredForNextLevel());
-        SetLevel(m_level + 1);
-        SaveChange();
-        m_trapManager.OnTrapLevelledUp(this);
-        return true;
+        return m_collection.LevelUp(IsOwned && !IsMaxLevel, DuplicatesRequiredForNextLevel, () => SetLevel(m_level + 1), () => m_trapManager.OnTrapLevelledUp(this));
     }
 
     public void SetLevel(int level)
@@ -222,17 +179,7 @@ public class Trap : Character, ICollectable
 
     public void MarkSeen()
     {
-        SetNew(false);
-    }
-
-    private void SetNew(bool isNew)
-    {
-        if (m_isNew != isNew)
-        {
-            m_isNew = isNew;
-            SaveChange();
-            m_trapManager.RaiseNewStatusChanged();
-        }
+        m_collection.MarkSeen();
     }
 
     #endregion
@@ -366,7 +313,7 @@ public class Trap : Character, ICollectable
     {
         m_charges = MaxCharges;
         m_rechargeElapsed = 0.0;
-        SaveChange();
+        m_collection.SaveChange();
         RaiseChargesChanged();
     }
 
@@ -400,7 +347,7 @@ public class Trap : Character, ICollectable
         }
         if (changed)
         {
-            SaveChange();
+            m_collection.SaveChange();
             RaiseChargesChanged();
         }
     }
@@ -497,7 +444,7 @@ public class Trap : Character, ICollectable
     {
         m_charges--;
         m_retriggerRemaining = m_trapManager.GetRetriggerTime(m_trapDefinition.ID, m_level);
-        SaveChange();
+        m_collection.SaveChange();
 
         m_activeSpell.OnTrap(raider);
         if (SpecialAttack != null)
@@ -540,52 +487,25 @@ public class Trap : Character, ICollectable
 
     #region Profile
 
-    private void SaveChange()
-    {
-        if (m_ownedByPlayer)
-        {
-            SingletonInstance<Profile>.Instance.QueueSave(m_trapManager);
-        }
-    }
-
     public void SaveProfile()
     {
-        if (!m_ownedByPlayer)
+        m_collection.SaveProfile(m_level, data =>
         {
-            return;
-        }
-
-        DictionaryValue data = KeyValueStorage.GrabDictionary(m_profileKey);
-        data.BulkClear();
-        data.BulkSet("lvl", m_level);
-        data.BulkSet("dup", m_duplicates);
-        data.BulkSet("tot", m_totalDuplicatesAcquired);
-        data.BulkSet("unl", m_isUnlocked);
-        data.BulkSet("new", m_isNew);
-        data.BulkSet("chg", m_charges);
-        data.BulkSet("rec", m_rechargeElapsed);
-        data.FinishBulk();
+            data.BulkSet("chg", m_charges);
+            data.BulkSet("rec", m_rechargeElapsed);
+        });
     }
 
     public void LoadProfile()
     {
         StopAllEffects();
-        m_level = 0;
-        m_duplicates = 0;
-        m_totalDuplicatesAcquired = 0;
-        m_isUnlocked = false;
-        m_isNew = false;
         m_rechargeElapsed = 0.0;
         m_retriggerRemaining = 0.0;
 
         DictionaryValue data;
-        if (m_ownedByPlayer && KeyValueStorage.TryGetKeyValue(m_profileKey, out data))
+        m_level = m_collection.LoadProfile(m_trapDefinition.MaxLevel, out data);
+        if (data != null)
         {
-            m_level = Mathf.Clamp(data.SafeGet("lvl", 0), 0, m_trapDefinition.MaxLevel);
-            m_duplicates = data.SafeGet("dup", 0);
-            m_totalDuplicatesAcquired = data.SafeGet("tot", 0);
-            m_isUnlocked = data.SafeGet("unl", false);
-            m_isNew = data.SafeGet("new", false);
             m_charges = Mathf.Clamp(data.SafeGet("chg", MaxCharges), 0, MaxCharges);
             m_rechargeElapsed = data.SafeGet("rec", 0.0);
         }

@@ -171,28 +171,12 @@ public class TrapManager : MonoBehaviour, IInitialised, IDataLoadable, IProfileD
     // Unseen traps in the collection; only the owned ones when ownedOnly
     public int NewTrapCount(bool ownedOnly = false)
     {
-        int count = 0;
-        for (int i = 0; i < m_traps.Count; i++)
-        {
-            if (m_traps[i].IsNew && (!ownedOnly || m_traps[i].IsOwned))
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_traps, c => c.IsNew && (!ownedOnly || c.IsOwned));
     }
 
     public int ReadyToLevelTrapCount()
     {
-        int count = 0;
-        for (int i = 0; i < m_traps.Count; i++)
-        {
-            if (m_traps[i].IsReadyToLevel)
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_traps, c => c.IsReadyToLevel);
     }
 
     public void MarkAllSeenInCollection()
@@ -250,11 +234,7 @@ public class TrapManager : MonoBehaviour, IInitialised, IDataLoadable, IProfileD
 
     public void OnTrapAdopted(Trap trap)
     {
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnOwnNewICollectable(trap);
-        }
+        CollectionState.TrackAdopted(trap);
         RaiseNewStatusChanged();
     }
 
@@ -264,12 +244,7 @@ public class TrapManager : MonoBehaviour, IInitialised, IDataLoadable, IProfileD
         {
             OnTrapPurchased(trap, trap.Level);
         }
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnICollectableLevelUp(trap, 1);
-        }
-        SingletonInstance<Profile>.Instance.ProcessSaveQueueNow(true, false);
+        CollectionState.TrackLevelledUp(trap);
         RaiseNewStatusChanged();
     }
 

@@ -189,15 +189,7 @@ public class CharacterManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
 
     public int OwnedDefendersCount()
     {
-        int count = 0;
-        for (int i = 0; i < m_defenders.Count; i++)
-        {
-            if (m_defenders[i].IsOwned)
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_defenders, d => d.IsOwned);
     }
 
     public List<CharacterDefinition> GetUnlockedMonsters()
@@ -216,28 +208,12 @@ public class CharacterManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
     // Unseen defenders in the collection; only the owned ones when ownedOnly
     public int NewDefenderCount(bool ownedOnly = false)
     {
-        int count = 0;
-        for (int i = 0; i < m_defenders.Count; i++)
-        {
-            if (m_defenders[i].IsNew && (!ownedOnly || m_defenders[i].IsOwned))
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_defenders, c => c.IsNew && (!ownedOnly || c.IsOwned));
     }
 
     public int ReadyToLevelDefenderCount()
     {
-        int count = 0;
-        for (int i = 0; i < m_defenders.Count; i++)
-        {
-            if (m_defenders[i].IsReadyToLevel)
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_defenders, c => c.IsReadyToLevel);
     }
 
     public void MarkAllSeenInCollection()
@@ -269,11 +245,7 @@ public class CharacterManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
 
     public void OnDefenderAdopted(Defender defender)
     {
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnOwnNewICollectable(defender);
-        }
+        CollectionState.TrackAdopted(defender);
         RaiseNewStatusChanged();
     }
 
@@ -283,12 +255,7 @@ public class CharacterManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
         {
             OnDefenderPurchased(defender, defender.Level);
         }
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnICollectableLevelUp(defender, 1);
-        }
-        SingletonInstance<Profile>.Instance.ProcessSaveQueueNow(true, false);
+        CollectionState.TrackLevelledUp(defender);
         RaiseNewStatusChanged();
     }
 

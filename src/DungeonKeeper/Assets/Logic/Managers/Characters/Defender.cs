@@ -16,14 +16,10 @@ public class Defender : Character, ICollectable
     private static readonly float[] s_reach = { 0.25f, 0.5f, 1f };
 
     private bool m_ownedByPlayer;
-    private bool m_isUnlocked;
-    private bool m_isNew;
-    private int m_duplicates;
-    private int m_totalDuplicatesAcquired;
+    private CollectionState m_collection;
     private DateTime m_reviveTime = DateTime.MinValue;
     private double m_cooldownElapsed = double.MaxValue;
     private Raider m_attackTarget;
-    private string m_profileKey;
 
     public event Action NewStatusChanged;
 
@@ -32,7 +28,7 @@ public class Defender : Character, ICollectable
     {
         m_ownedByPlayer = ownedByPlayer;
         m_roomPosition = ROOM_POSITION;
-        m_profileKey = ownedByPlayer ? "DEF-" + definition.ID : null;
+        m_collection = new CollectionState(manager, ownedByPlayer ? "DEF-" + definition.ID : null, ownedByPlayer, RaiseNewStatusChanged, () => m_manager.RaiseNewStatusChanged());
     }
 
     #region ICollectable
@@ -50,12 +46,12 @@ public class Defender : Character, ICollectable
     // Not yet seen in the collection since it was unlocked or adopted
     public bool IsNew
     {
-        get { return m_isNew; }
+        get { return m_collection.IsNew; }
     }
 
     public bool IsUnlocked
     {
-        get { return m_isUnlocked; }
+        get { return m_collection.IsUnlocked; }
     }
 
     public bool IsLimitedEdition
@@ -75,19 +71,19 @@ public class Defender : Character, ICollectable
 
     public int CalculateTotalDuplicatesAcquired()
     {
-        return m_totalDuplicatesAcquired;
+        return m_collection.TotalDuplicatesAcquired;
     }
 
     #endregion
 
     public bool CanBeUnlocked
     {
-        get { return !m_isUnlocked && m_definition.CanBeOwned; }
+        get { return !m_collection.IsUnlocked && m_definition.CanBeOwned; }
     }
 
     public int Duplicates
     {
-        get { return m_duplicates; }
+        get { return m_collection.Duplicates; }
     }
 
     public bool IsMaxLevel
@@ -97,7 +93,7 @@ public class Defender : Character, ICollectable
 
     public bool IsReadyToLevel
     {
-        get { return IsOwned && !IsMaxLevel && m_duplicates >= DuplicatesRequiredForNextLevel(); }
+        get { return IsOwned && !IsMaxLevel && m_collection.Duplicates >= DuplicatesRequiredForNextLevel(); }
     }
 
     public DateTime ReviveTime
@@ -126,14 +122,7 @@ public class Defender : Character, ICollectable
 
     public bool Unlock()
     {
-        if (!CanBeUnlocked)
-        {
-            return false;
-        }
-        m_isUnlocked = true;
-        SetNew(true);
-        SaveChange();
-        return true;
+        return CanBeUnlocked && m_collection.Unlock();
     }
 
     // Becomes owned at level 1
@@ -144,14 +133,12 @@ public class Defender : Character, ICollectable
             return false;
         }
 
-        m_isUnlocked = true;
         m_level = 1;
         m_health = MaxHealth;
         m_reviveTime = DateTime.MinValue;
         m_activeSpell.RecalculateLevelMultipliers();
         m_passiveSpell.RecalculateLevelMultipliers();
-        SetNew(true);
-        SaveChange();
+        m_collection.Adopt();
         m_manager.OnDefenderAdopted(this);
         return true;
     }
@@ -159,20 +146,7 @@ public class Defender : Character, ICollectable
     // The first copy of an unowned defender adopts it, the others are duplicates towards its next levels
     public void AddDuplicates(int amount)
     {
-        if (amount <= 0)
-        {
-            return;
-        }
-
-        m_totalDuplicatesAcquired += amount;
-        if (!IsOwned)
-        {
-            Adopt();
-            amount--;
-        }
-        m_duplicates += amount;
-        SaveChange();
-        m_manager.RaiseNewStatusChanged();
+        m_collection.AddDuplicates(amount, IsOwned, Adopt);
     }
 
     public int DuplicatesRequiredForNextLevel()
@@ -183,16 +157,7 @@ public class Defender : Character, ICollectable
     // Levels up once, spending the duplicates it needs (or as many as there are)
     public bool LevelUp()
     {
-        if (!IsOwned || IsMaxLevel)
-        {
-            return false;
-        }
-
-        m_duplicates = Mathf.Max(0, m_duplicates - DuplicatesRequiredForNextLevel());
-        SetLevel(m_level + 1);
-        SaveChange();
-        m_manager.OnDefenderLevelledUp(this);
-        return true;
+        return m_collection.LevelUp(IsOwned && !IsMaxLevel, DuplicatesRequiredForNextLevel, () => SetLevel(m_level + 1), () => m_manager.OnDefenderLevelledUp(this));
     }
 
     public void SetLevel(int level)
@@ -210,21 +175,16 @@ public class Defender : Character, ICollectable
 
     public void MarkSeen()
     {
-        SetNew(false);
+        m_collection.MarkSeen();
     }
 
-    private void SetNew(bool isNew)
+    private void RaiseNewStatusChanged()
     {
-        if (m_isNew != isNew)
+        if (NewStatusChanged != null)
         {
-            m_isNew = isNew;
-            SaveChange();
-            if (NewStatusChanged != null)
-            {
-                NewStatusChanged();
-            }
-            m_manager.RaiseNewStatusChanged();
+            NewStatusChanged();
         }
+        m_manager.RaiseNewStatusChanged();
     }
 
     #endregion
@@ -293,7 +253,7 @@ public class Defender : Character, ICollectable
     {
         m_reviveTime = DateTime.MinValue;
         base.Revive();
-        SaveChange();
+        m_collection.SaveChange();
     }
 
     protected override void OnKilled()
@@ -303,7 +263,7 @@ public class Defender : Character, ICollectable
         if (m_ownedByPlayer)
         {
             m_reviveTime = DKCTime.UtcNow.AddSeconds(m_definition.ReviveTime);
-            SaveChange();
+            m_collection.SaveChange();
         }
         MissionManager missions = ManagerCollection.Get<MissionManager>();
         if (missions != null && missions.Tracker != null)
@@ -467,51 +427,24 @@ public class Defender : Character, ICollectable
 
     #region Profile
 
-    private void SaveChange()
-    {
-        if (m_ownedByPlayer)
-        {
-            SingletonInstance<Profile>.Instance.QueueSave(m_manager);
-        }
-    }
-
     public void SaveProfile()
     {
-        if (!m_ownedByPlayer)
+        m_collection.SaveProfile(m_level, data =>
         {
-            return;
-        }
-
-        DictionaryValue data = KeyValueStorage.GrabDictionary(m_profileKey);
-        data.BulkClear();
-        data.BulkSet("lvl", m_level);
-        data.BulkSet("dup", m_duplicates);
-        data.BulkSet("tot", m_totalDuplicatesAcquired);
-        data.BulkSet("unl", m_isUnlocked);
-        data.BulkSet("new", m_isNew);
-        data.BulkSet("hp", m_health);
-        data.BulkSet("rev", m_reviveTime);
-        data.FinishBulk();
+            data.BulkSet("hp", m_health);
+            data.BulkSet("rev", m_reviveTime);
+        });
     }
 
     public void LoadProfile()
     {
         StopAllEffects();
-        m_level = 0;
-        m_duplicates = 0;
-        m_totalDuplicatesAcquired = 0;
-        m_isUnlocked = false;
-        m_isNew = false;
         m_reviveTime = DateTime.MinValue;
 
         DictionaryValue data;
-        if (m_ownedByPlayer && KeyValueStorage.TryGetKeyValue(m_profileKey, out data))
+        m_level = m_collection.LoadProfile(m_definition.MaxLevel, out data);
+        if (data != null)
         {
-            m_level = Mathf.Clamp(data.SafeGet("lvl", 0), 0, m_definition.MaxLevel);
-            m_duplicates = data.SafeGet("dup", 0);
-            m_totalDuplicatesAcquired = data.SafeGet("tot", 0);
-            m_isUnlocked = data.SafeGet("unl", false);
-            m_isNew = data.SafeGet("new", false);
             m_reviveTime = data.SafeGet("rev", DateTime.MinValue);
             m_health = Mathf.Clamp(data.SafeGet("hp", MaxHealth), 0, MaxHealth);
         }

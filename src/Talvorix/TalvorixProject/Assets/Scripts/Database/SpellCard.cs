@@ -14,11 +14,7 @@ public class SpellCard : NonCharacterCaster, ICollectable
     private SpellCardUnlockDefinition m_unlock;
     private ISpell m_spell;
     private int m_level;
-    private bool m_isUnlocked;
-    private bool m_isNew;
-    private int m_duplicates;
-    private int m_totalDuplicatesAcquired;
-    private string m_profileKey;
+    private CollectionState m_collection;
 
     public event Action NewStatusChanged;
 
@@ -28,7 +24,7 @@ public class SpellCard : NonCharacterCaster, ICollectable
         m_definition = definition;
         m_visualDefinition = visualDefinition;
         m_unlock = unlock;
-        m_profileKey = "SPC-" + definition.ID;
+        m_collection = new CollectionState(manager, "SPC-" + definition.ID, true, RaiseNewStatusChanged, () => m_manager.RaiseNewStatusChanged());
         m_spell = SpellFactory.CreateFromDefinitionID(this, definition.SpellID);
     }
 
@@ -71,12 +67,12 @@ public class SpellCard : NonCharacterCaster, ICollectable
 
     public bool IsNew
     {
-        get { return m_isNew; }
+        get { return m_collection.IsNew; }
     }
 
     public bool IsUnlocked
     {
-        get { return m_isUnlocked; }
+        get { return m_collection.IsUnlocked; }
     }
 
     public bool IsLimitedEdition
@@ -96,7 +92,7 @@ public class SpellCard : NonCharacterCaster, ICollectable
 
     public int CalculateTotalDuplicatesAcquired()
     {
-        return m_totalDuplicatesAcquired;
+        return m_collection.TotalDuplicatesAcquired;
     }
 
     #endregion
@@ -108,31 +104,24 @@ public class SpellCard : NonCharacterCaster, ICollectable
 
     public bool CanBeUnlocked
     {
-        get { return !m_isUnlocked && m_definition.CanBeOwned; }
+        get { return !m_collection.IsUnlocked && m_definition.CanBeOwned; }
     }
 
     public int Duplicates
     {
-        get { return m_duplicates; }
+        get { return m_collection.Duplicates; }
     }
 
     public bool IsReadyToLevel
     {
-        get { return IsOwned && m_level < MaxLevel && m_duplicates >= DuplicatesRequiredForNextLevel(); }
+        get { return IsOwned && m_level < MaxLevel && m_collection.Duplicates >= DuplicatesRequiredForNextLevel(); }
     }
 
     #region Collection
 
     public bool Unlock()
     {
-        if (!CanBeUnlocked)
-        {
-            return false;
-        }
-        m_isUnlocked = true;
-        SetNew(true);
-        SaveChange();
-        return true;
+        return CanBeUnlocked && m_collection.Unlock();
     }
 
     public bool Adopt()
@@ -142,11 +131,9 @@ public class SpellCard : NonCharacterCaster, ICollectable
             return false;
         }
 
-        m_isUnlocked = true;
         m_level = 1;
         m_spell.RecalculateLevelMultipliers();
-        SetNew(true);
-        SaveChange();
+        m_collection.Adopt();
         m_manager.OnSpellCardAdopted(this);
         return true;
     }
@@ -154,20 +141,7 @@ public class SpellCard : NonCharacterCaster, ICollectable
     // The first copy of an unowned card adopts it, the others are duplicates towards its next levels
     public void AddDuplicates(int amount)
     {
-        if (amount <= 0)
-        {
-            return;
-        }
-
-        m_totalDuplicatesAcquired += amount;
-        if (!IsOwned)
-        {
-            Adopt();
-            amount--;
-        }
-        m_duplicates += amount;
-        SaveChange();
-        m_manager.RaiseNewStatusChanged();
+        m_collection.AddDuplicates(amount, IsOwned, Adopt);
     }
 
     public int DuplicatesRequiredForNextLevel()
@@ -177,56 +151,39 @@ public class SpellCard : NonCharacterCaster, ICollectable
         {
             return int.MaxValue;
         }
-        switch (m_definition.Rarity)
-        {
-            case Rarity.Epic:
-                return level.NextLevelCostEpic;
-            case Rarity.Rare:
-                return level.NextLevelCostRare;
-            default:
-                return level.NextLevelCostCommon;
-        }
+        return CollectionState.DuplicatesByRarity(m_definition.Rarity, level.NextLevelCostCommon, level.NextLevelCostRare, level.NextLevelCostEpic);
     }
 
     public bool LevelUp()
     {
-        if (!IsOwned || m_level >= MaxLevel)
-        {
-            return false;
-        }
+        return m_collection.LevelUp(IsOwned && m_level < MaxLevel, DuplicatesRequiredForNextLevel, RaiseLevel, () => m_manager.OnSpellCardLevelledUp(this));
+    }
 
-        m_duplicates = Mathf.Max(0, m_duplicates - DuplicatesRequiredForNextLevel());
+    private void RaiseLevel()
+    {
         m_level++;
         m_spell.RecalculateLevelMultipliers();
-        SaveChange();
-        m_manager.OnSpellCardLevelledUp(this);
-        return true;
     }
 
     public void SetLevel(int level)
     {
         m_level = Mathf.Clamp(level, 0, MaxLevel);
         m_spell.RecalculateLevelMultipliers();
-        SaveChange();
+        m_collection.SaveChange();
     }
 
     public void MarkSeen()
     {
-        SetNew(false);
+        m_collection.MarkSeen();
     }
 
-    private void SetNew(bool isNew)
+    private void RaiseNewStatusChanged()
     {
-        if (m_isNew != isNew)
+        if (NewStatusChanged != null)
         {
-            m_isNew = isNew;
-            SaveChange();
-            if (NewStatusChanged != null)
-            {
-                NewStatusChanged();
-            }
-            m_manager.RaiseNewStatusChanged();
+            NewStatusChanged();
         }
+        m_manager.RaiseNewStatusChanged();
     }
 
     public float DeterminePowerLevel()
@@ -309,41 +266,16 @@ public class SpellCard : NonCharacterCaster, ICollectable
 
     #region Profile
 
-    private void SaveChange()
-    {
-        SingletonInstance<Profile>.Instance.QueueSave(m_manager);
-    }
-
     public void SaveProfile()
     {
-        DictionaryValue data = KeyValueStorage.GrabDictionary(m_profileKey);
-        data.BulkClear();
-        data.BulkSet("lvl", m_level);
-        data.BulkSet("dup", m_duplicates);
-        data.BulkSet("tot", m_totalDuplicatesAcquired);
-        data.BulkSet("unl", m_isUnlocked);
-        data.BulkSet("new", m_isNew);
-        data.FinishBulk();
+        m_collection.SaveProfile(m_level, null);
     }
 
     public void LoadProfile()
     {
         m_spell.StopAllEffects();
-        m_level = 0;
-        m_duplicates = 0;
-        m_totalDuplicatesAcquired = 0;
-        m_isUnlocked = false;
-        m_isNew = false;
-
         DictionaryValue data;
-        if (KeyValueStorage.TryGetKeyValue(m_profileKey, out data))
-        {
-            m_level = Mathf.Clamp(data.SafeGet("lvl", 0), 0, MaxLevel);
-            m_duplicates = data.SafeGet("dup", 0);
-            m_totalDuplicatesAcquired = data.SafeGet("tot", 0);
-            m_isUnlocked = data.SafeGet("unl", false);
-            m_isNew = data.SafeGet("new", false);
-        }
+        m_level = m_collection.LoadProfile(MaxLevel, out data);
         m_spell.RecalculateLevelMultipliers();
     }
 

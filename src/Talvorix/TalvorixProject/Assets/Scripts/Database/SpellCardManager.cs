@@ -115,28 +115,12 @@ public class SpellCardManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
     // Unseen spell cards in the collection; only the owned ones when ownedOnly
     public int NewSpellCardCount(bool ownedOnly = false)
     {
-        int count = 0;
-        for (int i = 0; i < m_spellCards.Count; i++)
-        {
-            if (m_spellCards[i].IsNew && (!ownedOnly || m_spellCards[i].IsOwned))
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_spellCards, c => c.IsNew && (!ownedOnly || c.IsOwned));
     }
 
     public int ReadyToLevelSpellCardCount()
     {
-        int count = 0;
-        for (int i = 0; i < m_spellCards.Count; i++)
-        {
-            if (m_spellCards[i].IsReadyToLevel)
-            {
-                count++;
-            }
-        }
-        return count;
+        return CollectionState.Count(m_spellCards, c => c.IsReadyToLevel);
     }
 
     public void MarkAllSeenInCollection()
@@ -178,11 +162,7 @@ public class SpellCardManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
 
     public void OnSpellCardAdopted(SpellCard spellCard)
     {
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnOwnNewICollectable(spellCard);
-        }
+        CollectionState.TrackAdopted(spellCard);
         RaiseNewStatusChanged();
     }
 
@@ -192,12 +172,7 @@ public class SpellCardManager : MonoBehaviour, IInitialised, IDataLoadable, IPro
         {
             OnSpellCardPurchased(spellCard, spellCard.Level);
         }
-        MissionManager missions = ManagerCollection.Get<MissionManager>();
-        if (missions != null && missions.Tracker != null)
-        {
-            missions.Tracker.OnICollectableLevelUp(spellCard, 1);
-        }
-        SingletonInstance<Profile>.Instance.ProcessSaveQueueNow(true, false);
+        CollectionState.TrackLevelledUp(spellCard);
         RaiseNewStatusChanged();
     }
 
