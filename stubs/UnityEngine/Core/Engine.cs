@@ -361,7 +361,8 @@ namespace UnityEngine
                     mb.Call("OnApplicationQuit");
                 }
             }
-            foreach (SceneData scene in LoadedScenes.ToArray())
+            // The scenes go first, the objects kept across scenes (DontDestroyOnLoad) last.
+            foreach (SceneData scene in LoadedScenes.Where(s => s != DontDestroyScene).Append(DontDestroyScene).ToArray())
             {
                 foreach (GameObject root in scene.Roots.ToArray())
                 {

@@ -34,12 +34,6 @@ public class WalletWatcher : MonoBehaviour
 
     private void OnDisable()
     {
-        // On quitting, the profile may already be gone
-        if (SingletonInstance<Profile>.Instance == null)
-        {
-            return;
-        }
-
         SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency).OnCurrencyChanged -=
             PremiumCurrencyChanged;
         SingletonInstance<Profile>.Instance.GetWallet(Currency.PrestigeCurrency).OnCurrencyChanged -=
