@@ -17,8 +17,6 @@ namespace MelriLor.CloudSave
             m_folder = folder;
         }
 
-        public string Folder => m_folder;
-
         public bool IsResolvingConflict { get; private set; }
 
         public CloudProfile Load()

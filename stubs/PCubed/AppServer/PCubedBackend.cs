@@ -49,8 +49,6 @@ namespace MelriLor.PCubed.AppServer
             public HashSet<long> ReadBy = new HashSet<long>();
         }
 
-        public static IReadOnlyList<Receipt> Receipts => s_receipts;
-
         public static void AddMessage(Message message)
         {
             if (message == null || message.RecipientType == Message.MessageRecipientType.ClientOnly)
@@ -59,18 +57,6 @@ namespace MelriLor.PCubed.AppServer
             }
             s_messages.RemoveAll(m => m.Message.GUID == message.GUID);
             s_messages.Add(new StoredMessage { Message = message });
-        }
-
-        public static void AddEvent(LimitedTimeEvent limitedTimeEvent)
-        {
-            List<LimitedTimeEvent> events = Events;
-            events.RemoveAll(e => e.ID == limitedTimeEvent.ID);
-            events.Add(limitedTimeEvent);
-        }
-
-        public static void SetRankedResult(int eventID, long pcubedID, long rank, long score)
-        {
-            s_ranks[(eventID, pcubedID)] = (rank, score);
         }
 
         public static void Reset()

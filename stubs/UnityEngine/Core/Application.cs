@@ -72,15 +72,11 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath => AppContext.BaseDirectory;
-
         public static string version => "1.0.0";
 
         public static string identifier => "com.melrilor.dungeon";
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-
-        public static bool isEditor => false;
 
         public static bool isPlaying => true;
 

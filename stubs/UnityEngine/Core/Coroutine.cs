@@ -195,8 +195,6 @@ namespace UnityEngine
 
         public float progress => m_isDone ? 1f : 0f;
 
-        public bool allowSceneActivation { get; set; } = true;
-
         public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;

@@ -15,11 +15,6 @@ namespace UnityEngine
             Write("", message);
         }
 
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write("", string.Format(format, args));
-        }
-
         public static void LogWarning(object message)
         {
             Write("Warning: ", message);
@@ -30,11 +25,6 @@ namespace UnityEngine
             Write("Warning: ", message);
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write("Warning: ", string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Write("Error: ", message);
@@ -43,11 +33,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context)
         {
             Write("Error: ", message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("Error: ", string.Format(format, args));
         }
 
         public static void LogException(Exception exception)

@@ -39,8 +39,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded => m_data != null && m_data.Loaded;
 
-        public int buildIndex => -1;
-
         public int handle => m_data?.Handle ?? 0;
 
         public bool IsValid()
@@ -82,8 +80,6 @@ namespace UnityEngine.SceneManagement
 
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => Engine.LoadedScenes.Count - 1;
-
         public static Scene GetActiveScene()
         {
             return new Scene(Engine.ActiveSceneData);
@@ -104,11 +100,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             return new Scene(Engine.LoadedScenes.LastOrDefault(s => s.Name == name && s != Engine.DontDestroyScene));
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(Engine.LoadedScenes.Where(s => s != Engine.DontDestroyScene).ElementAt(index));
         }
 
         public static void LoadScene(string sceneName)

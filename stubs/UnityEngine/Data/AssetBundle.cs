@@ -38,34 +38,9 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            if (Directory.Exists(path))
-            {
-                return new AssetBundle(new FolderSource(path)) { name = Path.GetFileName(path.TrimEnd('/', '\\')) };
-            }
-            try
-            {
-                using (FileStream stream = File.OpenRead(path))
-                {
-                    return new AssetBundle(new ZipSource(stream)) { name = Path.GetFileNameWithoutExtension(path) };
-                }
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is InvalidDataException)
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
-        }
-
         public bool Contains(string name)
         {
             return !m_destroyed && !string.IsNullOrEmpty(name) && m_source.FindByName(name).Count > 0;
-        }
-
-        public string[] GetAllAssetNames()
-        {
-            return m_source.AllFiles.Select(f => f.ToLowerInvariant()).ToArray();
         }
 
         public Object LoadAsset(string name)

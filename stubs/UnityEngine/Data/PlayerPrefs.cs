@@ -61,25 +61,6 @@ namespace UnityEngine
             return Get(key) is string value ? value : defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (s_lock)
-            {
-                return Values().ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock)
-            {
-                if (Values().Remove(key))
-                {
-                    Write();
-                }
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (s_lock)

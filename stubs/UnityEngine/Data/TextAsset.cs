@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public byte[] bytes => m_bytes;
 
-        public long dataSize => m_bytes.Length;
-
         public override string ToString()
         {
             return text;

@@ -22,11 +22,7 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient s_client = new HttpClient(new SocketsHttpHandler { AutomaticDecompression = DecompressionMethods.All }) { Timeout = Timeout.InfiniteTimeSpan };
         private readonly Dictionary<string, string> m_requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -90,8 +86,6 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError => result == Result.ConnectionError;
 
-        public bool isHttpError => result == Result.ProtocolError;
-
         public string error => m_response?.Error;
 
         public long responseCode => m_response?.Code ?? 0;
@@ -145,17 +139,6 @@ namespace UnityEngine.Networking
                 throw new InvalidOperationException("UnityWebRequest has already been sent; cannot modify headers");
             }
             m_requestHeaders[name] = value ?? string.Empty;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            return m_requestHeaders.TryGetValue(name, out string value) ? value : string.Empty;
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            Dictionary<string, string> headers = m_response?.Headers;
-            return headers != null && headers.TryGetValue(name, out string value) ? value : null;
         }
 
         public Dictionary<string, string> GetResponseHeaders()
@@ -337,18 +320,5 @@ namespace UnityEngine.Networking
         }
 
         public UnityWebRequest webRequest { get; }
-    }
-
-    public static class UnityWebRequestAssetBundle
-    {
-        public static UnityWebRequest GetAssetBundle(string uri)
-        {
-            return GetAssetBundle(uri, 0);
-        }
-
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc)
-        {
-            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, crc), null);
-        }
     }
 }

@@ -17,11 +17,6 @@ namespace UnityEngine
             get { return m_center; }
         }
 
-        public Vector3 extents
-        {
-            get { return m_extents; }
-        }
-
         public Vector3 size
         {
             get { return m_extents * 2f; }

@@ -32,8 +32,6 @@ namespace UnityEngine.UI
 
         private OnValidateInput m_OnValidateInput;
 
-        public SubmitEvent onEndEdit => m_OnEndEdit;
-
         public OnChangeEvent onValueChanged => m_OnValueChanged;
 
         public OnValidateInput onValidateInput

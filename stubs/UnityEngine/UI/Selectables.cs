@@ -81,16 +81,6 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged => m_OnValueChanged;
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
-
         public float maxValue
         {
             get { return m_MaxValue; }
