@@ -320,7 +320,9 @@ namespace Player
 
             // The raid overlays: shown when a raid starts, hidden in the scene
             Component raidUI = Rename(Get<Component>(manager, "m_raidUI"), "PVPRaidUI");
-            SetEmptyArrays(raidUI);
+            Set(raidUI, "m_emblems", PvPScenes.BlankSprites(5));
+            Set(raidUI, "m_raiderQueue", PvPScenes.Slots<PVPMonsterPortrait>(raidUI.gameObject, "RaiderPortrait", 5));
+            Set(raidUI, "m_spellCardQueue", PvPScenes.Slots<PVPSpellCardPortrait>(raidUI.gameObject, "SpellCardPortrait", 3));
             raidUI.gameObject.SetActive(false);
             Rename(Get<Component>(manager, "m_defenseSetupUI"), "PVPDefenseSetupUI").gameObject.SetActive(false);
 
@@ -424,7 +426,7 @@ namespace Player
 
         #region Helpers
 
-        private static Text Label(GameObject parent, string name)
+        internal static Text Label(GameObject parent, string name)
         {
             return Engine.AddChild(parent, name, typeof(Text)).GetComponent<Text>();
         }
@@ -436,22 +438,7 @@ namespace Player
             Set(button, "m_specifiedTexts", new List<Text> { label });
         }
 
-        // Arrays of the component that the scene leaves empty
-        private static void SetEmptyArrays(Component component)
-        {
-            for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.FieldType.IsArray && field.GetValue(component) == null)
-                    {
-                        field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-                    }
-                }
-            }
-        }
-
-        private static T Rename<T>(T obj, string name) where T : UnityEngine.Object
+        internal static T Rename<T>(T obj, string name) where T : UnityEngine.Object
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
             go.name = name;
@@ -459,7 +446,7 @@ namespace Player
         }
 
         // Removes the child object auto-fill made for a field the scene points elsewhere
-        private static void DestroyFilled(object target, string name)
+        internal static void DestroyFilled(object target, string name)
         {
             UnityEngine.Object value = Get<UnityEngine.Object>(target, name);
             GameObject go = value as GameObject ?? (value as Component)?.gameObject;
@@ -484,13 +471,13 @@ namespace Player
             throw new MissingFieldException(type.Name, name);
         }
 
-        private static T Get<T>(object target, string name) where T : class
+        internal static T Get<T>(object target, string name) where T : class
         {
             return Field(target.GetType(), name).GetValue(target) as T;
         }
 
         // Sets a serialized field as the scene file would.
-        private static void Set(object target, string name, object value)
+        internal static void Set(object target, string name, object value)
         {
             Field(target.GetType(), name).SetValue(target, value);
         }

@@ -76,6 +76,14 @@ namespace Player
         {
             GameObject root = Engine.Place(popupClass.Name, null, typeof(Canvas), popupClass);
             SetField(root.GetComponent<Popup>(), "m_popAnimator", null);
+            if (popupClass == typeof(PVPHubPopupNew))
+            {
+                PvPScenes.BuildHub(root.GetComponent<PVPHubPopupNew>());
+            }
+            if (popupClass == typeof(PVPMatchmakingPopup))
+            {
+                PvPScenes.BuildMatchmaking(root.GetComponent<PVPMatchmakingPopup>());
+            }
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.
@@ -121,6 +129,12 @@ namespace Player
                     PresentFactory factory = prefab.GetComponentInChildren<PresentFactory>(true);
                     SetField(factory, "m_courierPresentTemplate", CourierPrefab(typeof(BasicCourierPresent)));
                     SetField(factory, "m_iviCourierPresentTemplate", CourierPrefab(typeof(IVIPresent)));
+                }
+                if (type == typeof(TapDamageManager))
+                {
+                    // The tap flash's images, one an animation it cycles through
+                    TapDamageAnimator visuals = prefab.GetComponentInChildren<TapDamageAnimator>(true);
+                    SetField(visuals, "m_images", PvPScenes.Slots<UnityEngine.UI.Image>(visuals.gameObject, "TapImage", 3));
                 }
                 if (type == typeof(AudioManager))
                 {

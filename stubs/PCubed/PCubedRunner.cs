@@ -1,4 +1,5 @@
-// Stand-in plumbing for the PCubed client: a hidden object whose Update answers the stand-in's requests on a later frame.
+// Stand-in plumbing for the PCubed client: a hidden object whose Update answers the stand-in's requests after a
+// network round trip of game time.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +9,9 @@ namespace MelriLor.PCubed
     internal sealed class PCubedRunner : MonoBehaviour
     {
         private static PCubedRunner s_instance;
-        private List<(int frame, Action action)> m_pending = new List<(int, Action)>();
+        private const float RoundTripSeconds = 0.5f;
+
+        private List<(float due, Action action)> m_pending = new List<(float, Action)>();
 
         internal static void Later(Action action)
         {
@@ -18,18 +21,18 @@ namespace MelriLor.PCubed
                 DontDestroyOnLoad(go);
                 s_instance = go.AddComponent<PCubedRunner>();
             }
-            s_instance.m_pending.Add((Time.frameCount, action));
+            s_instance.m_pending.Add((Time.time + RoundTripSeconds, action));
         }
 
         private void Update()
         {
-            List<(int frame, Action action)> due = m_pending.FindAll(p => p.frame < Time.frameCount);
+            List<(float due, Action action)> due = m_pending.FindAll(p => p.due <= Time.time);
             if (due.Count == 0)
             {
                 return;
             }
-            m_pending.RemoveAll(p => p.frame < Time.frameCount);
-            foreach ((int _, Action action) in due)
+            m_pending.RemoveAll(p => p.due <= Time.time);
+            foreach ((float _, Action action) in due)
             {
                 try
                 {

@@ -205,6 +205,31 @@ public class EconomyTests : IDisposable
     }
 
     [Fact]
+    public void APvPAttackEarnsItsStarsAsXp()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        // An imp, as the first raid chest gives it
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        player.Execute("wait 5");
+        foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })
+        {
+            player.Execute(command);
+            player.Execute("wait 3");
+        }
+        player.Execute("wait 150");
+        Assert.Contains("Popup: PvPAttackResults", player.Execute("show"));
+
+        player.Execute("press AttackResultsPopup.OkayButtonPressed");
+        player.Execute("wait 5");
+        int stars = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
+        Assert.True(stars > 0);
+        Assert.Equal(stars, ManagerCollection.Get<PlayerLevel>().TotalXP);
+        Assert.Contains("m_xpText: " + stars + "/100", player.Execute("show"));
+    }
+
+    [Fact]
     public void EachUnitCostsMoreThanTheLastAndMaxBuysAsManyAsTheGoldAffords()
     {
         GamePlayer player = NewGame();

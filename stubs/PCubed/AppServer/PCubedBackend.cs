@@ -40,6 +40,8 @@ namespace MelriLor.PCubed.AppServer
         [Serializable]
         private class EventList
         {
+            // The type of the global inbox message that announces each event, as the event generator makes it
+            public int EventMessageType;
             public List<LimitedTimeEvent> Events = new List<LimitedTimeEvent>();
         }
 
@@ -114,6 +116,7 @@ namespace MelriLor.PCubed.AppServer
 
         internal static List<Message> MessagesFor(long pcubedID)
         {
+            LoadEvents();
             long now = Now;
             var result = new List<Message>();
             foreach (StoredMessage stored in s_messages)
@@ -153,7 +156,7 @@ namespace MelriLor.PCubed.AppServer
         internal static List<LimitedTimeEvent> RunningEvents()
         {
             long now = Now;
-            return Events.FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp);
+            return LoadEvents().FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp);
         }
 
         internal static bool TryGetRank(int eventID, long pcubedID, out long rank, out long score)
@@ -179,17 +182,25 @@ namespace MelriLor.PCubed.AppServer
             s_devices[pcubedID] = deviceInformation;
         }
 
-        private static List<LimitedTimeEvent> Events
+        // Loading the events also puts the messages that announce them in the backend's inbox
+        private static List<LimitedTimeEvent> LoadEvents()
         {
-            get
+            if (s_events == null)
             {
-                if (s_events == null)
+                TextAsset file = Resources.Load<TextAsset>(EventsResource);
+                EventList list = file != null ? JsonUtility.FromJson<EventList>(file.text) : new EventList();
+                s_events = list.Events;
+                foreach (LimitedTimeEvent announced in s_events)
                 {
-                    TextAsset file = Resources.Load<TextAsset>(EventsResource);
-                    s_events = file != null ? JsonUtility.FromJson<EventList>(file.text).Events : new List<LimitedTimeEvent>();
+                    AddMessage(new Message("event-" + announced.ID, Message.MessageRecipientType.Global, 0, null)
+                    {
+                        MessageType = list.EventMessageType,
+                        EventID = announced.ID,
+                        ExpiryTime = announced.EndTimestamp
+                    });
                 }
-                return s_events;
             }
+            return s_events;
         }
 
         private static AccountList LoadAccounts()

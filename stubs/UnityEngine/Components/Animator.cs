@@ -1,4 +1,6 @@
 // Stand-in for Unity's UnityEngine.Animator and its types: parameters and the last played state are kept, nothing animates.
+// A state the host gives behaviours (as the controller asset does) is entered when its bool or trigger is set, and its
+// clip takes no time here: it exits on the next frame.
 using System.Collections.Generic;
 using System.Text;
 
@@ -70,6 +72,7 @@ namespace UnityEngine
         private readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         private readonly Dictionary<int, int> m_Integers = new Dictionary<int, int>();
         private readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
+        internal readonly Dictionary<int, List<StateMachineBehaviour>> StateBehaviours = new Dictionary<int, List<StateMachineBehaviour>>();
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -121,7 +124,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            m_Bools[StringToHash(name)] = value;
+            int hash = StringToHash(name);
+            m_Bools[hash] = value;
+            if (value && StateBehaviours.TryGetValue(hash, out List<StateMachineBehaviour> behaviours))
+            {
+                Engine.ExitStateNextFrame(this, new AnimatorStateInfo(hash, hash, 1f), behaviours);
+            }
         }
 
         public bool GetBool(string name)

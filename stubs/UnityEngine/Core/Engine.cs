@@ -26,6 +26,7 @@ namespace UnityEngine
         internal static bool BuildingPrefab;
         internal static bool Suspended;
         internal static readonly List<Action> PendingLoads = new List<Action>();
+        private static readonly List<Action> s_stateExits = new List<Action>();
         private static readonly List<(System.Threading.Tasks.Task task, DateTime started)> s_requests = new List<(System.Threading.Tasks.Task, DateTime)>();
 
         // How long a frame waits, in real time, for a web request in flight: a reply from this machine comes within
@@ -70,6 +71,7 @@ namespace UnityEngine
             Coroutines.Clear();
             LoadedScenes.Clear();
             PendingLoads.Clear();
+            s_stateExits.Clear();
             DontDestroyScene = new SceneData("DontDestroyOnLoad");
             LoadedScenes.Add(DontDestroyScene);
             ActiveSceneData = new SceneData("Untitled");
@@ -276,6 +278,11 @@ namespace UnityEngine
                     mb.Call("Update");
                 }
             }
+            foreach (Action exit in s_stateExits.ToArray())
+            {
+                s_stateExits.Remove(exit);
+                exit();
+            }
             RunCoroutines(false);
             foreach (Invocation inv in s_invokes.Where(i => i.At <= Time.time).ToArray())
             {
@@ -388,6 +395,31 @@ namespace UnityEngine
                     mb.Call("OnApplicationPause", paused);
                 }
             }
+        }
+
+        /// <summary>Gives an animator's state a behaviour, as the animator controller asset does.</summary>
+        public static void AddStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour)
+        {
+            int hash = Animator.StringToHash(state);
+            if (!animator.StateBehaviours.TryGetValue(hash, out List<StateMachineBehaviour> behaviours))
+            {
+                animator.StateBehaviours[hash] = behaviours = new List<StateMachineBehaviour>();
+            }
+            behaviours.Add(behaviour);
+        }
+
+        internal static void ExitStateNextFrame(Animator animator, AnimatorStateInfo state, List<StateMachineBehaviour> behaviours)
+        {
+            s_stateExits.Add(() =>
+            {
+                if (Object.IsAlive(animator) && animator.isActiveAndEnabled)
+                {
+                    foreach (StateMachineBehaviour behaviour in behaviours.ToArray())
+                    {
+                        behaviour.OnStateExit(animator, state, 0);
+                    }
+                }
+            });
         }
 
         internal static void TrackRequest(System.Threading.Tasks.Task task)

@@ -1,0 +1,117 @@
+// The PvP scenes, as their scene files hold them: the hub popup with its pages (main, offline, attacker picker,
+// banned, no event, server down) and its tabs (raiding, leaderboard, pay grades), each starting hidden; the
+// matchmaking popup.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using static Player.GameScene;
+
+namespace Player
+{
+    public static class PvPScenes
+    {
+        private const int RaiderSlots = 5;
+        private const int SpellCardSlots = 3;
+        private const int LevelEmblems = 5;
+
+        public static void BuildHub(PVPHubPopupNew hub)
+        {
+            GameObject root = hub.gameObject;
+            var pages = new List<PVPHubPopupNew.Page>();
+            foreach (PVPHubPopupNew.PageType type in Enum.GetValues(typeof(PVPHubPopupNew.PageType)))
+            {
+                if (type != PVPHubPopupNew.PageType.Invalid)
+                {
+                    pages.Add(new PVPHubPopupNew.Page { Type = type, Content = Content(root, type + "Page", typeof(PVPTabContent)) });
+                }
+            }
+            Set(hub, "m_pages", pages);
+
+            var tabs = new List<PVPHubPopupNew.Tab>
+            {
+                Tab(root, PVPHubPopupNew.TabType.Raiding, typeof(PVPHubRaidingTab)),
+                Tab(root, PVPHubPopupNew.TabType.Leaderboard, typeof(PVPHubLeaderboardTab)),
+                Tab(root, PVPHubPopupNew.TabType.PayGrades, typeof(PVPHubPayGradesTab))
+            };
+            Set(hub, "m_tabs", tabs);
+
+            // The attacker picker page holds the raider picker that the raiding tab hands the picked monsters from
+            PVPTabContent pickerPage = pages.Find(p => p.Type == PVPHubPopupNew.PageType.AttackerPicker).Content;
+            Transform pickerContainer = Get<Transform>(pickerPage, "m_contentContainer");
+            RaiderPicker picker = Engine.AddChild(pickerContainer.gameObject, "RaiderPicker", typeof(RaiderPicker)).GetComponent<RaiderPicker>();
+            DestroyFilled(picker, "m_pvpHub");
+            Set(picker, "m_pvpHub", hub);
+            Set(picker, "m_slots", Slots<RaiderPickerSlot>(picker.gameObject, "RaiderSlot", RaiderSlots));
+            Set(picker, "m_spellCardSlots", Slots<SpellCardPickerSlot>(picker.gameObject, "SpellCardSlot", SpellCardSlots));
+            Set(picker, "m_tabs", new List<TabGroup> { TabGroup(picker.gameObject, TabState.Staff), TabGroup(picker.gameObject, TabState.Spells) });
+            PVPHubRaidingTab raidingTab = (PVPHubRaidingTab)tabs[0].Content;
+            DestroyFilled(raidingTab, "m_attackerPicker");
+            Set(raidingTab, "m_attackerPicker", picker);
+            // The raiding tab's attack animation tells the tab when it has played, which opens the attacker picker
+            OnDemandAnimator attackAnimator = Get<OnDemandAnimator>(raidingTab, "m_animator");
+            DestroyFilled(attackAnimator, "m_animator");
+            Set(attackAnimator, "m_animator", Animate(raidingTab.gameObject, "Attack"));
+        }
+
+        // The matchmaking popup: its player level emblems (blank art)
+        public static void BuildMatchmaking(PVPMatchmakingPopup popup)
+        {
+            Set(popup, "m_levelEmblems", BlankSprites(LevelEmblems));
+        }
+
+        internal static Sprite[] BlankSprites(int count)
+        {
+            var sprites = new Sprite[count];
+            for (int i = 0; i < count; i++)
+            {
+                sprites[i] = new Sprite();
+            }
+            return sprites;
+        }
+
+        // An animator whose state tells the listeners on its object when it has played.
+        private static Animator Animate(GameObject target, string state)
+        {
+            Animator animator = target.AddComponent<Animator>();
+            Engine.AddStateBehaviour(animator, state, ScriptableObject.CreateInstance<AnimationStateCompleteBehaviour>());
+            return animator;
+        }
+
+        private static PVPTabContent Content(GameObject root, string name, Type type)
+        {
+            var content = (PVPTabContent)Engine.AddChild(root, name, type).GetComponent(type);
+            Get<Transform>(content, "m_contentContainer").gameObject.SetActive(false);
+            return content;
+        }
+
+        private static PVPHubPopupNew.Tab Tab(GameObject root, PVPHubPopupNew.TabType type, Type contentType)
+        {
+            PVPTabContent content = Content(root, type + "Tab", contentType);
+            GameObject header = Engine.AddChild(root, type + "Header");
+            return new PVPHubPopupNew.Tab
+            {
+                Type = type,
+                Content = content,
+                Active = Engine.AddChild(header, "Active"),
+                Inactive = Engine.AddChild(header, "Inactive")
+            };
+        }
+
+        private static TabGroup TabGroup(GameObject parent, TabState state)
+        {
+            GameObject tab = Engine.AddChild(parent, state + "Tab");
+            return new TabGroup { TabState = state, TabActive = Engine.AddChild(tab, "Active"), TabDisabled = Engine.AddChild(tab, "Disabled") };
+        }
+
+        // A row of slots (or portraits, or images) of one kind
+        internal static T[] Slots<T>(GameObject parent, string name, int count) where T : Component
+        {
+            var slots = new T[count];
+            for (int i = 0; i < count; i++)
+            {
+                slots[i] = Engine.AddChild(parent, name + i, typeof(T)).GetComponent<T>();
+            }
+            return slots;
+        }
+    }
+}
