@@ -132,7 +132,7 @@ namespace GameServerStandIn
         }
 
         // A raid's result: the attack score adds to the attacker's event score and today's, the defender counts a
-        // raid, and the attacker earns a star per room reached, at most 3.
+        // raid, and the attacker earns a star (a key) per room reached, as the results popup tells the player.
         private JsonObject UpdateScore(Player player, Event ev, JsonObject args)
         {
             long score = Math.Max(0, Long(args, "score"));
@@ -147,7 +147,7 @@ namespace GameServerStandIn
             {
                 defender.RaidedCount++;
             }
-            return new JsonObject { ["event_data"] = EventJson(player, ev, false), ["st"] = Math.Min(3, score) };
+            return new JsonObject { ["event_data"] = EventJson(player, ev, false), ["st"] = score };
         }
 
         // Up to three opponents: the stored dungeons of other players closest in defence power to the attack, then bots.
