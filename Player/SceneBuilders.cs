@@ -57,6 +57,13 @@ namespace Player
             { PopupType.WelcomeBackMessage, typeof(WelcomeBackMessagePopup) }, { PopupType.MonthlyCardUpsell, typeof(MonthlyCardUpsellPopup) }
         };
 
+        // The popup types the game's code reads as sections (CurrentSectionType, CurrentSection): the bottom and top bars'
+        // screens, and the welcome back message during which purchases wait.
+        private static readonly HashSet<PopupType> s_sections = new HashSet<PopupType>
+        {
+            PopupType.Store, PopupType.PvPHub, PopupType.Prestige, PopupType.Settings, PopupType.WelcomeBackMessage
+        };
+
         private const string RequestFailedScene = "RequestFailedPopup";
 
         public static void Register()
@@ -95,12 +102,14 @@ namespace Player
                 new SceneTransitionManager.ScreenName { Name = "Game", Type = SceneTransitionManager.ScreenType.Game }
             };
             var popups = new List<SceneTransitionManager.PopupName>();
+            var sections = new List<SceneTransitionManager.PopupName>();
             foreach (PopupType type in s_popups.Keys)
             {
-                popups.Add(new SceneTransitionManager.PopupName { Name = type.ToString(), Type = type, UIState = SceneTransitionManager.UIState.DontChange, Sorting = SceneTransitionManager.PopupSort.InfrontUiFrame });
+                (s_sections.Contains(type) ? sections : popups).Add(new SceneTransitionManager.PopupName { Name = type.ToString(), Type = type, UIState = SceneTransitionManager.UIState.DontChange, Sorting = SceneTransitionManager.PopupSort.InfrontUiFrame });
             }
             SetField(manager, "m_screens", screens);
             SetField(manager, "m_popups", popups);
+            SetField(manager, "m_sections", sections);
         }
 
         private static void BuildAppStart(Scene scene)
