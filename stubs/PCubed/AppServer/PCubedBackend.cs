@@ -1,6 +1,10 @@
-// Stand-in for the PCubed server, in-process: accounts kept in PlayerPrefs; messages, events, ranks and receipts kept in memory.
+// Stand-in for the PCubed server, in-process: accounts (with the messages each has read) kept in PlayerPrefs; the events
+// and the messages its operators send read from Events.json and Messages.json (src/Resources/PCubed, or the folder named
+// by the PCUBED_DATA_DIR setting) at each request; messages sent from code, ranks and receipts kept in memory.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using MelriLor.PCubed.Bank;
 using MelriLor.PCubed.Services;
 using UnityEngine;
@@ -10,16 +14,15 @@ namespace MelriLor.PCubed.AppServer
     public static class PCubedBackend
     {
         private const string AccountsKey = "pcubed.accounts";
-        private const string EventsResource = "PCubed/Events";
+        private const string DataFolderSetting = "PCUBED_DATA_DIR";
         private const string AnonymousAuthType = "guid";
 
         private static readonly System.Random s_random = new System.Random();
-        private static readonly List<StoredMessage> s_messages = new List<StoredMessage>();
+        private static readonly List<Message> s_messages = new List<Message>();
         private static readonly Dictionary<(int, long), (long rank, long score)> s_ranks = new Dictionary<(int, long), (long, long)>();
         private static readonly List<Receipt> s_receipts = new List<Receipt>();
         private static readonly Dictionary<long, string> s_publicStates = new Dictionary<long, string>();
         private static readonly Dictionary<long, string> s_devices = new Dictionary<long, string>();
-        private static List<LimitedTimeEvent> s_events;
 
         [Serializable]
         private class Account
@@ -29,6 +32,8 @@ namespace MelriLor.PCubed.AppServer
             public string AuthType;
             public string AuthID;
             public string Token;
+            // The GUIDs of the messages this user has read: a user message is gone, a global one stays read
+            public List<string> Read = new List<string>();
         }
 
         [Serializable]
@@ -45,20 +50,14 @@ namespace MelriLor.PCubed.AppServer
             public List<LimitedTimeEvent> Events = new List<LimitedTimeEvent>();
         }
 
-        private class StoredMessage
-        {
-            public Message Message;
-            public HashSet<long> ReadBy = new HashSet<long>();
-        }
-
         public static void AddMessage(Message message)
         {
             if (message == null || message.RecipientType == Message.MessageRecipientType.ClientOnly)
             {
                 throw new ArgumentException("The backend only holds Global and User messages", nameof(message));
             }
-            s_messages.RemoveAll(m => m.Message.GUID == message.GUID);
-            s_messages.Add(new StoredMessage { Message = message });
+            s_messages.RemoveAll(m => m.GUID == message.GUID);
+            s_messages.Add(message);
         }
 
         public static void Reset()
@@ -68,7 +67,6 @@ namespace MelriLor.PCubed.AppServer
             s_receipts.Clear();
             s_publicStates.Clear();
             s_devices.Clear();
-            s_events = null;
         }
 
         internal static long Now => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -114,18 +112,21 @@ namespace MelriLor.PCubed.AppServer
             return true;
         }
 
+        // The messages for a user: those sent from code, the announcements of the events and those the operators send,
+        // each to its recipient (a global one to every user) until it expires; a user message read is gone.
         internal static List<Message> MessagesFor(long pcubedID)
         {
-            LoadEvents();
+            Account account = LoadAccounts().Accounts.Find(a => a.PCubedID == pcubedID);
+            List<string> read = account != null ? account.Read : new List<string>();
             long now = Now;
             var result = new List<Message>();
-            foreach (StoredMessage stored in s_messages)
+            foreach (Message message in AllMessages())
             {
-                Message message = stored.Message;
-                bool forUser = message.RecipientType == Message.MessageRecipientType.Global || message.RecipientID == pcubedID;
-                if (forUser && !message.HasExpired(now))
+                bool global = message.RecipientType == Message.MessageRecipientType.Global;
+                bool forUser = global || message.RecipientID == pcubedID;
+                if (forUser && !message.HasExpired(now) && (global || !read.Contains(message.GUID)))
                 {
-                    result.Add(message.CopyFor(stored.ReadBy.Contains(pcubedID)));
+                    result.Add(message.CopyFor(read.Contains(message.GUID)));
                 }
             }
             return result;
@@ -133,22 +134,21 @@ namespace MelriLor.PCubed.AppServer
 
         internal static bool MarkRead(string guid, long pcubedID)
         {
-            StoredMessage stored = s_messages.Find(m => m.Message.GUID == guid);
-            if (stored == null)
+            Message message = AllMessages().Find(m => m.GUID == guid);
+            if (message == null || (message.RecipientType == Message.MessageRecipientType.User && message.RecipientID != pcubedID))
             {
                 return false;
             }
-            if (stored.Message.RecipientType == Message.MessageRecipientType.User)
+            AccountList list = LoadAccounts();
+            Account account = list.Accounts.Find(a => a.PCubedID == pcubedID);
+            if (account == null)
             {
-                if (stored.Message.RecipientID != pcubedID)
-                {
-                    return false;
-                }
-                s_messages.Remove(stored);
+                return false;
             }
-            else
+            if (!account.Read.Contains(guid))
             {
-                stored.ReadBy.Add(pcubedID);
+                account.Read.Add(guid);
+                SaveAccounts(list);
             }
             return true;
         }
@@ -156,7 +156,7 @@ namespace MelriLor.PCubed.AppServer
         internal static List<LimitedTimeEvent> RunningEvents()
         {
             long now = Now;
-            return LoadEvents().FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp);
+            return LoadEvents().Events.FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp);
         }
 
         internal static bool TryGetRank(int eventID, long pcubedID, out long rank, out long score)
@@ -182,25 +182,103 @@ namespace MelriLor.PCubed.AppServer
             s_devices[pcubedID] = deviceInformation;
         }
 
-        // Loading the events also puts the messages that announce them in the backend's inbox
-        private static List<LimitedTimeEvent> LoadEvents()
+        private static List<Message> AllMessages()
         {
-            if (s_events == null)
+            var all = new List<Message>(s_messages);
+            EventList events = LoadEvents();
+            foreach (LimitedTimeEvent announced in events.Events)
             {
-                TextAsset file = Resources.Load<TextAsset>(EventsResource);
-                EventList list = file != null ? JsonUtility.FromJson<EventList>(file.text) : new EventList();
-                s_events = list.Events;
-                foreach (LimitedTimeEvent announced in s_events)
+                all.Add(new Message("event-" + announced.ID, Message.MessageRecipientType.Global, 0, null)
                 {
-                    AddMessage(new Message("event-" + announced.ID, Message.MessageRecipientType.Global, 0, null)
+                    MessageType = events.EventMessageType,
+                    EventID = announced.ID,
+                    ExpiryTime = announced.EndTimestamp
+                });
+            }
+            all.AddRange(OperatorMessages());
+            return all;
+        }
+
+        private static EventList LoadEvents()
+        {
+            string json = ReadDataFile("Events");
+            return json != null ? JsonUtility.FromJson<EventList>(json) : new EventList();
+        }
+
+        // Messages.json: {"Messages": [{"GUID", "RecipientType" (0 global, 1 user), "RecipientID", "MessageType", "TypedMessageID",
+        // "EventID", "ExpiryTime" (unix seconds, 0 never), "Data": {name: value}}]}
+        private static List<Message> OperatorMessages()
+        {
+            var messages = new List<Message>();
+            string json = ReadDataFile("Messages");
+            if (json == null)
+            {
+                return messages;
+            }
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
+                foreach (JsonElement entry in document.RootElement.GetProperty("Messages").EnumerateArray())
+                {
+                    var data = entry.TryGetProperty("Data", out JsonElement fields) ? (Dictionary<string, object>)ToObject(fields) : null;
+                    messages.Add(new Message(entry.GetProperty("GUID").GetString(), (Message.MessageRecipientType)Int(entry, "RecipientType"), Int(entry, "RecipientID"), data)
                     {
-                        MessageType = list.EventMessageType,
-                        EventID = announced.ID,
-                        ExpiryTime = announced.EndTimestamp
+                        MessageType = (int)Int(entry, "MessageType"),
+                        TypedMessageID = (int)Int(entry, "TypedMessageID"),
+                        EventID = (int)Int(entry, "EventID"),
+                        ExpiryTime = Int(entry, "ExpiryTime")
                     });
                 }
             }
-            return s_events;
+            return messages;
+        }
+
+        private static long Int(JsonElement entry, string name)
+        {
+            return entry.TryGetProperty(name, out JsonElement value) ? value.GetInt64() : 0;
+        }
+
+        // A JSON value as the client's data trees hold it: strings, whole numbers as long, others as double, bools, lists, dictionaries
+        private static object ToObject(JsonElement value)
+        {
+            switch (value.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    var dictionary = new Dictionary<string, object>();
+                    foreach (JsonProperty property in value.EnumerateObject())
+                    {
+                        dictionary[property.Name] = ToObject(property.Value);
+                    }
+                    return dictionary;
+                case JsonValueKind.Array:
+                    var list = new List<object>();
+                    foreach (JsonElement item in value.EnumerateArray())
+                    {
+                        list.Add(ToObject(item));
+                    }
+                    return list;
+                case JsonValueKind.String:
+                    return value.GetString();
+                case JsonValueKind.Number:
+                    return value.TryGetInt64(out long whole) ? whole : (object)value.GetDouble();
+                case JsonValueKind.True:
+                case JsonValueKind.False:
+                    return value.GetBoolean();
+                default:
+                    return null;
+            }
+        }
+
+        // A data file of the operators' folder (PCUBED_DATA_DIR), read afresh each time, else the shipped one
+        private static string ReadDataFile(string name)
+        {
+            string folder = Environment.GetEnvironmentVariable(DataFolderSetting);
+            string path = string.IsNullOrEmpty(folder) ? null : Path.Combine(folder, name + ".json");
+            if (path != null && File.Exists(path))
+            {
+                return File.ReadAllText(path);
+            }
+            TextAsset file = Resources.Load<TextAsset>("PCubed/" + name);
+            return file != null ? file.text : null;
         }
 
         private static AccountList LoadAccounts()
