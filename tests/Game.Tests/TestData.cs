@@ -4,11 +4,29 @@ using System.Runtime.CompilerServices;
 
 internal static class TestData
 {
-    // Each test run saves to a fresh folder of its own, never to the player's.
+    // Each test run saves to a fresh folder of its own, never to the player's, and has a PCubed operators' folder of its own.
     [ModuleInitializer]
     internal static void UseFreshDataFolder()
     {
         string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        Environment.SetEnvironmentVariable("PCUBED_DATA_DIR", dir + "-pcubed");
+    }
+
+    // What the PCubed operators send (README): writes Messages.json or Events.json to this run's PCUBED_DATA_DIR, or with
+    // null removes it, so that the shipped file is read again. A test that writes one removes it when done.
+    internal static void PCubedFile(string fileName, string json)
+    {
+        string dir = Environment.GetEnvironmentVariable("PCUBED_DATA_DIR");
+        Directory.CreateDirectory(dir);
+        string path = Path.Combine(dir, fileName);
+        if (json != null)
+        {
+            File.WriteAllText(path, json);
+        }
+        else
+        {
+            File.Delete(path);
+        }
     }
 }
