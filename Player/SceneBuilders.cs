@@ -91,6 +91,10 @@ namespace Player
             {
                 PvPScenes.BuildMatchmaking(root.GetComponent<PVPMatchmakingPopup>());
             }
+            if (popupClass == typeof(NotEnoughGemsPopup))
+            {
+                UnitScenes.BuildNotEnoughGems(root.GetComponent<NotEnoughGemsPopup>());
+            }
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.
