@@ -234,6 +234,7 @@ namespace Player
 
             GameObject selectContainer = Rename(Get<GameObject>(status, "m_defenderSelectButtonContainer"), "AssignDefender");
             Rename(Get<GameObject>(status, "m_defenderButtonPlusCTA"), "PlusCTA").transform.SetParent(selectContainer.transform, false);
+            UnitScenes.Badge(selectContainer, typeof(MonsterCollectionBadging));
 
             GameObject portrait = Rename(Get<GameObject>(status, "m_portraitContainer"), "Portrait");
             Rename(Get<Component>(status, "m_openSelectionButton"), "OpenSelection").transform.SetParent(portrait.transform, false);

@@ -44,6 +44,7 @@ namespace Player
             Set(picker, "m_slots", Slots<RaiderPickerSlot>(picker.gameObject, "RaiderSlot", RaiderSlots));
             Set(picker, "m_spellCardSlots", Slots<SpellCardPickerSlot>(picker.gameObject, "SpellCardSlot", SpellCardSlots));
             Set(picker, "m_tabs", new List<TabGroup> { TabGroup(picker.gameObject, TabState.Staff), TabGroup(picker.gameObject, TabState.Spells) });
+            UnitScenes.Badge(picker.transform.Find("SpellsTab").gameObject, typeof(SpellCardCollectionBadging));
             PVPHubRaidingTab raidingTab = (PVPHubRaidingTab)tabs[0].Content;
             DestroyFilled(raidingTab, "m_attackerPicker");
             Set(raidingTab, "m_attackerPicker", picker);

@@ -95,6 +95,10 @@ namespace Player
             {
                 UnitScenes.BuildNotEnoughGems(root.GetComponent<NotEnoughGemsPopup>());
             }
+            if (popupClass == typeof(DefenderSelection))
+            {
+                UnitScenes.BuildDefenderSelect(root.GetComponent<DefenderSelection>());
+            }
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.

@@ -1,5 +1,6 @@
 // The scenes of defenders, traps and spells, as their scene files and prefabs hold them: the not-enough-gems popup
-// (its texts and the button to the store).
+// (its texts and the button to the store) and the collection badges (new units, units ready to level).
+using System;
 using MelriLor.Localisation;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,6 +21,33 @@ namespace Player
             Localised(store.gameObject, "Label", "NOT_ENOUGH_GEMS_STORE");
             Button close = Engine.AddChild(root, "CloseButton", typeof(Image), typeof(Button)).GetComponent<Button>();
             close.onClick.AddListener(popup._Close);
+        }
+
+        // The defender picker: the badge of new traps on the traps tab
+        public static void BuildDefenderSelect(DefenderSelection picker)
+        {
+            Badge(Get<GameObject>(picker, "m_trapInactiveTab"), typeof(TrapCollectionBadging));
+        }
+
+        // A badge on a button or tab: the BadgeUI with its four looks (the "!", "New!", the count and the special one),
+        // each hidden until the badging component picks it, and the component that counts what it tells.
+        public static void Badge(GameObject parent, Type badging)
+        {
+            GameObject go = Engine.AddChild(parent, badging.Name, typeof(BadgeUI), badging);
+            BadgeUI badge = go.GetComponent<BadgeUI>();
+            Look(Get<Badge>(badge, "m_exclaimBadge"), "ExclaimBadge", badging.Name).text = "!";
+            Look(Get<Badge>(badge, "m_newBadge"), "NewBadge", badging.Name).text = "New!";
+            Look(Get<Badge>(badge, "m_specialBadge"), "SpecialBadge", badging.Name).text = "!";
+            CountBadge count = Get<CountBadge>(badge, "m_countBadge");
+            Rename(count, "CountBadge").gameObject.SetActive(false);
+            Rename(Get<Text>(count, "m_text"), badging.Name);
+        }
+
+        // A badge's art: a label named after what it counts, so that show prints the badge
+        private static Text Look(Badge badge, string name, string label)
+        {
+            Rename(badge, name).gameObject.SetActive(false);
+            return Label(badge.gameObject, label);
         }
 
         private static Text Localised(GameObject parent, string name, string key)

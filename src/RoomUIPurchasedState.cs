@@ -205,7 +205,6 @@ public class RoomUIPurchasedState : RoomUIState
 		}
 
 		m_purchaseButtonContainer.SetActive(false);
-		m_selectionScreen = null;
 	}
 
 	public void RefreshDefenderUI()

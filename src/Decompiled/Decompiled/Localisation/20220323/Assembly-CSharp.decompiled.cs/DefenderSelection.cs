@@ -577,6 +577,7 @@ public sealed class DefenderSelection : Popup
 			StaffTabClicked();
 			return true;
 		}
+		Unregister();
 		return base.BackPressed();
 	}
 }
