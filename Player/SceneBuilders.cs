@@ -70,6 +70,7 @@ namespace Player
         {
             Engine.RegisterScene("AppStart", BuildAppStart);
             Engine.RegisterScene("Game", GameScene.Build);
+            UnitScenes.AddSpellCardEffects();
             Engine.RegisterScene(RequestFailedScene, scene => Engine.Place(RequestFailedScene, null, typeof(RequestFailedPopup)));
             foreach (KeyValuePair<PopupType, Type> popup in s_popups)
             {
@@ -158,6 +159,10 @@ namespace Player
                     ConfigureEnvironmentSounds(prefab.GetComponent<AudioManager>());
                 }
                 AssignDataAssets(prefab);
+                if (type == typeof(SpellVisualsManager))
+                {
+                    UnitScenes.SetSpellVisuals(prefab.GetComponent<SpellVisualsManager>());
+                }
                 prefabs.Add(prefab);
             }
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));

@@ -1,5 +1,6 @@
 // The scenes of defenders, traps and spells, as their scene files and prefabs hold them: the not-enough-gems popup
-// (its texts and the button to the store) and the collection badges (new units, units ready to level).
+// (its texts and the button to the store), the collection badges (new units, units ready to level), the spell visuals
+// (one prefab a spell, set in the spell visual collection) and the spell cards' effect prefabs (files under Resources/Spells).
 using System;
 using MelriLor.Localisation;
 using UnityEngine;
@@ -10,6 +11,42 @@ namespace Player
 {
     public static class UnitScenes
     {
+        // The spell cards' effects, at the paths of the spell card visual database: each casts its card when triggered
+        public static void AddSpellCardEffects()
+        {
+            SpellCardVisualDatabase visuals = Resources.Load<SpellCardVisualDatabase>("Data/SpellCardVisualDatabase");
+            for (int i = 0; i < visuals.Count; i++)
+            {
+                ResourcesObject template = Get<ResourcesObject>(visuals[i], "m_effectTemplate");
+                if (template.IsValid())
+                {
+                    GameObject prefab = Engine.CreatePrefab("SpellCardEffect_" + visuals[i].ID, typeof(SpellCardEffect));
+                    Rename(Get<Animator>(prefab.GetComponent<SpellCardEffect>(), "m_animator"), "Animator");
+                    Engine.AddResource(template.ResourcePath, prefab);
+                }
+            }
+        }
+
+        // Each spell's visual, as the collection's inspector points at them: it shows the spell's value (the damage, the
+        // health healed) and plays once; its animation tells it when it is over, and it goes.
+        public static void SetSpellVisuals(SpellVisualsManager manager)
+        {
+            SpellVisualCollection collection = Get<SpellVisualCollection>(manager, "m_spellVisualsData");
+            for (int i = 0; i < collection.Count; i++)
+            {
+                foreach (SpellVisualTemplateData template in collection[i].Templates)
+                {
+                    GameObject prefab = Engine.CreatePrefab("SpellVisual_" + collection[i].ID, typeof(SimpleSpellVisual));
+                    SimpleSpellVisual visual = prefab.GetComponent<SimpleSpellVisual>();
+                    Rename(Get<Text>(visual, "m_valueText"), collection[i].ID);
+                    Set(visual, "m_animatorTrigger", "Play");
+                    Animator animator = Rename(Get<Animator>(visual, "m_animator"), "Animator");
+                    Engine.AddStateBehaviour(animator, "Play", ScriptableObject.CreateInstance<SpellAnimationComplete>());
+                    Set(template, "m_template", visual);
+                }
+            }
+        }
+
         // The popup's title, its message and the store button, each a text with its key
         public static void BuildNotEnoughGems(NotEnoughGemsPopup popup)
         {

@@ -397,6 +397,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Puts a prefab at a path of the Resources folder, as a prefab file there would be.</summary>
+        public static void AddResource(string path, Object asset)
+        {
+            Resources.AddHostAsset(path, asset);
+        }
+
         /// <summary>Gives an animator's state a behaviour, as the animator controller asset does.</summary>
         public static void AddStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour)
         {

@@ -386,6 +386,14 @@ namespace UnityEngine
                 {
                     ((Behaviour)copy).SetEnabledSilently(b.enabled);
                 }
+                if (c is Animator animator)
+                {
+                    // The copy plays the same controller: its states' behaviours
+                    foreach (KeyValuePair<int, List<StateMachineBehaviour>> state in animator.StateBehaviours)
+                    {
+                        ((Animator)copy).StateBehaviours[state.Key] = state.Value;
+                    }
+                }
                 map[c] = copy;
             }
             foreach (Transform child in transform.Children)

@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         private static readonly object s_lock = new object();
         private static readonly Dictionary<(string, Type), Object> s_cache = new Dictionary<(string, Type), Object>();
+        // Prefabs the host puts at a path of the folder (Engine.AddResource), as the project's prefab files would be
+        private static readonly Dictionary<string, Object> s_hostAssets = new Dictionary<string, Object>();
         private static AssetSource s_source;
 
         private static AssetSource Source => s_source ??= new FolderSource(Path.Combine(AppContext.BaseDirectory, "Resources"));
@@ -82,6 +84,14 @@ namespace UnityEngine
             return LoadAll(path, typeof(T)).Cast<T>().ToArray();
         }
 
+        internal static void AddHostAsset(string path, Object asset)
+        {
+            lock (s_lock)
+            {
+                s_hostAssets[AssetSource.Normalize(path)] = asset;
+            }
+        }
+
         public static void UnloadAsset(Object assetToUnload)
         {
             if (assetToUnload is GameObject || assetToUnload is Component || assetToUnload is AssetBundle)
@@ -107,6 +117,10 @@ namespace UnityEngine
 
         private static Object LoadCached(string key, Type type, bool placeholderWithoutFile)
         {
+            if (s_hostAssets.TryGetValue(key, out Object hosted) && type.IsInstanceOfType(hosted))
+            {
+                return hosted;
+            }
             if (s_cache.TryGetValue((key, type), out Object cached) && Object.IsAlive(cached))
             {
                 return cached;
