@@ -100,6 +100,14 @@ namespace Player
             {
                 UnitScenes.BuildDefenderSelect(root.GetComponent<DefenderSelection>());
             }
+            if (popupClass == typeof(StorePopup))
+            {
+                StoreScenes.BuildStore(root.GetComponent<StorePopup>());
+            }
+            if (popupClass == typeof(ThankYouPopup))
+            {
+                StoreScenes.BuildThankYou(root.GetComponent<ThankYouPopup>());
+            }
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.

@@ -14,6 +14,8 @@ namespace MelriLor.Store
         // Every instance is a view of the one store: Singleton<StoreManager> and StoreManager.Instance may each make one.
         private static readonly ProductCatalogue s_catalogue = new ProductCatalogue();
         private static readonly List<Transaction> s_unfinished = new List<Transaction>();
+        // The purchases this store was paid for, by transaction id: what the backend checks a receipt against
+        private static readonly Dictionary<string, Transaction> s_paid = new Dictionary<string, Transaction>();
         private static StoreManager s_instance;
         private static bool s_restoring;
         private static bool s_purchasing;
@@ -74,6 +76,7 @@ namespace MelriLor.Store
                 }
                 var transaction = new Transaction(Guid.NewGuid().ToString("N"), product, purchasing, DateTime.UtcNow);
                 s_unfinished.Add(transaction);
+                s_paid[transaction.TransactionId] = transaction;
                 product.CountPurchase();
                 PurchaseSucceeded?.Invoke(transaction);
                 return true;
@@ -82,6 +85,15 @@ namespace MelriLor.Store
             {
                 s_purchasing = false;
             }
+        }
+
+        // A subscription bought here runs for a month from its purchase; the stand-in store does not renew it.
+        public static readonly TimeSpan SubscriptionPeriod = TimeSpan.FromDays(30);
+
+        // The paid purchase a receipt stands for, if this store was paid for it.
+        internal static Transaction FindPaid(string transactionId)
+        {
+            return transactionId != null && s_paid.TryGetValue(transactionId, out Transaction transaction) ? transaction : null;
         }
 
         public void ContinueAppStorePurchase()

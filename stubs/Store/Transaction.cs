@@ -10,6 +10,7 @@ namespace MelriLor.Store
         internal Transaction(string transactionId, StoreProduct product, Purchasing purchasing, DateTime purchasedAt)
         {
             TransactionId = transactionId;
+            PurchasedAt = purchasedAt;
             Product = product;
             ProductIdentifier = purchasing.ProductIdentifier;
             BundleName = purchasing.Name;
@@ -35,5 +36,7 @@ namespace MelriLor.Store
         public string BundleName { get; }
 
         public string Receipt { get; }
+
+        internal DateTime PurchasedAt { get; }
     }
 }

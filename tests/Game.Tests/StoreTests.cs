@@ -1,0 +1,88 @@
+using System;
+using Clicker.Core;
+using MelriLor.Store;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The store jobs, played as the Player plays them. The app store stand-in answers unpaid unless a test sets it to pay.
+public class StoreTests : IDisposable
+{
+    private static Wallet Gems => SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency);
+
+    private static SceneTransitionManager Scenes => ManagerCollection.Get<SceneTransitionManager>();
+
+    private static GamePlayer NewGame()
+    {
+        Wipe();
+        var player = new GamePlayer();
+        player.Start();
+        // The store sells once the backend is reached
+        Assert.True(Engine.RunUntil(() => ManagerCollection.Get<OnlineServiceManager>().IsPCubedConnected(), 30));
+        return player;
+    }
+
+    public void Dispose()
+    {
+        StoreManager.TestPaymentsSucceed = false;
+        Wipe();
+    }
+
+    private static void Wipe()
+    {
+        Application.Quit();
+        PlayerPrefs.DeleteAll();
+        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
+        if (System.IO.Directory.Exists(cloud))
+        {
+            System.IO.Directory.Delete(cloud, true);
+        }
+    }
+
+    private static GamePlayer OpenStore()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press TopBar.OnHardCurrencyClicked");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
+        return player;
+    }
+
+    [Fact]
+    public void TheStoreListsTheGemPacksWithTheirPricesAndAnUnpaidPurchaseGrantsNothing()
+    {
+        GamePlayer player = OpenStore();
+        string shown = player.Execute("show");
+        Assert.Contains("PackName: Bag of Gems\nPackGems: 550\nPackPrice: $4.99\n", shown);
+        Assert.Contains("PackName: Vault of Gems\nPackGems: 6,500\nPackPrice: $49.99\n", shown);
+        // The first pack is on sale: its discounted price, and the old one
+        Assert.Contains("PackName: Pouch of Gems\nPackGems: 100\nPackPrice: $0.49\nPackPriceOld: $0.99\n", shown);
+
+        player.Execute("press IAPGemStoreItemPopulator._Purchase 2");
+        player.Execute("wait 2");
+        Assert.Equal(0, Gems.Value);
+        Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
+
+        player.Execute("back");
+        player.Execute("wait 1");
+        Assert.Equal(PopupType.None, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press TopBar.OnSettingsClicked");
+        player.Execute("wait 1");
+        Assert.Equal(PopupType.Settings, Scenes.CurrentPopupOrSectionType);
+    }
+
+    [Fact]
+    public void APaidGemPackIsVerifiedThankedForAndGranted()
+    {
+        GamePlayer player = OpenStore();
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute("press IAPGemStoreItemPopulator._Purchase 2");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        Assert.Contains("PackName: Bag of Gems\n", player.Execute("show"));
+        player.Execute("back");
+        player.Execute("wait 2");
+        Assert.Equal(550, Gems.Value);
+        Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
+    }
+}
