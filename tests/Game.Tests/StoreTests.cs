@@ -85,4 +85,26 @@ public class StoreTests : IDisposable
         Assert.Equal(550, Gems.Value);
         Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
     }
+
+    [Fact]
+    public void AutoTapWithoutGemsLeadsThroughNotEnoughGemsToTheStore()
+    {
+        GamePlayer player = NewGame();
+        // Gold for the first four rooms, after which the dungeon is raided
+        SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency).Add(10000, EconomyTracking.Context.Debug);
+        for (int i = 0; i < 4; i++)
+        {
+            player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+            player.Execute("wait 5");
+        }
+        Assert.True(Engine.RunUntil(() => ManagerCollection.Get<RaidManager>().IsInRaid(), 300));
+
+        player.Execute("press AutoTapBtn.OnClick");
+        player.Execute("wait 1");
+        Assert.Equal(PopupType.NotEnoughGems, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press NotEnoughGemsPopup._Store");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
+        Assert.Contains("PackPrice: $4.99\n", player.Execute("show"));
+    }
 }
