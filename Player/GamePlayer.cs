@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -52,7 +53,26 @@ namespace Player
                         Engine.RunSeconds(parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : Engine.FrameStep);
                         return string.Empty;
                     case "press":
-                        return Press(parts[1], parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 0);
+                        Match press = Regex.Match(line.Trim(), @"^press\s+([\w.]+)(?:\((.*)\))?(?:\s+(\d+))?$");
+                        if (!press.Success)
+                        {
+                            return "Bad command: " + line + "\n";
+                        }
+                        return Press(press.Groups[1].Value, press.Groups[2].Success ? press.Groups[2].Value.Trim().Trim('"') : null,
+                            press.Groups[3].Success ? int.Parse(press.Groups[3].Value, CultureInfo.InvariantCulture) : 0);
+                    case "type":
+                        string text = line.TrimStart().Length > 4 ? line.TrimStart().Substring(5) : string.Empty;
+                        if (!Engine.TypeText(text))
+                        {
+                            return "No active InputField\n";
+                        }
+                        Engine.RunFrame();
+                        return string.Empty;
+                    case "background":
+                    case "resume":
+                        Engine.SetInBackground(parts[0] == "background");
+                        Engine.RunFrame();
+                        return string.Empty;
                     case "show":
                         return Show();
                     case "back":
@@ -63,7 +83,7 @@ namespace Player
                         Application.Quit();
                         return string.Empty;
                     default:
-                        return "Unknown command: " + parts[0] + " (wait SECONDS, press Component.Method [index], back, show, quit)\n";
+                        return "Unknown command: " + parts[0] + " (wait SECONDS, press Component.Method[(ARG)] [index], type TEXT, back, background, resume, show, quit)\n";
                 }
             }
             catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
@@ -72,7 +92,7 @@ namespace Player
             }
         }
 
-        private static string Press(string target, int index)
+        private static string Press(string target, string argument, int index)
         {
             int dot = target.LastIndexOf('.');
             if (dot <= 0)
@@ -91,12 +111,12 @@ namespace Player
             {
                 return "No active " + typeName + " [" + index + "]\n";
             }
-            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName && m.GetParameters().All(p => p.HasDefaultValue));
+            object[] args = null;
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName && Arguments(m, argument, out args));
             if (method == null)
             {
-                return "No public handler " + target + "()\n";
+                return "No public handler " + target + "(" + argument + ")\n";
             }
-            object[] args = method.GetParameters().Select(p => p.DefaultValue).ToArray();
             try
             {
                 method.Invoke(instances[index], args);
@@ -107,6 +127,33 @@ namespace Player
             }
             Engine.RunFrame();
             return string.Empty;
+        }
+
+        // The handler's arguments: the button's constant for the first parameter, if it has one, and the defaults for the rest.
+        private static bool Arguments(MethodInfo method, string argument, out object[] args)
+        {
+            ParameterInfo[] parameters = method.GetParameters();
+            args = parameters.Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+            if (argument == null)
+            {
+                return parameters.All(p => p.HasDefaultValue);
+            }
+            if (parameters.Length == 0 || parameters.Skip(1).Any(p => !p.HasDefaultValue))
+            {
+                return false;
+            }
+            Type type = parameters[0].ParameterType;
+            try
+            {
+                args[0] = type == typeof(string) ? argument
+                    : type.IsEnum ? Enum.Parse(type, argument, true)
+                    : Convert.ChangeType(argument, type, CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException || ex is OverflowException)
+            {
+                return false;
+            }
         }
 
         private static Type FindType(string name)

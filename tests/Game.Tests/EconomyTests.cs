@@ -26,13 +26,7 @@ public class EconomyTests : IDisposable
 
     private static void Wipe()
     {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
-        if (System.IO.Directory.Exists(cloud))
-        {
-            System.IO.Directory.Delete(cloud, true);
-        }
+        TestData.Wipe();
     }
 
     private static GamePlayer Boot()
@@ -94,7 +88,7 @@ public class EconomyTests : IDisposable
     {
         TimeSpan away = TimeSpan.FromSeconds(seconds);
         KeyValueStorage.SetValue("LastSaveTime", (DateTime)KeyValueStorage.GetValue("LastSaveTime", DateTime.UtcNow) - away);
-        if (KeyValueStorage.TryGetKeyValue("SuperCharger", out DictionaryValue wheel))
+        if (KeyValueStorage.TryGetKeyValue("SuperCharger", out DictionaryValue wheel) && wheel.Get<DateTime>("StartTimestamp") != DateTime.MinValue)
         {
             wheel.BulkSet("StartTimestamp", wheel.Get<DateTime>("StartTimestamp") - away);
         }

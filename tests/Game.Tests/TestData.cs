@@ -29,4 +29,16 @@ internal static class TestData
             File.Delete(path);
         }
     }
+
+    // Quits the game and deletes its saved profile, here and in the cloud, so that the next start is a new player's.
+    internal static void Wipe()
+    {
+        UnityEngine.Application.Quit();
+        UnityEngine.PlayerPrefs.DeleteAll();
+        string cloud = Path.Combine(UnityEngine.Application.persistentDataPath, "cloud");
+        if (Directory.Exists(cloud))
+        {
+            Directory.Delete(cloud, true);
+        }
+    }
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -358,9 +359,10 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>Quits as the platform would on closing the app: OnApplicationQuit, then every object destroyed.</summary>
+        /// <summary>Quits as the platform would on closing the app: focus lost and paused, OnApplicationQuit, then every object destroyed.</summary>
         public static void Shutdown()
         {
+            SetInBackground(true);
             foreach (MonoBehaviour mb in s_behaviours.ToArray())
             {
                 if (!mb.m_destroyed)
@@ -385,14 +387,17 @@ namespace UnityEngine
             Input.Press(key);
         }
 
-        /// <summary>Sends OnApplicationPause to every live behaviour, as the platform does on pausing or resuming.</summary>
-        public static void Pause(bool paused)
+        /// <summary>Sends the app to the background (focus lost, then paused) or brings it back (resumed, then focused), as the platform does.</summary>
+        public static void SetInBackground(bool background)
         {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            foreach (string message in background ? new[] { "OnApplicationFocus", "OnApplicationPause" } : new[] { "OnApplicationPause", "OnApplicationFocus" })
             {
-                if (mb.Runs)
+                foreach (MonoBehaviour mb in s_behaviours.ToArray())
                 {
-                    mb.Call("OnApplicationPause", paused);
+                    if (mb.Runs)
+                    {
+                        mb.Call(message, message == "OnApplicationPause" ? background : !background);
+                    }
                 }
             }
         }
@@ -401,6 +406,21 @@ namespace UnityEngine
         public static void AddResource(string path, Object asset)
         {
             Resources.AddHostAsset(path, asset);
+        }
+
+        /// <summary>Types a text into the input field last tapped (else the first active one) and presses done; false when there is none.</summary>
+        public static bool TypeText(string text)
+        {
+            InputField field = Object.IsAlive(InputField.Focused) && InputField.Focused.isActiveAndEnabled
+                ? InputField.Focused
+                : FindAll<InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+            if (field == null)
+            {
+                return false;
+            }
+            field.text = text;
+            field.EndEdit();
+            return true;
         }
 
         /// <summary>Gives an animator's state a behaviour, as the animator controller asset does.</summary>

@@ -78,8 +78,18 @@ namespace UnityEngine.UI
             }
         }
 
+        // The field the player tapped last, which the on-screen keyboard types into.
+        internal static InputField Focused;
+
         public void ActivateInputField()
         {
+            Focused = this;
+        }
+
+        // Done pressed on the keyboard: editing ends with the text as it is.
+        internal void EndEdit()
+        {
+            m_OnEndEdit.Invoke(m_Text);
         }
     }
 }
