@@ -54,7 +54,8 @@ namespace Player
             { PopupType.PvPDefenseResults, typeof(DefenseResultsPopup) }, { PopupType.PvPMatchmaking, typeof(PVPMatchmakingPopup) },
             { PopupType.PvPTournamentResults, typeof(TopEmployeeEventResultPopup) }, { PopupType.RaidSummary, typeof(RaidSummaryScreen) },
             { PopupType.SuperCharger, typeof(SuperChargerPopup) }, { PopupType.ThankYou, typeof(ThankYouPopup) },
-            { PopupType.WelcomeBackMessage, typeof(WelcomeBackMessagePopup) }, { PopupType.MonthlyCardUpsell, typeof(MonthlyCardUpsellPopup) }
+            { PopupType.WelcomeBackMessage, typeof(WelcomeBackMessagePopup) }, { PopupType.MonthlyCardUpsell, typeof(MonthlyCardUpsellPopup) },
+            { PopupType.Debug, typeof(DebugMenuPopup) }
         };
 
         // The popup types the game's code reads as sections (CurrentSectionType, CurrentSection): the bottom and top bars'
@@ -87,6 +88,10 @@ namespace Player
             if (popupClass == typeof(PVPHubPopupNew))
             {
                 PvPScenes.BuildHub(root.GetComponent<PVPHubPopupNew>());
+            }
+            if (popupClass == typeof(DebugMenuPopup))
+            {
+                DebugScenes.BuildMenu(root.GetComponent<DebugMenuPopup>());
             }
             if (popupClass == typeof(PVPMatchmakingPopup))
             {

@@ -55,8 +55,7 @@ public class DebugSpellCardsScreen : DebugMenuTab
 			string option = $"{Owned}{Localisation.Instance.Translate(LocalisationStrings.GetSpellCardName(sc.Definition.ID))}";
 			options.Add(option);
 		}
-		m_spellCardNameDropdown.ClearOptions();
-		m_spellCardNameDropdown.AddOptions(options);
+		m_spellCardNameDropdown.options = options.ConvertAll(option => new Dropdown.OptionData(option));
 
 		SpellCard spellCard = CurrentSpellCard();
 		if (spellCard == null)

@@ -78,8 +78,7 @@ public class DebugDefendersScreen : DebugMenuTab
 			names.Add(name);
 		}
 
-		m_defenderNameDropdown.ClearOptions();
-		m_defenderNameDropdown.AddOptions(names);
+		m_defenderNameDropdown.options = names.ConvertAll(option => new Dropdown.OptionData(option));
 
 		Defender defenderData = CurrentDefender();
 

@@ -285,7 +285,12 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 		}
 
         // Debug is a special popup that is handled gracefully on another code path
-		if ( popupExists && type != PopupType.Debug  )
+		if ( popupExists && type == PopupType.Debug  )
+		{
+			ShowDebugMenu(popup, PostOpenDebugMenu);
+			result = ShowPopupResult.Shown;
+		}
+		else if ( popupExists )
 		{
 			if (isAPopup)
 			{
