@@ -1,0 +1,168 @@
+using System;
+using System.Text.RegularExpressions;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The debug menu's jobs, played as the Player plays them: each test starts a new profile, boots the game and opens
+// the menu with a press of SceneTransitionManager.ShowPopup(Debug), then the page with DebugMenuPopup.ShowTab.
+public class DebugMenuTests : IDisposable
+{
+    private const int Raiding = 1, Defenders = 2, SpellCards = 3, Chests = 4, DailyLogin = 5;
+
+    private static bool MenuOpen => Engine.FindAll<DebugMenuPopup>().Count > 0;
+
+    private static GamePlayer NewGame()
+    {
+        Wipe();
+        var player = new GamePlayer();
+        player.Start();
+        return player;
+    }
+
+    private static void OpenMenu(GamePlayer player, int tab)
+    {
+        player.Execute("press SceneTransitionManager.ShowPopup(Debug)");
+        player.Execute("press DebugMenuPopup.ShowTab(" + tab + ")");
+    }
+
+    // Types into the index-th input field shown
+    private static void Type(GamePlayer player, int field, string text)
+    {
+        player.Execute("press InputField.ActivateInputField " + field);
+        player.Execute("type " + text);
+    }
+
+    private static string Shown(GamePlayer player, string name)
+    {
+        Match match = Regex.Match(player.Execute("show"), "^" + name + ": (.*)$", RegexOptions.Multiline);
+        return match.Success ? match.Groups[1].Value : null;
+    }
+
+    public void Dispose()
+    {
+        Wipe();
+    }
+
+    private static void Wipe()
+    {
+        Application.Quit();
+        PlayerPrefs.DeleteAll();
+        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
+        if (System.IO.Directory.Exists(cloud))
+        {
+            System.IO.Directory.Delete(cloud, true);
+        }
+    }
+
+    [Fact]
+    public void TheWalletScreenSetsTheGemsTheTopBarShows()
+    {
+        GamePlayer player = NewGame();
+        OpenMenu(player, 0);
+        player.Execute("press Slider.set_value(500)");
+        player.Execute("press DebugWalletScreen.DebugSetMoney(1)");
+
+        Assert.Equal("500", Shown(player, "PremiumCurrencyText"));
+        Assert.Equal(500.0, SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency).Value);
+    }
+
+    [Fact]
+    public void TheRaidingScreenStartsAnAuditAndClosesTheMenuWhichOpensAgain()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        OpenMenu(player, Raiding);
+        RaidManager raids = ManagerCollection.Get<RaidManager>();
+        Assert.False(raids.IsInRaid());
+
+        player.Execute("press DebugRaidingScreen.StartRaid");
+
+        Assert.True(raids.IsInRaid());
+        Assert.False(MenuOpen);
+        player.Execute("press SceneTransitionManager.ShowPopup(Debug)");
+        Assert.True(MenuOpen);
+    }
+
+    [Fact]
+    public void TheDefendersScreenPromotesTheChosenDefenderByTheLevelsTypedAndNotByText()
+    {
+        GamePlayer player = NewGame();
+        OpenMenu(player, Defenders);
+        player.Execute("press DebugDefendersScreen.UnlockAllDefenders");
+        string first = Shown(player, "m_idText");
+        player.Execute("press DebugDefendersScreen.ChangeDefender(true)");
+        Defender defender = ManagerCollection.Get<CharacterManager>().GetDefenderByStringId(Shown(player, "m_idText"));
+        Assert.NotEqual(first, defender.Definition.ID);
+        player.Execute("press DebugDefendersScreen.AddDuplicates");
+        Assert.Equal(1, defender.Level);
+        int health = defender.MaxHealth;
+
+        Type(player, 1, "3");
+        player.Execute("press DebugDefendersScreen.PromoteDefender");
+
+        Assert.Equal(4, defender.Level);
+        Assert.True(defender.MaxHealth > health);
+        Assert.Equal("4", Shown(player, "m_levelText"));
+        Type(player, 1, "three");
+        player.Execute("press DebugDefendersScreen.PromoteDefender");
+        Assert.Equal(4, defender.Level);
+    }
+
+    [Fact]
+    public void TheSpellCardsScreenPromotesAnOwnedSpellCardByTheLevelsTyped()
+    {
+        GamePlayer player = NewGame();
+        OpenMenu(player, SpellCards);
+        player.Execute("press DebugSpellCardsScreen.UnlockAllSpellCards");
+        SpellCard card = ManagerCollection.Get<SpellCardManager>().GetSpellCardByStringId(Shown(player, "m_idText"));
+        Type(player, 1, "2");
+        player.Execute("press DebugSpellCardsScreen.PromoteSpellCard");
+        Assert.Equal(0, card.Level);
+
+        Type(player, 0, "10");
+        player.Execute("press DebugSpellCardsScreen.AddDuplicates");
+        float power = card.DeterminePowerLevel();
+        player.Execute("press DebugSpellCardsScreen.PromoteSpellCard");
+
+        Assert.Equal(3, card.Level);
+        Assert.True(card.DeterminePowerLevel() > power);
+        Assert.StartsWith("3 / ", Shown(player, "m_levelText"));
+    }
+
+    [Fact]
+    public void TheChestsScreenGrantsTheChestFilteredAndItsSummaryShowsWhatItGave()
+    {
+        GamePlayer player = NewGame();
+        OpenMenu(player, Chests);
+        Type(player, 0, "MonthlyCardChest");
+        player.Execute("press DebugChestsScreen.FilterButtonPressed");
+        Assert.Equal("MonthlyCardChest", Shown(player, "m_claimButtonText"));
+
+        player.Execute("press DebugChestItem.ClaimButtonPressed");
+        player.Execute("wait 1");
+
+        Assert.False(MenuOpen);
+        Assert.Equal(300.0, SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency).Value);
+        Assert.StartsWith("Popup: ChestSummary", player.Execute("show"));
+    }
+
+    [Fact]
+    public void TheDailyLoginScreenResetsAClaimedCalendarSoItCanBeClaimedAgain()
+    {
+        GamePlayer player = NewGame();
+        DailyLoginManager daily = ManagerCollection.Get<DailyLoginManager>();
+        OpenMenu(player, DailyLogin);
+        player.Execute("press DebugDailyLoginScreen.ClaimReward");
+        player.Execute("wait 1");
+        Assert.Equal(1, daily.NextRewardIndex);
+        Assert.True(daily.NextRewardRemainingTime > 0.0);
+
+        OpenMenu(player, DailyLogin);
+        player.Execute("press DebugDailyLoginScreen.ResetDailyLogin");
+        player.Execute("wait 1");
+
+        Assert.Equal(0, daily.NextRewardIndex);
+        Assert.True(daily.NextRewardRemainingTime <= 0.0);
+    }
+}
