@@ -139,5 +139,12 @@ namespace UnityEngine
             s_pressed = key;
             s_pressedFrame = Time.frameCount + 1;
         }
+
+        // A fresh start presses nothing: the frame count starts again
+        internal static void Reset()
+        {
+            s_pressed = KeyCode.None;
+            s_pressedFrame = -1;
+        }
     }
 }

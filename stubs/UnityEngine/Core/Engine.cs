@@ -78,6 +78,7 @@ namespace UnityEngine
             ActiveSceneData = new SceneData("Untitled");
             LoadedScenes.Add(ActiveSceneData);
             Time.Reset();
+            Input.Reset();
             QuitRequested = false;
         }
 
