@@ -365,6 +365,7 @@ namespace Player
             Rename(Get<GameObject>(topBar, "m_settingsButton"), "SettingsButton");
             Rename(Get<GameObject>(topBar, "m_darkenator"), "Darkenator");
             Rename(Get<GameObject>(topBar, "m_limitedTimeOfferContainer"), "LimitedTimeOffers");
+            StoreScenes.PlaceOfferIcons(Get<GameObject>(topBar, "m_limitedTimeOfferContainer"));
 
             CourierSpellDisplay courier = Rename(Get<CourierSpellDisplay>(topBar, "m_courierSpellDisplay"), "CourierSpell");
             GameObject courierContent = Rename(Get<GameObject>(courier, "m_contentContainer"), "Content");

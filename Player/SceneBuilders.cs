@@ -72,6 +72,7 @@ namespace Player
             Engine.RegisterScene("AppStart", BuildAppStart);
             Engine.RegisterScene("Game", GameScene.Build);
             UnitScenes.AddSpellCardEffects();
+            StoreScenes.AddOfferVisuals();
             Engine.RegisterScene(RequestFailedScene, scene => Engine.Place(RequestFailedScene, null, typeof(RequestFailedPopup)));
             foreach (KeyValuePair<PopupType, Type> popup in s_popups)
             {

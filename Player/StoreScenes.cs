@@ -1,7 +1,8 @@
 // The store scenes, as their scene files hold them: the store popup with its gem pack rows (the main offer, its sale
 // version and a row per other pack, each with its normal and limited-time bonus looks and its price on the buy button),
 // the limited-time offer section, the monthly card and investment plan panels, the subscription panel and the offerwall
-// button; the thank-you popup's gem pack row.
+// button; the thank-you popup's gem pack row; the limited-time offers' visuals (popup, HUD icon and store section
+// prefabs, at the paths of the offer visual collection) and the HUD's offer icons.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +38,62 @@ namespace Player
             // The offerwall button, enabled while the offerwall is there
             GameObject offerwall = Rename(Get<RectTransform>(store, "m_offerwall"), "Offerwall").gameObject;
             Engine.AddChild(offerwall, "OfferwallButton", typeof(DKCButton), typeof(OfferwallButtonStatePropagator));
+        }
+
+        // The offers' visual prefabs, at the paths the offer visual collection names, each by the kind its id ends with
+        public static void AddOfferVisuals()
+        {
+            OfferVisualCollection visuals = Resources.Load<OfferVisualCollection>(OfferVisualCollection.ResourcesDataFile);
+            for (int i = 0; i < visuals.Count; i++)
+            {
+                string id = visuals[i].ID;
+                ResourcesObject resource = Get<ResourcesObject>(visuals[i], "m_prefabResource");
+                GameObject prefab = null;
+                if (id.EndsWith("Popup"))
+                {
+                    prefab = Engine.CreatePrefab(id, typeof(LimitedTimeOfferPopupVisuals));
+                    OfferRow(Rename(Get<IAPChestStoreItemPopulator>(prefab.GetComponent<LimitedTimeOfferPopupVisuals>(), "m_chestStoreItem"), "Offer"));
+                }
+                else if (id.EndsWith("Icon"))
+                {
+                    prefab = Engine.CreatePrefab(id, typeof(LimitedTimeOfferDisplayVisuals));
+                    LimitedTimeOfferDisplayVisuals icon = prefab.GetComponent<LimitedTimeOfferDisplayVisuals>();
+                    Rename(icon.m_timerParent, "OfferIconTimer");
+                    icon.m_timerText.transform.SetParent(icon.m_timerParent.transform, false);
+                    Rename(icon.m_timerText, "OfferIconTimeLeft");
+                    Rename(icon.m_button, "OfferIconButton");
+                }
+                else if (id.EndsWith("StoreSection"))
+                {
+                    prefab = Engine.CreatePrefab(id, typeof(IAPChestStoreItemPopulator));
+                    OfferRow(prefab.GetComponent<IAPChestStoreItemPopulator>());
+                }
+                if (prefab != null && resource.IsValid())
+                {
+                    Engine.AddResource(resource.ResourcePath, prefab);
+                }
+            }
+        }
+
+        // The HUD's offer icons, each with the time its offer has left, in the top bar's offers container
+        public static void PlaceOfferIcons(GameObject container)
+        {
+            GameObject spawner = Engine.AddChild(container, "OfferIcons", typeof(LimitedTimeOfferDisplaySpawner));
+            Set(spawner.GetComponent<LimitedTimeOfferDisplaySpawner>(), "m_iconCollection", Resources.Load<OfferVisualCollection>(OfferVisualCollection.ResourcesDataFile));
+        }
+
+        // An offer's row: its title, chest, time left, the gems and gold its chest holds, and its buy button with the price
+        private static void OfferRow(IAPChestStoreItemPopulator row)
+        {
+            Rename(Get<MelriLor.Localisation.LocaliseText>(row, "m_titleText"), "OfferTitle");
+            Rename(Get<MelriLor.Localisation.LocaliseText>(row, "m_chestText"), "OfferChest");
+            Rename(Get<Text>(row, "m_timerText"), "OfferTimeLeft");
+            Rename(Get<Text>(row, "m_premiumTextOnlyText"), "OfferGems");
+            Rename(Get<Text>(row, "m_softTextOnlyText"), "OfferGold");
+            Rename(Get<Text>(row, "m_keysTextOnlyText"), "OfferKeys");
+            Rename(Get<Text>(row, "m_poisonTextOnlyText"), "OfferPoison");
+            DKCButton buy = Engine.AddChild(row.gameObject, "BuyButton", typeof(DKCButton)).GetComponent<DKCButton>();
+            PriceText(Get<StoreItemText>(row, "m_costText"), buy, "OfferPrice");
         }
 
         public static void BuildThankYou(ThankYouPopup popup)

@@ -107,4 +107,62 @@ public class StoreTests : IDisposable
         Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
         Assert.Contains("PackPrice: $4.99\n", player.Execute("show"));
     }
+
+    private static LimitedTimeOfferManager Offers => ManagerCollection.Get<LimitedTimeOfferManager>();
+
+    // The first-time offer comes once the profile's time passes the first-time offer time
+    private static GamePlayer FirstTimeOffer()
+    {
+        GamePlayer player = NewGame();
+        int offerSeconds = ManagerCollection.Get<MiscValuesManager>().TimerValues.FirstTimeOfferSeconds;
+        player.Execute("wait " + (offerSeconds - 5));
+        Assert.Empty(Offers.GetTodaysOffers());
+        player.Execute("wait 10");
+        Assert.Equal(PopupType.LimitedTimeEvent, Scenes.CurrentPopupOrSectionType);
+        string shown = player.Execute("show");
+        Assert.Contains("OfferTitle: Starter Pack\n", shown);
+        Assert.Contains("OfferTimeLeft: 2d 23h\n", shown);
+        Assert.Contains("OfferPrice: $0.99\n", shown);
+        Assert.Contains("OfferIconTimeLeft: 2d 23h\n", shown);
+        return player;
+    }
+
+    [Fact]
+    public void TheFirstTimeOfferShowsWithItsTimeLeftAndAPaidOneGrantsItsChestAndEnds()
+    {
+        GamePlayer player = FirstTimeOffer();
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute("press LimitedTimeOfferPopup._Purchase");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 2");
+        Assert.Equal(250, Gems.Value);
+        Assert.Empty(Offers.GetTodaysOffers());
+        Assert.DoesNotContain("OfferIconTimeLeft", player.Execute("show"));
+    }
+
+    [Fact]
+    public void TheFirstTimeOfferIsGoneOnceItExpires()
+    {
+        GamePlayer player = FirstTimeOffer();
+        player.Execute("back");
+        player.Execute("wait 1");
+        Assert.Contains("OfferIconTimeLeft: 2d 23h\n", player.Execute("show"));
+        // Its saved end, as if three days had gone by, and the game started again
+        foreach (IInboxMessage message in ManagerCollection.Get<InboxManager>().GetMessages(InboxMessageType.LimitedTimeOffer))
+        {
+            message.SetExpiryDate(DateTime.UtcNow.AddSeconds(-1));
+        }
+        SingletonInstance<Profile>.Instance.QueueSave(ManagerCollection.Get<InboxManager>());
+        player.Execute("quit");
+        player = new GamePlayer();
+        player.Start();
+        player.Execute("wait 2");
+        Assert.Empty(Offers.GetTodaysOffers());
+        Assert.DoesNotContain("OfferIconTimeLeft", player.Execute("show"));
+    }
 }

@@ -34,6 +34,8 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
 
     private bool m_queuePopupsDefered = false;
 
+    private double m_profileSeconds = -1.0;
+
     //quick lookups
     private Dictionary<string, string> m_productIDToEventID = new Dictionary<string, string>();
     private Dictionary<string, string> m_eventIDToProductID = new Dictionary<string, string>();
@@ -284,6 +286,22 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
         DateTime expiry = timeService.ComputedCurrentServerTime + TimeSpan.FromMinutes(definition.EventData.EventLength * DKCTime.MINUTES_PER_DAY);
         m_inboxManager.AddClientOnlyMessage(InboxManagerHelpers.FakeLimitedTimeOfferMessage(expiry, FTO_EVENT_ID, FTO_PRODUCT_ID));
         StartCoroutine(DisplayLimitedTimeOfferPopupsCoroutine(LimitedTimeOfferPopup.Origin.NUFpopup));
+    }
+
+    // The first-time offer comes once, as the profile's time passes the first-time offer time
+    private void Update()
+    {
+        if (App.CurrentLoadStep < App.LoadStep.Completed)
+        {
+            return;
+        }
+        double seconds = ManagerCollection.Get<LifetimeStats>().TotalSeconds;
+        int offerSeconds = ManagerCollection.Get<MiscValuesManager>().TimerValues.FirstTimeOfferSeconds;
+        if (m_profileSeconds >= 0.0 && m_profileSeconds < offerSeconds && seconds >= offerSeconds)
+        {
+            ActivateFirstTimeOffer();
+        }
+        m_profileSeconds = seconds;
     }
 
     private bool DoesLocalOfferAlreadyExist(string productId)
