@@ -61,7 +61,7 @@ namespace Player
 
             GameObject dungeon = Engine.Place("Dungeon", content, typeof(EnvironmentManager), typeof(EnvironmentConstructor));
             EnvironmentManager environmentManager = dungeon.GetComponent<EnvironmentManager>();
-            Rename(Get<Component>(environmentManager, "m_environmentPresent"), "Present");
+            DailyScenes.SetUpPresent(Rename(Get<EnvironmentPresent>(environmentManager, "m_environmentPresent"), "Present"));
             Rename(Get<Component>(environmentManager, "m_environmentRaidManager"), "RaidManager").transform.SetParent(world.transform, false);
             Rename(Get<Component>(environmentManager, "m_topEnvironmentFloor"), "TopFloor");
             Rename(Get<Component>(environmentManager, "m_raiderUIManager"), "RaiderUI");
@@ -312,6 +312,7 @@ namespace Player
             Rename(Get<GameObject>(bottomBar, "m_storeButton"), "StoreButton").transform.SetParent(bottomContent.transform, false);
             Rename(Get<GameObject>(bottomBar, "m_pvpHubButton"), "PvPHubButton").transform.SetParent(bottomContent.transform, false);
             Engine.AddChild(bottomContent, "PrestigeButton", typeof(Image));
+            DailyScenes.SetUpBottomBar(bottomBar, bottomContent);
 
             // The multi-buy toggle over the rooms: x1, x10, x50, MAX
             MultiplierButton multiBuy = Engine.Place("MultiBuyButton", ui.transform, typeof(MultiplierButton)).GetComponent<MultiplierButton>();

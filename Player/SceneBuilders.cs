@@ -55,7 +55,8 @@ namespace Player
             { PopupType.PvPTournamentResults, typeof(TopEmployeeEventResultPopup) }, { PopupType.RaidSummary, typeof(RaidSummaryScreen) },
             { PopupType.SuperCharger, typeof(SuperChargerPopup) }, { PopupType.ThankYou, typeof(ThankYouPopup) },
             { PopupType.WelcomeBackMessage, typeof(WelcomeBackMessagePopup) }, { PopupType.MonthlyCardUpsell, typeof(MonthlyCardUpsellPopup) },
-            { PopupType.Debug, typeof(DebugMenuPopup) }
+            { PopupType.Debug, typeof(DebugMenuPopup) },
+            { PopupType.Mission, typeof(DailyLoginPopup) }
         };
 
         // The popup types the game's code reads as sections (CurrentSectionType, CurrentSection): the bottom and top bars'
@@ -114,6 +115,7 @@ namespace Player
             {
                 StoreScenes.BuildThankYou(root.GetComponent<ThankYouPopup>());
             }
+            DailyScenes.BuildPopup(root.GetComponent<Popup>());
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.
@@ -186,7 +188,7 @@ namespace Player
         // A courier's prefab.
         private static BasePresent CourierPrefab(Type courierType)
         {
-            return (BasePresent)Engine.CreatePrefab(courierType.Name, courierType).GetComponent(courierType);
+            return DailyScenes.SetUpCourier((BasePresent)Engine.CreatePrefab(courierType.Name, courierType).GetComponent(courierType));
         }
 
         // The audio manager's ambient sound per location, as set in its prefab.

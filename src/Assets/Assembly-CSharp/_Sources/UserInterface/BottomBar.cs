@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The bar of buttons at the bottom of the game screen: store, PvP hub and prestige.
+/// The bar of buttons at the bottom of the game screen: store, PvP hub, prestige and the daily login calendar (shown
+/// once its game area is open, with the area's badge).
 /// </summary>
 public class BottomBar : MonoBehaviour
 {
@@ -13,6 +14,37 @@ public class BottomBar : MonoBehaviour
 
     [SerializeField]
     private GameObject m_pvpHubButton = null;
+
+    [SerializeField]
+    private GameObject m_dailyLoginButton = null;
+
+    [SerializeField]
+    private BadgeUI m_dailyLoginBadge = null;
+
+    private void OnEnable()
+    {
+        GameAreaManager gameAreaManager = ManagerCollection.Get<GameAreaManager>();
+        gameAreaManager.OnGameAreaUpdated += OnGameAreaUpdated;
+        OnGameAreaUpdated(gameAreaManager.GetArea(GameAreas.DailyLogin));
+    }
+
+    private void OnDisable()
+    {
+        GameAreaManager gameAreaManager = ManagerCollection.Get<GameAreaManager>();
+        if (gameAreaManager != null)
+        {
+            gameAreaManager.OnGameAreaUpdated -= OnGameAreaUpdated;
+        }
+    }
+
+    private void OnGameAreaUpdated(IGameAreaState state)
+    {
+        if (state.GameArea == GameAreas.DailyLogin)
+        {
+            m_dailyLoginButton.SetActive(state.IsAvailable);
+            m_dailyLoginBadge.SetBadge(state.Badge, state.BadgeCount);
+        }
+    }
 
     public void Show(bool visible)
     {
@@ -53,6 +85,12 @@ public class BottomBar : MonoBehaviour
     public void OnPvPHubClicked()
     {
         ManagerCollection.Get<SceneTransitionManager>().ShowOrHidePopup(PopupType.PvPHub);
+    }
+
+    //Called By Button: the daily login calendar
+    public void OnDailyLoginClicked()
+    {
+        ManagerCollection.Get<SceneTransitionManager>().ShowOrHidePopup(PopupType.Mission);
     }
 
     //Called By Button

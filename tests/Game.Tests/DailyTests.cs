@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using Clicker.Core;
+using MelriLor.Core.Storage;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The daily-habit jobs (daily login calendar, couriers, the bonus wheel), played as the Player plays them: each test
+// starts a new profile and boots the game.
+public class DailyTests : IDisposable
+{
+    private static Wallet Gold => SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency);
+
+    private static Wallet Gems => SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency);
+
+    private static double GoldPerSecond => ManagerCollection.Get<CurrencyGeneratorManager>().CalculateTotalMultipliedOutputPerSecond(MultiplierTypes.AllOnline);
+
+    private static int Monsters => ManagerCollection.Get<CharacterManager>().Defenders.Sum(d => d.Duplicates + (d.IsOwned ? 1 : 0));
+
+    private static GamePlayer NewGame()
+    {
+        Wipe();
+        return Boot();
+    }
+
+    private static GamePlayer Boot()
+    {
+        var player = new GamePlayer();
+        player.Start();
+        return player;
+    }
+
+    public void Dispose()
+    {
+        Wipe();
+    }
+
+    private static void Wipe()
+    {
+        Application.Quit();
+        PlayerPrefs.DeleteAll();
+        string cloud = Path.Combine(Application.persistentDataPath, "cloud");
+        if (Directory.Exists(cloud))
+        {
+            Directory.Delete(cloud, true);
+        }
+    }
+
+    // Buys the first rooms, which the tutorial answers by opening the game's areas (2: daily login, 3: wheel and couriers)
+    private static void BuyRooms(GamePlayer player, int rooms)
+    {
+        for (int i = 0; i < rooms; i++)
+        {
+            Gold.Add(1000, EconomyTracking.Context.Debug);
+            player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+            player.Execute("wait 1");
+        }
+    }
+
+    // Runs frames until the condition holds (or the game time runs out)
+    private static bool WaitFor(GamePlayer player, Func<bool> condition, int seconds)
+    {
+        for (int i = 0; i < seconds * 2 && !condition(); i++)
+        {
+            player.Execute("wait 0.5");
+        }
+        return condition();
+    }
+
+    #region Daily login
+
+    [Fact]
+    public void TheCalendarOpensOnceUnlockedAndGivesEachDaysChestOncePerDay()
+    {
+        GamePlayer player = NewGame();
+        DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
+        BuyRooms(player, 1);
+        Assert.DoesNotContain("Exclamation: !", player.Execute("show"));
+        BuyRooms(player, 1);
+        // The calendar's button shows its badge: today's chest waits
+        Assert.Contains("Exclamation: !", player.Execute("show"));
+
+        player.Execute("press BottomBar.OnDailyLoginClicked");
+        player.Execute("wait 1");
+        string shown = player.Execute("show");
+        Assert.Contains("Popup: Mission", shown);
+        Assert.Contains("DayNumber: Day 1\nRewardCount: 1\nType: Common Monster\nLabel: Claim\nDayNumber: Day 2\nRewardGems: <img=premium/> 10", shown);
+        Assert.Contains("DayNumber: Day 7\nGems: <img=premium/> 50", shown);
+
+        // Day 1's chest: 5 to 10 minutes of gold and a common monster
+        double gold = Gold.Value, perSecond = GoldPerSecond;
+        int monsters = Monsters;
+        player.Execute("press DailyLoginItem.ClaimButtonPressed");
+        player.Execute("wait 1");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Assert.InRange(Gold.Value - gold, perSecond * 300, perSecond * 601 + 100);
+        Assert.True(Monsters > monsters);
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 1");
+        shown = player.Execute("show");
+        Assert.Contains("Popup: Mission", shown);
+        Assert.Contains("Label: Claimed\nDayNumber: Day 2", shown);
+        Assert.Contains("TimeToNext: Next in 23h 59m", shown);
+        Assert.DoesNotContain("Exclamation: !", shown);
+        Assert.Equal(1, calendar.NextRewardIndex);
+
+        // Again the same day: nothing
+        double gems = Gems.Value;
+        player.Execute("press DailyLoginItem.ClaimButtonPressed 1");
+        player.Execute("wait 1");
+        Assert.Contains("Popup: Mission", player.Execute("show"));
+        Assert.Equal(1, calendar.NextRewardIndex);
+        Assert.Equal(gems, Gems.Value);
+
+        // A day later: day 2's chest, with its 10 gems
+        player.Execute("quit");
+        DictionaryValue saved = KeyValueStorage.GrabDictionary("dkc:dyln");
+        saved.BulkSet("ts", saved.Get<double>("ts") - DKCTime.SECONDS_PER_DAY);
+        saved.FinishBulk();
+        KeyValueStorage.Flush();
+        player = Boot();
+        calendar = ManagerCollection.Get<DailyLoginManager>();
+        player.Execute("wait 1");
+        Assert.Contains("Exclamation: !", player.Execute("show"));
+        player.Execute("press BottomBar.OnDailyLoginClicked");
+        player.Execute("wait 1");
+        gems = Gems.Value;
+        player.Execute("press DailyLoginItem.ClaimButtonPressed 1");
+        player.Execute("wait 1");
+        Assert.Equal(2, calendar.NextRewardIndex);
+        Assert.Equal(gems + 10, Gems.Value);
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 1");
+        Assert.Contains("Label: Claimed\nDayNumber: Day 2\nRewardGems: <img=premium/> 10\nLabel: Claimed\nDayNumber: Day 3", player.Execute("show"));
+    }
+
+    #endregion
+
+    #region Couriers
+
+    private static BasePresent ActiveCourier<T>() where T : BasePresent
+    {
+        return Engine.FindAll<T>().FirstOrDefault(c => !c.Tapped);
+    }
+
+    [Fact]
+    public void ACourierPaysOnceWhenTappedAndLeaves()
+    {
+        GamePlayer player = NewGame();
+        BuyRooms(player, 3);
+        Assert.True(WaitFor(player, () => ActiveCourier<BasicCourierPresent>() != null, 120));
+
+        double gold = Gold.Value, gems = Gems.Value;
+        player.Execute("press BasicCourierPresent.PresentTapped");
+        player.Execute("wait 5");
+        Assert.True(Gold.Value - gold > GoldPerSecond * 60 || Gems.Value > gems);
+        Assert.Empty(Engine.FindAll<BasicCourierPresent>());
+        Assert.Contains("No active BasicCourierPresent", player.Execute("press BasicCourierPresent.PresentTapped"));
+    }
+
+    [Fact]
+    public void AnAdCouriersSpellIsChosenByVideoAndItsBannerCountsDownUntilItEnds()
+    {
+        GamePlayer player = NewGame();
+        BuyRooms(player, 3);
+        player.Execute("quit");
+        // The ad courier comes 2 to 3 minutes (of the clock) after the couriers open: saved as due in a second
+        KeyValueStorage.SetValue("PresentFactory.LastIviSpawn", DateTime.UtcNow.AddSeconds(1));
+        KeyValueStorage.Flush();
+        player = Boot();
+        System.Threading.Thread.Sleep(1000);
+        Assert.True(WaitFor(player, () => ActiveCourier<IVIPresent>() != null, 10));
+
+        player.Execute("press IVIPresent.PresentTapped");
+        player.Execute("wait 2");
+        string shown = player.Execute("show");
+        Assert.Contains("Popup: CourierIVI", shown);
+        Assert.Contains("m_leftButtonText: Double gold for 5m 0.0s\n", shown);
+        Assert.Contains("m_title: A courier brings you a spell!\n", shown);
+
+        double perSecond = GoldPerSecond;
+        player.Execute("press CourierPopup.ChooseSpellOne");
+        player.Execute("wait 2");
+        shown = player.Execute("show");
+        Assert.DoesNotContain("Popup:", shown);
+        Assert.Contains("SpellText: Double gold for 4m 58.0s", shown);
+        Assert.Equal(2 * perSecond, GoldPerSecond, 6);
+        player.Execute("wait 60");
+        Assert.Contains("SpellText: Double gold for 3m 58.0s", player.Execute("show"));
+
+        player.Execute("wait 240");
+        Assert.DoesNotContain("SpellText", player.Execute("show"));
+        Assert.Equal(perSecond, GoldPerSecond, 6);
+    }
+
+    #endregion
+}
