@@ -82,7 +82,7 @@ public class OnlineServiceRefresher : MonoBehaviour
 
 
     #region Unity API
-    private void HandleInput()
+    private void Update()
     {
         ConsiderRefreshingServices();
     }
