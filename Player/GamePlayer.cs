@@ -33,7 +33,15 @@ namespace Player
             if (s_serverUrl == null)
             {
                 string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-                s_serverUrl = GameServerStandIn.GameServer.Start(string.IsNullOrEmpty(port) ? 0 : int.Parse(port), Application.persistentDataPath);
+                try
+                {
+                    s_serverUrl = GameServerStandIn.GameServer.Start(string.IsNullOrEmpty(port) ? 0 : int.Parse(port), Application.persistentDataPath);
+                }
+                catch (System.Net.HttpListenerException) when (!string.IsNullOrEmpty(port))
+                {
+                    // Another Player's server stand-in listens on that port: this profile plays against it
+                    s_serverUrl = "http://127.0.0.1:" + port;
+                }
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", s_serverUrl);
             }
         }

@@ -1,6 +1,6 @@
 // The PvP scenes, as their scene files hold them: the hub popup with its pages (main, offline, attacker picker,
-// banned, no event, server down) and its tabs (raiding, leaderboard, pay grades), each starting hidden; the
-// matchmaking popup.
+// banned, no event, server down) and its tabs (raiding, leaderboard, pay grades), each starting hidden, the raiding
+// tab showing the player's rank and name; the matchmaking, name entry and defence results popups.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -52,6 +52,40 @@ namespace Player
             OnDemandAnimator attackAnimator = Get<OnDemandAnimator>(raidingTab, "m_animator");
             DestroyFilled(attackAnimator, "m_animator");
             Set(attackAnimator, "m_animator", Animate(raidingTab.gameObject, "Attack"));
+
+            // The player's rank in the event and PvP name (tapping it opens the name entry) on the raiding tab
+            Transform raidingContainer = Get<Transform>(raidingTab, "m_contentContainer");
+            Engine.AddChild(raidingContainer.gameObject, "PlayerRank", typeof(PVPPlayerRankPopulator));
+            Engine.AddChild(raidingContainer.gameObject, "PlayerName", typeof(PVPPlayerNamePopulator));
+        }
+
+        // The parts of the other PvP popups' scenes
+        public static void Build(Popup popup)
+        {
+            switch (popup)
+            {
+                case PVPNameEntryPopup nameEntry:
+                    BuildNameEntry(nameEntry);
+                    break;
+                case DefenseResultsPopup defenseResults:
+                    BuildDefenseResults(defenseResults);
+                    break;
+            }
+        }
+
+        // The name entry popup: ending the edit of its name field submits the name
+        private static void BuildNameEntry(PVPNameEntryPopup popup)
+        {
+            UnityEngine.UI.InputField input = Get<UnityEngine.UI.InputField>(popup, "m_nameInput");
+            Get<UnityEngine.UI.InputField.SubmitEvent>(input, "m_OnEndEdit").AddListener(popup.HandleEndEdit);
+        }
+
+        // The defence results popup: each result row's player panels have their level emblems (blank art)
+        private static void BuildDefenseResults(DefenseResultsPopup popup)
+        {
+            PVPResultPopulator row = Get<PVPResultPopulator>(popup, "m_resultTemplate");
+            Set(Get<PVPResultPlayerPopulator>(row, "m_localPlayer"), "m_levelEmblems", BlankSprites(LevelEmblems));
+            Set(Get<PVPResultPlayerPopulator>(row, "m_remotePlayer"), "m_levelEmblems", BlankSprites(LevelEmblems));
         }
 
         // The matchmaking popup: its player level emblems (blank art)

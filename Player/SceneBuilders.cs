@@ -116,6 +116,7 @@ namespace Player
                 StoreScenes.BuildThankYou(root.GetComponent<ThankYouPopup>());
             }
             DailyScenes.BuildPopup(root.GetComponent<Popup>());
+            PvPScenes.Build(root.GetComponent<Popup>());
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.

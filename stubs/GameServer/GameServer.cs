@@ -1,4 +1,5 @@
-// Stand-in for the game's app server: answers the client's endpoints on 127.0.0.1 from its own small state.
+// Stand-in for the game's app server: answers the client's endpoints on 127.0.0.1 from its own small state, and the
+// PCubed stand-in's /pcubed/messages: the messages this server sends a user through PCubed.
 using System;
 using System.IO;
 using System.Net;
@@ -99,7 +100,7 @@ namespace GameServerStandIn
                     status = 403;
                     reply = Error("the dkc-rh hash does not match the request");
                 }
-                else if ((reply = path.StartsWith("/dkc/") ? state.Answer(path.Substring(4), args) : null) == null)
+                else if ((reply = path.StartsWith("/dkc/") ? state.Answer(path.Substring(4), args) : path.StartsWith("/pcubed/") ? state.Answer(path, args) : null) == null)
                 {
                     status = 404;
                     reply = Error("no endpoint " + path);

@@ -89,7 +89,10 @@ namespace GameServerStandIn
                     return new JsonObject { ["event_id"] = Ev().Id, ["rank"] = rank, ["tier"] = TierFor(rank).Number, ["score"] = GetStanding(player, Ev()).Score };
                 case "/event/reset_msgs":
                     player.RaidedCount = 0;
+                    player.Raided.Clear();
                     return new JsonObject { ["ok"] = true };
+                case "/pcubed/messages":
+                    return new JsonObject { ["messages"] = new JsonArray(player.Raided.Select(m => m.DeepClone()).ToArray()) };
                 case "/2/chest/open":
                     return new JsonObject { ["chest"] = ChestJson(player, true, cooldown) };
                 case "/store/seed":
@@ -132,7 +135,8 @@ namespace GameServerStandIn
         }
 
         // A raid's result: the attack score adds to the attacker's event score and today's, the defender counts a
-        // raid, and the attacker earns a star (a key) per room reached, as the results popup tells the player.
+        // raid and is sent its defence result, and the attacker earns a star (a key) per room reached, as the results
+        // popup tells the player.
         private JsonObject UpdateScore(Player player, Event ev, JsonObject args)
         {
             long score = Math.Max(0, Long(args, "score"));
@@ -146,18 +150,36 @@ namespace GameServerStandIn
             if (m_data.Players.TryGetValue(Long(args, "defender_id"), out defender) && defender != player)
             {
                 defender.RaidedCount++;
+                defender.Raided.Add(RaidedMessage(player, defender, args, score));
             }
             return new JsonObject { ["event_data"] = EventJson(player, ev, false), ["st"] = score };
         }
 
-        // Up to three opponents: the stored dungeons of other players closest in defence power to the attack, then bots.
+        // The "Raided" message the server sends the defender through PCubed (read there from /pcubed/messages): the
+        // attack's own values, and as the defence's score the rooms of the raided location that the attack did not reach.
+        private static JsonObject RaidedMessage(Player attacker, Player defender, JsonObject args, long score)
+        {
+            int location = (int)Long(args, "raid_location");
+            JsonArray locations = defender.Dungeon?["loc"] as JsonArray;
+            int rooms = locations != null && location < locations.Count && locations[location] is JsonArray levels ? levels.Count : 0;
+            JsonObject data = new JsonObject { ["title"] = "Raided", ["sender_id"] = attacker.Id, ["alias"] = attacker.Alias, ["score"] = Math.Max(0, rooms - score), ["attacker_power"] = Long(args, "power") };
+            foreach (string key in new[] { "attacker_level", "defender_power", "attackers_killed", "defenders_killed", "attackers_total", "defenders_total", "raid_location" })
+            {
+                data[key] = Long(args, key);
+            }
+            data["monster_id"] = Str(args, "monster_id");
+            return new JsonObject { ["guid"] = Guid.NewGuid().ToString(), ["type"] = 3, ["expiry"] = Now + 7 * Day, ["data"] = data };
+        }
+
+        // Up to three opponents: the stored dungeons of other players closest in defence power to the attack; bots where
+        // no other player has stored one.
         private JsonArray Opponents(Player player, Event ev, long attackPower)
         {
             List<Player> others = m_data.Players.Values.Where(p => p != player && p.Dungeon != null).OrderBy(p => Math.Abs(Long(p.Dungeon, "def_pow") - attackPower)).Take(3).ToList();
             others.ForEach(p => GetStanding(p, ev));
             List<Entry> ranking = Ranking(ev);
             List<JsonObject> matches = others.Select(p => EntryJson(ranking.Find(e => e.Player == p), ranking.FindIndex(e => e.Player == p) + 1)).ToList();
-            List<Entry> bots = ranking.Where(e => e.Player == null).OrderBy(e => m_random.Next()).Take(3 - matches.Count).ToList();
+            List<Entry> bots = ranking.Where(e => e.Player == null).OrderBy(e => m_random.Next()).Take(matches.Count > 0 ? 0 : 3).ToList();
             matches.AddRange(bots.Select(bot => EntryJson(bot, ranking.IndexOf(bot) + 1)));
             return new JsonArray(matches.Select(m => (JsonNode)m).ToArray());
         }
@@ -422,6 +444,7 @@ namespace GameServerStandIn
             public long StoreSeed;
             public long StoreExpiry;
             public int RaidedCount;
+            public List<JsonObject> Raided = new List<JsonObject>();
             public Dictionary<long, Standing> Standings = new Dictionary<long, Standing>();
         }
 

@@ -1,9 +1,12 @@
 // Stand-in for the PCubed server, in-process: accounts (with the messages each has read) kept in PlayerPrefs; the events
 // and the messages its operators send read from Events.json and Messages.json (src/Resources/PCubed, or the folder named
-// by the PCUBED_DATA_DIR setting) at each request; messages sent from code, ranks and receipts kept in memory.
+// by the PCUBED_DATA_DIR setting) at each request; the messages the game's app server sends a user asked of it
+// (GAME_SERVER_URL + /pcubed/messages); messages sent from code, ranks and receipts kept in memory.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
+using System.Text;
 using System.Text.Json;
 using MelriLor.PCubed.Bank;
 using MelriLor.PCubed.Services;
@@ -18,6 +21,7 @@ namespace MelriLor.PCubed.AppServer
         private const string AnonymousAuthType = "guid";
 
         private static readonly System.Random s_random = new System.Random();
+        private static readonly HttpClient s_http = new HttpClient();
         private static readonly List<Message> s_messages = new List<Message>();
         private static readonly Dictionary<(int, long), (long rank, long score)> s_ranks = new Dictionary<(int, long), (long, long)>();
         private static readonly List<Receipt> s_receipts = new List<Receipt>();
@@ -120,7 +124,7 @@ namespace MelriLor.PCubed.AppServer
             List<string> read = account != null ? account.Read : new List<string>();
             long now = Now;
             var result = new List<Message>();
-            foreach (Message message in AllMessages())
+            foreach (Message message in AllMessages(pcubedID))
             {
                 bool global = message.RecipientType == Message.MessageRecipientType.Global;
                 bool forUser = global || message.RecipientID == pcubedID;
@@ -134,7 +138,7 @@ namespace MelriLor.PCubed.AppServer
 
         internal static bool MarkRead(string guid, long pcubedID)
         {
-            Message message = AllMessages().Find(m => m.GUID == guid);
+            Message message = AllMessages(pcubedID).Find(m => m.GUID == guid);
             if (message == null || (message.RecipientType == Message.MessageRecipientType.User && message.RecipientID != pcubedID))
             {
                 return false;
@@ -182,7 +186,7 @@ namespace MelriLor.PCubed.AppServer
             s_devices[pcubedID] = deviceInformation;
         }
 
-        private static List<Message> AllMessages()
+        private static List<Message> AllMessages(long pcubedID)
         {
             var all = new List<Message>(s_messages);
             EventList events = LoadEvents();
@@ -196,7 +200,45 @@ namespace MelriLor.PCubed.AppServer
                 });
             }
             all.AddRange(OperatorMessages());
+            all.AddRange(AppServerMessages(pcubedID));
             return all;
+        }
+
+        // What the game's app server has sent this user (the raids on the user's dungeon), when there is one
+        private static List<Message> AppServerMessages(long pcubedID)
+        {
+            var messages = new List<Message>();
+            string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            if (string.IsNullOrEmpty(url))
+            {
+                return messages;
+            }
+            string json;
+            try
+            {
+                var body = new StringContent("{\"pcubed_id\":" + pcubedID + "}", Encoding.UTF8, "application/json");
+                json = s_http.PostAsync(url + "/pcubed/messages", body).Result.Content.ReadAsStringAsync().Result;
+            }
+            catch (AggregateException)
+            {
+                return messages;
+            }
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
+                if (!document.RootElement.TryGetProperty("messages", out JsonElement list))
+                {
+                    return messages;
+                }
+                foreach (JsonElement entry in list.EnumerateArray())
+                {
+                    messages.Add(new Message(entry.GetProperty("guid").GetString(), Message.MessageRecipientType.User, pcubedID, (Dictionary<string, object>)ToObject(entry.GetProperty("data")))
+                    {
+                        MessageType = (int)Int(entry, "type"),
+                        ExpiryTime = Int(entry, "expiry")
+                    });
+                }
+            }
+            return messages;
         }
 
         private static EventList LoadEvents()

@@ -56,7 +56,7 @@ namespace UnityEngine
             SceneBuilders[sceneName] = builder;
         }
 
-        /// <summary>Empties every scene and resets the clock; for a fresh start in the same process.</summary>
+        /// <summary>Empties every scene, resets the clock and reads the data folder setting again; for a fresh start in the same process.</summary>
         public static void Reset()
         {
             foreach (SceneData scene in LoadedScenes.ToArray())
@@ -79,6 +79,7 @@ namespace UnityEngine
             LoadedScenes.Add(ActiveSceneData);
             Time.Reset();
             Input.Reset();
+            Application.ResetPaths();
             QuitRequested = false;
         }
 
@@ -380,6 +381,7 @@ namespace UnityEngine
                 }
             }
             QuitRequested = true;
+            Application.ResetPaths();
         }
 
         /// <summary>Presses a device key (the Android back button is Escape) for the next frame.</summary>

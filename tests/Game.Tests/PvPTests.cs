@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The PvP hub, defence and leaderboard event jobs, played as the Player plays them.
+public class PvPTests : IDisposable
+{
+    private static readonly string s_firstProfile = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+
+    private static GamePlayer NewGame()
+    {
+        Wipe();
+        return Boot();
+    }
+
+    public void Dispose()
+    {
+        Wipe();
+        UseProfile(s_firstProfile);
+    }
+
+    private static void Wipe()
+    {
+        Application.Quit();
+        PlayerPrefs.DeleteAll();
+        string cloud = Path.Combine(Application.persistentDataPath, "cloud");
+        if (Directory.Exists(cloud))
+        {
+            Directory.Delete(cloud, true);
+        }
+    }
+
+    private static GamePlayer Boot()
+    {
+        var player = new GamePlayer();
+        player.Start();
+        return player;
+    }
+
+    private static void Run(GamePlayer player, params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            player.Execute(command);
+            player.Execute("wait 3");
+        }
+    }
+
+    // Five minutes of play since the last online refresh (its time put in the past; the device clock is not changed)
+    private static void FiveMinutesLater(GamePlayer player)
+    {
+        OnlineServiceRefresher refresher = ManagerCollection.Get<OnlineServiceManager>().Refresher;
+        typeof(OnlineServiceRefresher).GetField("m_lastRefreshTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(refresher, refresher.LastRefreshTime - TimeSpan.FromMinutes(5));
+        player.Execute("wait 5");
+    }
+
+    // Another profile's data folder, as another process would have it (the cloud save platform is found again)
+    private static void UseProfile(string dataFolder)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
+        MelriLor.CloudSave.CloudSaveManager.Shutdown();
+    }
+
+    // A new profile with its first room, PvP open (as the first raid's tutorial opens it) and an imp to raid with
+    private static GamePlayer NewPvPProfile(string dataFolder)
+    {
+        UseProfile(dataFolder);
+        GamePlayer player = NewGame();
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.PvPRaids);
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.RaidedMessages);
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        player.Execute("wait 5");
+        return player;
+    }
+
+    // Job 3 of the hub issue: the defender's changed setup is met by the next attack, whose result the defender sees at its next start
+    [Fact]
+    public void ARaidOnAnotherProfilesDungeonIsThatProfilesDefenceResultAtItsNextStart()
+    {
+        string defenderFolder = s_firstProfile + "-defender";
+        GamePlayer player = NewPvPProfile(defenderFolder);
+        // The defence setup screen: the imp defends the first room, and Done sends the dungeon to the server
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._DefenceButtonClicked", "press RoomUIPurchasedState.StartDefenderSelection",
+            "press DefenderSelectItem.OnClicked", "press CollectableInfoPopup.SelectPressed", "press PVPDefenseSetupUI.DoneClicked");
+        long defenderId = ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.PCubedID;
+        int rooms = ManagerCollection.Get<Clicker.Core.CurrencyGeneratorManager>().GetCurrencyGeneratorGroup(0).Generators.Count;
+        player.Execute("quit");
+
+        player = NewPvPProfile(s_firstProfile + "-attacker");
+        long attackerId = ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.PCubedID;
+        // Past the tutorial's intro bots
+        ManagerCollection.Get<OnlineServiceManager>().AttackRaidManager.SkipBots();
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked");
+        string matchup = player.Execute("show");
+        Assert.Contains("m_opponentNameText: Keeper " + defenderId, matchup);
+        Assert.Contains("m_opponentPowerLevelText: <img=power_level/> 10", matchup);
+        Run(player, "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
+        Run(player, "press AttackResultsPopup.OkayButtonPressed");
+        int attackScore = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
+        player.Execute("quit");
+
+        UseProfile(defenderFolder);
+        player = Boot();
+        FiveMinutesLater(player);
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._CollectDefenseResultsClicked");
+        string screen = player.Execute("show");
+        Assert.Contains("Popup: PvPDefenseResults", screen);
+        Assert.Contains("m_nameText: Keeper " + attackerId + "\nm_powerLevelText: <img=power_level/> 10\nm_scoreText: " + attackScore, screen);
+        Assert.Contains("m_totalKeysText: +<img=attack_key/>" + (rooms - attackScore), screen);
+
+        // Collecting earns the defence's keys once
+        Run(player, "press DefenseResultsPopup._Collect");
+        Assert.Contains("Popup: PvPHub", player.Execute("show"));
+        Assert.Equal(rooms - attackScore, ManagerCollection.Get<StarManager>().AttackStarWallet.Value);
+        FiveMinutesLater(player);
+        Assert.Empty(ManagerCollection.Get<LeaderboardEventManager>().UnreadDefenseResults);
+        Assert.Equal(rooms - attackScore, ManagerCollection.Get<StarManager>().AttackStarWallet.Value);
+    }
+}
