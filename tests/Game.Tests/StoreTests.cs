@@ -165,4 +165,23 @@ public class StoreTests : IDisposable
         Assert.Empty(Offers.GetTodaysOffers());
         Assert.DoesNotContain("OfferIconTimeLeft", player.Execute("show"));
     }
+
+    [Fact]
+    public void TheOfferwallOpensFromTheStoreAndCompletedOffersAreCreditedAsGems()
+    {
+        GamePlayer player = OpenStore();
+        player.Execute("press StorePopup.ShowOfferwall");
+        player.Execute("wait 3");
+        Assert.True(MelriLor.Advertising.Advertising.OfferwallOpen);
+
+        // Offers completed meanwhile are credited when the store next asks for them, through the player's inbox
+        MelriLor.Advertising.Advertising.TestCompleteOffers(30);
+        player.Execute("back");
+        player.Execute("wait 1");
+        player.Execute("press TopBar.OnHardCurrencyClicked");
+        player.Execute("wait 2");
+        ManagerCollection.Get<OnlineServiceManager>().RefreshServicesImmediately();
+        player.Execute("wait 5");
+        Assert.Equal(30, Gems.Value);
+    }
 }
