@@ -128,6 +128,9 @@ public class DebugMenuTests : IDisposable
         Assert.Equal(3, card.Level);
         Assert.True(card.DeterminePowerLevel() > power);
         Assert.StartsWith("3 / ", Shown(player, "m_levelText"));
+        Type(player, 1, "x");
+        player.Execute("press DebugSpellCardsScreen.PromoteSpellCard");
+        Assert.Equal(3, card.Level);
     }
 
     [Fact]
