@@ -154,18 +154,36 @@ public class DebugMenuTests : IDisposable
     public void TheDailyLoginScreenResetsAClaimedCalendarSoItCanBeClaimedAgain()
     {
         GamePlayer player = NewGame();
-        DailyLoginManager daily = ManagerCollection.Get<DailyLoginManager>();
-        OpenMenu(player, DailyLogin);
-        player.Execute("press DebugDailyLoginScreen.ClaimReward");
+        DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
+        for (int i = 0; i < 2; i++)
+        {
+            SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency).Add(1000, EconomyTracking.Context.Debug);
+            player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+            player.Execute("wait 1");
+        }
+        player.Execute("press BottomBar.OnDailyLoginClicked");
         player.Execute("wait 1");
-        Assert.Equal(1, daily.NextRewardIndex);
-        Assert.True(daily.NextRewardRemainingTime > 0.0);
+        player.Execute("press DailyLoginItem.ClaimButtonPressed");
+        player.Execute("wait 1");
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 1");
+        player.Execute("press DailyLoginPopup._Close");
+        player.Execute("wait 1");
+        Assert.Equal(1, calendar.NextRewardIndex);
+        Assert.DoesNotContain("Exclamation: !", player.Execute("show"));
 
         OpenMenu(player, DailyLogin);
         player.Execute("press DebugDailyLoginScreen.ResetDailyLogin");
         player.Execute("wait 1");
+        player.Execute("press DebugMenuPopup.Close");
 
-        Assert.Equal(0, daily.NextRewardIndex);
-        Assert.True(daily.NextRewardRemainingTime <= 0.0);
+        Assert.Contains("Exclamation: !", player.Execute("show"));
+        player.Execute("press BottomBar.OnDailyLoginClicked");
+        player.Execute("wait 1");
+        Assert.Contains("DayNumber: Day 1\nRewardCount: 1\nType: Common Monster\nLabel: Claim\n", player.Execute("show"));
+        player.Execute("press DailyLoginItem.ClaimButtonPressed");
+        player.Execute("wait 1");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Assert.Equal(1, calendar.NextRewardIndex);
     }
 }
