@@ -191,4 +191,106 @@ public class UnitTests : IDisposable
         Assert.True(Imp.IsAlive());
         Assert.Equal(Imp.MaxHealth, Imp.Health);
     }
+
+    // Taps the Lair's raiders down as they come, until the audit is over
+    private static void DefendByTapping(GamePlayer player, Raid audit)
+    {
+        for (int i = 0; i < 3000 && RaidManager.IsActive(audit); i++)
+        {
+            player.Execute("press RoomUI.OnRoomTapped 0");
+            player.Execute("wait 0.1");
+        }
+    }
+
+    [Fact]
+    public void AuditsStartOnTheirTimerAreDefendedOrRaidedTheSummarySaysWhichAndTheNextStartGoesOnToTheNextAudit()
+    {
+        GamePlayer player = NewGame(4);
+        // The Lair bought up at MAX, for taps that count
+        for (int i = 0; i < 3; i++)
+        {
+            player.Execute("press MultiplierButton._ToggleMultiplier");
+        }
+        player.Execute("press RoomUIPurchasedState.OnBuyButton 0");
+        WaitUntil(player, () => Raids.IsInRaid(), 300);
+        var audit = (Audit)Raids.GetCurrentRaid();
+        Assert.Equal("dungeon_raid_1", audit.Definition.ID);
+        DefendByTapping(player, audit);
+        player.Execute("wait 2");
+        string shown = player.Execute("show");
+        Assert.Contains("Popup: RaidSummary", shown);
+        Assert.True(shown.Contains("m_titleText: Audit defended!\nm_raidersDefeatedText: 2/2"), shown);
+        // Its chest: the first one gives an imp
+        player.Execute("press RaidSummaryScreen.ContinuePressed");
+        player.Execute("wait 2");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Assert.True(Imp.IsOwned);
+        player.Execute("press ChestOpenScreen._Close");
+
+        // The next start goes on with the next audit; tapped on its timer, it starts at once
+        player.Execute("quit");
+        player = Boot();
+        player.Execute("wait 1");
+        audit = StartAudit(player);
+        Assert.Equal("dungeon_raid_2", audit.Definition.ID);
+        // Nobody stops its raiders: they get through with gold
+        double gold = Wallet(Currency.SoftCurrency).Value;
+        WaitUntil(player, () => !RaidManager.IsActive(audit), 300);
+        player.Execute("wait 2");
+        Assert.True(audit.CurrencyLost > 0);
+        shown = player.Execute("show");
+        Assert.True(shown.Contains("m_titleText: The auditors got through!") && shown.Contains("m_currencyLostText: -<img=soft/>" + audit.CurrencyLost.CurrencyToString(2)), shown);
+    }
+
+    // The health of the first raider walking into the Lair
+    private static Raider RaiderInLair(GamePlayer player, Raid audit)
+    {
+        Raider raider = null;
+        WaitUntil(player, () => (raider = audit.RaidingParty.AliveRaiders.FirstOrDefault(r => r.RoomIndex == 0)) != null, 60);
+        return raider;
+    }
+
+    [Fact]
+    public void TappingARoomDuringAnAuditHurtsItsRaiderByTheRoomsTapDamage()
+    {
+        GamePlayer player = NewGame(4);
+        player.Execute("press RoomUI.OnRoomTapped 0");
+        Assert.Null(Raids.GetCurrentRaid());
+
+        Audit audit = StartAudit(player);
+        Raider raider = RaiderInLair(player, audit);
+        int health = raider.Health;
+        player.Execute("press RoomUI.OnRoomTapped 0");
+        int tap = ManagerCollection.Get<TapDamageManager>().CalculateTapDamage(0, 0);
+        Assert.True(tap > 0);
+        Assert.Equal(health - tap, raider.Health);
+    }
+
+    [Fact]
+    public void AutoTapSpendsPoisonOrGemsAndHurtsTheRaidersEverySecondUntilTheAuditEnds()
+    {
+        GamePlayer player = NewGame(4);
+        Wallet poison = Wallet(Currency.PoisonCurrency);
+        poison.Add(2, EconomyTracking.Context.Debug);
+        Audit audit = StartAudit(player);
+        Raider raider = RaiderInLair(player, audit);
+        player.Execute("press AutoTapBtn.OnClick");
+        Assert.Equal(1, poison.Value);
+        Assert.True(ManagerCollection.Get<AutoTapManager>().IsActive);
+        // Poison rain: a tap's damage each second, with nobody tapping
+        int health = raider.Health;
+        player.Execute("wait 1");
+        Assert.True(raider.Health < health);
+        WaitUntil(player, () => !RaidManager.IsActive(audit), 300);
+        CloseRaidSummary(player);
+        Assert.False(ManagerCollection.Get<AutoTapManager>().IsActive);
+
+        // No poison left: gems buy it
+        poison.Spend(1, EconomyTracking.Context.Debug);
+        Wallet(Currency.PremiumCurrency).Add(10, EconomyTracking.Context.Debug);
+        audit = StartAudit(player);
+        player.Execute("press AutoTapBtn.OnClick");
+        Assert.Equal(0, Wallet(Currency.PremiumCurrency).Value);
+        Assert.True(ManagerCollection.Get<AutoTapManager>().IsActive);
+    }
 }
