@@ -192,6 +192,12 @@ public class UnitTests : IDisposable
         Assert.Equal(Imp.MaxHealth, Imp.Health);
     }
 
+    private static int OwnedUnits()
+    {
+        return ManagerCollection.Get<CharacterManager>().Defenders.Count(d => d.IsOwned) + ManagerCollection.Get<TrapManager>().Traps.Count(t => t.IsOwned)
+            + ManagerCollection.Get<SpellCardManager>().SpellCards.Count(c => c.IsOwned);
+    }
+
     // Taps the Lair's raiders down as they come, until the audit is over
     private static void DefendByTapping(GamePlayer player, Raid audit)
     {
@@ -220,11 +226,12 @@ public class UnitTests : IDisposable
         string shown = player.Execute("show");
         Assert.Contains("Popup: RaidSummary", shown);
         Assert.True(shown.Contains("m_titleText: Audit defended!\nm_raidersDefeatedText: 2/2"), shown);
-        // Its chest: the first one gives an imp
+        // Its chest gives the first units
+        Assert.Equal(0, OwnedUnits());
         player.Execute("press RaidSummaryScreen.ContinuePressed");
         player.Execute("wait 2");
         Assert.Contains("Popup: ChestSummary", player.Execute("show"));
-        Assert.True(Imp.IsOwned);
+        Assert.True(OwnedUnits() > 0);
         player.Execute("press ChestOpenScreen._Close");
 
         // The next start goes on with the next audit; tapped on its timer, it starts at once
