@@ -453,6 +453,11 @@ namespace Player
         {
             UnityEngine.Object value = Get<UnityEngine.Object>(target, name);
             GameObject go = value as GameObject ?? (value as Component)?.gameObject;
+            // A field that refers to the object holding it (or a parent) keeps that object
+            for (Transform t = (target as Component)?.transform; t != null && go != null; t = t.parent)
+            {
+                go = t == go.transform ? null : go;
+            }
             if (go != null)
             {
                 go.transform.SetParent(null, false);

@@ -39,8 +39,6 @@ namespace Player
             PVPTabContent pickerPage = pages.Find(p => p.Type == PVPHubPopupNew.PageType.AttackerPicker).Content;
             Transform pickerContainer = Get<Transform>(pickerPage, "m_contentContainer");
             RaiderPicker picker = Engine.AddChild(pickerContainer.gameObject, "RaiderPicker", typeof(RaiderPicker)).GetComponent<RaiderPicker>();
-            DestroyFilled(picker, "m_pvpHub");
-            Set(picker, "m_pvpHub", hub);
             Set(picker, "m_slots", Slots<RaiderPickerSlot>(picker.gameObject, "RaiderSlot", RaiderSlots));
             Set(picker, "m_spellCardSlots", Slots<SpellCardPickerSlot>(picker.gameObject, "SpellCardSlot", SpellCardSlots));
             Set(picker, "m_tabs", new List<TabGroup> { TabGroup(picker.gameObject, TabState.Staff), TabGroup(picker.gameObject, TabState.Spells) });

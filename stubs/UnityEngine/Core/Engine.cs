@@ -187,13 +187,35 @@ namespace UnityEngine
                         field.SetValue(c, data);
                         continue;
                     }
-                    Object value = MakeFieldValue(go, field.FieldType, field.Name, depth);
+                    Object value = SceneObject(c, field.FieldType, field.Name) ?? MakeFieldValue(go, field.FieldType, field.Name, depth);
                     if (value != null)
                     {
                         field.SetValue(c, value);
                     }
                 }
             }
+        }
+
+        // A field of one of the game's own component types refers to the object of that type that holds it (on its
+        // object or a parent), as in a scene file, not to a new copy.
+        private static Component SceneObject(Component owner, Type type, string name)
+        {
+            if (!typeof(MonoBehaviour).IsAssignableFrom(type) || type.Assembly == typeof(MonoBehaviour).Assembly
+                || name.IndexOf("Prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.IndexOf("Template", StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                return null;
+            }
+            for (Transform t = owner.transform; t != null; t = t.parent)
+            {
+                foreach (Component candidate in t.gameObject.Components)
+                {
+                    if (candidate != owner && type.IsInstanceOfType(candidate))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+            return null;
         }
 
         private static object MakeEmptyData(Type type)
