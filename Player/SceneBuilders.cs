@@ -90,6 +90,7 @@ namespace Player
             if (popupClass == typeof(PVPHubPopupNew))
             {
                 PvPScenes.BuildHub(root.GetComponent<PVPHubPopupNew>());
+                ChestScenes.BuildKeyChest(root.GetComponentInChildren<PVPHubRaidingTab>(true));
             }
             if (popupClass == typeof(DebugMenuPopup))
             {
@@ -117,6 +118,14 @@ namespace Player
             }
             DailyScenes.BuildPopup(root.GetComponent<Popup>());
             PvPScenes.Build(root.GetComponent<Popup>());
+            if (popupClass == typeof(ChestOpenScreen))
+            {
+                ChestScenes.BuildSummary(root.GetComponent<ChestOpenScreen>());
+            }
+            if (popupClass == typeof(ChestInfoPopup))
+            {
+                ChestScenes.BuildInfo(root.GetComponent<ChestInfoPopup>());
+            }
         }
 
         // The scene transition manager's lists of screens and popups, as set in its prefab.

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -26,16 +27,22 @@ public class EnergyBonusPopup : Popup
         Chest chest = energy.HasCollectedBonus ? null : ManagerCollection.Get<ChestManager>().MakeChest(energy.BonusChestId);
         energy.MarkBonusCollected();
 
-        CloseNow();
-
-        if (chest != null)
-        {
-            ManagerCollection.Get<ChestRewardManager>().ObtainChest(chest, EconomyTracking.Context.PvP_Event);
-        }
-        else
+        if (chest == null)
         {
             DKCLog.Warning("EnergyBonusPopup: no bonus chest to give ('{0}')", energy.BonusChestId);
         }
+        StartCoroutine(CollectRoutine(chest));
+    }
+
+    // The chest's summary shows over this popup, which closes once the summary has: whoever waits for this popup to
+    // close (the PvP flow, before it returns to the hub) waits for the summary too
+    private IEnumerator CollectRoutine(Chest chest)
+    {
+        if (chest != null)
+        {
+            yield return StartCoroutine(ManagerCollection.Get<ChestRewardManager>().ObtainChestRoutine(chest, EconomyTracking.Context.PvP_Event));
+        }
+        CloseNow();
     }
 
     /// <summary>The back button collects too, so the bonus is not lost.</summary>

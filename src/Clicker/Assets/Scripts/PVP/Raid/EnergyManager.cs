@@ -85,6 +85,8 @@ public class EnergyManager : MonoBehaviour, IProfileDelegate
         }
 
         m_keysEarned = Mathf.Clamp(m_keysEarned + keys, 0, m_maxKeys);
+        // The keys earned go to the raid key wallet, which key chests cost
+        SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency).Add(keys, EconomyTracking.Context.PvP_Attack);
     }
 
     public void ParseEnergyRequest(Request request)
