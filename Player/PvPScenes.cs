@@ -35,6 +35,22 @@ namespace Player
             };
             Set(hub, "m_tabs", tabs);
 
+            // A pay grade row: each daily reward currency's amount inside its container, and the final chest's collectables by rarity
+            PrizeTierPopulator prizeTier = Get<PrizeTierPopulator>(tabs[2].Content, "m_prizeTierTemplate");
+            foreach (string currency in new[] { "m_softCurrenct", "m_premCurrenct", "m_keysCurrenct", "m_poisonCurrenct" })
+            {
+                Get<Component>(prizeTier, currency + "Text").transform.SetParent(Get<GameObject>(prizeTier, currency + "Container").transform, false);
+            }
+            var rarities = new List<MonsterChestRarity>();
+            foreach (Rarity rarity in new[] { Rarity.Common, Rarity.Rare, Rarity.Epic })
+            {
+                MonsterChestRarity row = Engine.AddChild(prizeTier.gameObject, rarity + "Count", typeof(MonsterChestRarity)).GetComponent<MonsterChestRarity>();
+                Set(row, "m_rarity", rarity);
+                Rename(Get<Component>(row, "m_countText"), rarity + "CountText");
+                rarities.Add(row);
+            }
+            Set(prizeTier, "m_rarities", rarities.ToArray());
+
             // The attacker picker page holds the raider picker that the raiding tab hands the picked monsters from
             PVPTabContent pickerPage = pages.Find(p => p.Type == PVPHubPopupNew.PageType.AttackerPicker).Content;
             Transform pickerContainer = Get<Transform>(pickerPage, "m_contentContainer");
@@ -113,7 +129,17 @@ namespace Player
         private static PVPTabContent Content(GameObject root, string name, Type type)
         {
             var content = (PVPTabContent)Engine.AddChild(root, name, type).GetComponent(type);
-            Get<Transform>(content, "m_contentContainer").gameObject.SetActive(false);
+            Transform container = Get<Transform>(content, "m_contentContainer");
+            // What the page or tab shows lies in its container, shown and hidden with it
+            for (int i = content.transform.childCount - 1; i >= 0; i--)
+            {
+                Transform child = content.transform.GetChild(i);
+                if (child != container)
+                {
+                    child.SetParent(container, false);
+                }
+            }
+            container.gameObject.SetActive(false);
             return content;
         }
 

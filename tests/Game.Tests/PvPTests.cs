@@ -121,4 +121,42 @@ public class PvPTests : IDisposable
         Assert.Empty(ManagerCollection.Get<LeaderboardEventManager>().UnreadDefenseResults);
         Assert.Equal(rooms - attackScore, ManagerCollection.Get<StarManager>().AttackStarWallet.Value);
     }
+
+    // Job 1 of the hub issue: the player's rank, the pay grades with their rewards, and the PvP name typed (an empty one refused)
+    [Fact]
+    public void TheHubShowsTheRankAndPayGradesAndTakesATypedName()
+    {
+        GamePlayer player = NewPvPProfile(s_firstProfile);
+        Run(player, "press BottomBar.OnPvPHubClicked");
+        // The rank the server gives, and its tier's name and ranks; no PvP name yet
+        int rank = ManagerCollection.Get<LeaderboardEventManager>().UserScore.rank;
+        Assert.True(rank > 0);
+        Assert.Contains("m_rankNumberText: #" + rank + "\nm_rankNameAndRangeText: Tier ", player.Execute("show"));
+        Assert.Contains("m_nameText: Keeper\n", player.Execute("show"));
+
+        Run(player, "press PVPHubPopupNew._TabPressed(2)");
+        string screen = player.Execute("show");
+        Assert.DoesNotContain("m_rankNumberText", screen);
+        Assert.Contains("m_prizeTierRankText: #" + rank, screen);
+        for (int tier = 1; tier <= 4; tier++)
+        {
+            ChestDefinition daily = ManagerCollection.Get<ChestManager>().GetChestDefinition("LeaderboardDailyChestTier" + tier);
+            RewardDefinition reward = ManagerCollection.Get<RewardManager>().FindReward(daily.RewardID);
+            Assert.Contains("m_tierNameText: Tier " + tier + "\nm_tierText: #", screen);
+            Assert.Contains("m_keysCurrenctText: " + reward.RaidKeysCurrencyMin, screen);
+        }
+        // The final chests' collectables by rarity
+        Assert.Contains("RareCountText: x", screen);
+
+        Run(player, "press PVPHubPopupNew._TabPressed(0)", "press PVPPlayerNamePopulator.OnNameClicked");
+        Assert.Contains("Popup: PVPNameEntry", player.Execute("show"));
+        Run(player, "type Dungeon Lord");
+        Assert.Contains("Popup: PvPHub", player.Execute("show"));
+        Assert.Contains("m_nameText: DUNGEON LORD", player.Execute("show"));
+        Assert.Equal("DUNGEON LORD", ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.Alias);
+
+        Run(player, "press PVPPlayerNamePopulator.OnNameClicked", "type");
+        Assert.Contains("Popup: PVPNameEntry", player.Execute("show"));
+        Assert.Equal("DUNGEON LORD", ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.Alias);
+    }
 }
