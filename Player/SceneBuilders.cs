@@ -96,6 +96,7 @@ namespace Player
             {
                 DebugScenes.BuildMenu(root.GetComponent<DebugMenuPopup>());
             }
+            PrestigeScenes.Build(root.GetComponent<Popup>());
             if (popupClass == typeof(PVPMatchmakingPopup))
             {
                 PvPScenes.BuildMatchmaking(root.GetComponent<PVPMatchmakingPopup>());

@@ -1,4 +1,5 @@
 using System;
+using Clicker.Core;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -6,6 +7,12 @@ using Xunit;
 // Prestige and relics, played as the Player plays them: each test starts a new profile and boots the game.
 public class PrestigeTests : IDisposable
 {
+    private static Wallet Gold => SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency);
+
+    private static Wallet DungeonDollars => SingletonInstance<Profile>.Instance.GetWallet(Currency.PrestigeCurrency);
+
+    private static PrestigeMenuScreen Menu => ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PrestigeMenuScreen>();
+
     private static GamePlayer NewGame()
     {
         Wipe();
@@ -38,5 +45,88 @@ public class PrestigeTests : IDisposable
         player.Execute("press BottomBar.OnPrestigeClicked");
         player.Execute("wait 1");
         Assert.Single(Engine.FindAll<PrestigeMenuScreen>());
+    }
+
+    // The first location's six rooms bought earn one dungeon dollar
+    private static void BuyAllRooms(GamePlayer player)
+    {
+        Gold.Add(2000000, EconomyTracking.Context.Debug);
+        for (int i = 0; i < 6; i++)
+        {
+            player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        }
+        Assert.Equal(6, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
+    }
+
+    private static void OpenPrestige(GamePlayer player)
+    {
+        player.Execute("press BottomBar.OnPrestigeClicked");
+        Assert.True(Engine.RunUntil(() => Menu != null, 5f));
+    }
+
+    [Fact]
+    public void PrestigeOnceTheEntryHasPlayedResetsGoldAndRoomsAndGrantsDungeonDollars()
+    {
+        GamePlayer player = NewGame();
+        BuyAllRooms(player);
+        OpenPrestige(player);
+
+        // Before its entry animation has played the menu takes no presses
+        Assert.Equal(PrestigeMenuScreen.State.Entry, Menu.CurrentState);
+        player.Execute("press PrestigeMenuScreen.Prestige");
+        player.Execute("press PrestigeMenuScreen.ConfirmPrestige");
+        Assert.Equal(0, DungeonDollars.Value);
+        Assert.Equal(6, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
+
+        player.Execute("press PrestigeMenuScreen.Prestige");
+        player.Execute("wait 1");
+        Assert.Equal(PrestigeMenuScreen.State.Confirm, Menu.CurrentState);
+        player.Execute("press PrestigeMenuScreen.ConfirmPrestige");
+        player.Execute("wait 1");
+
+        Assert.Equal(1, DungeonDollars.Value);
+        Assert.Equal(Profile.DefaultSoftCurrency, Gold.Value);
+        Assert.Equal(0, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
+        Assert.Equal(PrestigeMenuScreen.State.Completed, Menu.CurrentState);
+        player.Execute("back");
+        player.Execute("wait 1");
+        Assert.Null(Menu);
+    }
+
+    [Fact]
+    public void ConjuringARelicSpendsDungeonDollarsLevellingItSpendsMoreAndRaisesItsBonusAndRelicsSurviveARestart()
+    {
+        GamePlayer player = NewGame();
+        DungeonDollars.Add(3, EconomyTracking.Context.Debug);
+        OpenPrestige(player);
+        player.Execute("wait 1");
+
+        player.Execute("press PrestigeMenuScreen.OpenConjure");
+        player.Execute("press PrestigeMenuScreen.OpenConjureNewArtifact");
+        Assert.True(Engine.RunUntil(() => ManagerCollection.Get<SceneTransitionManager>().CurrentPopupOrSectionType == PopupType.ArtifactConjured, 5f));
+        Assert.Equal(2, DungeonDollars.Value);
+        Artifact relic = Assert.Single(ManagerCollection.Get<ArtifactManager>().OwnedArtifacts);
+        Assert.Equal(1, relic.Level);
+        // Once its opening has played, back closes the conjured popup
+        player.Execute("wait 1");
+        player.Execute("back");
+        player.Execute("wait 1");
+        Assert.Equal(PopupType.Prestige, ManagerCollection.Get<SceneTransitionManager>().CurrentPopupOrSectionType);
+
+        player.Execute("press ArtifactSelectItem.ArtifactPressed");
+        string before = player.Execute("show");
+        float power = relic.DeterminePowerLevel();
+        player.Execute("press ArtifactItemView.LevelUpPressed");
+        Assert.Equal(0, DungeonDollars.Value);
+        Assert.Equal(2, relic.Level);
+        Assert.True(relic.DeterminePowerLevel() > power);
+        Assert.NotEqual(before, player.Execute("show"));
+
+        player.Execute("quit");
+        player = new GamePlayer();
+        player.Start();
+        relic = Assert.Single(ManagerCollection.Get<ArtifactManager>().OwnedArtifacts);
+        Assert.Equal(2, relic.Level);
+        Assert.Equal(0, DungeonDollars.Value);
     }
 }

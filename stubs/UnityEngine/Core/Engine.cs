@@ -281,6 +281,8 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             WaitForRequests();
+            // A state entered during this frame exits on the next one
+            Action[] stateExits = s_stateExits.ToArray();
 
             foreach (Action load in PendingLoads.ToArray())
             {
@@ -303,7 +305,7 @@ namespace UnityEngine
                     mb.Call("Update");
                 }
             }
-            foreach (Action exit in s_stateExits.ToArray())
+            foreach (Action exit in stateExits)
             {
                 s_stateExits.Remove(exit);
                 exit();
