@@ -40,6 +40,7 @@ namespace Player
         {
             { PopupType.Store, typeof(StorePopup) }, { PopupType.PvPHub, typeof(PVPHubPopupNew) },
             { PopupType.Prestige, typeof(PrestigeMenuScreen) }, { PopupType.Settings, typeof(SettingsPopup) },
+            { PopupType.RateGame, typeof(RateGamePopup) }, { PopupType.EnableNotifications, typeof(EnableNotificationsPopup) },
             { PopupType.DailyRewards, typeof(DailyRewardsPopup) }, { PopupType.DefenderSelect, typeof(DefenderSelection) },
             { PopupType.ArtifactConjured, typeof(ArtifactConjuredPopup) }, { PopupType.ChestInfo, typeof(ChestInfoPopup) },
             { PopupType.ChestSummary, typeof(ChestOpenScreen) }, { PopupType.CloudConflict, typeof(CloudConflictPopup) },
@@ -87,6 +88,7 @@ namespace Player
         {
             GameObject root = Engine.Place(popupClass.Name, null, typeof(Canvas), popupClass);
             SetField(root.GetComponent<Popup>(), "m_popAnimator", null);
+            SettingsScenes.Build(root);
             if (popupClass == typeof(PVPHubPopupNew))
             {
                 PvPScenes.BuildHub(root.GetComponent<PVPHubPopupNew>());
@@ -185,6 +187,7 @@ namespace Player
                 {
                     ConfigureEnvironmentSounds(prefab.GetComponent<AudioManager>());
                 }
+                SettingsScenes.ConfigureManager(prefab);
                 AssignDataAssets(prefab);
                 if (type == typeof(SpellVisualsManager))
                 {

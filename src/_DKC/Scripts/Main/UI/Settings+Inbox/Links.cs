@@ -7,6 +7,7 @@ public static class Links
 {
     private const string c_customerSupportUrl = "http://links.example/dkc/support";
     private const string c_moreGamesUrl = "http://links.example/dkc/moregames";
+    private const string c_rateGameUrl = "http://links.example/dkc/rate";
 
     /// <summary>The support page, with the build's details as query arguments that callers append to.</summary>
     public static string CustomerSupport()
@@ -17,5 +18,11 @@ public static class Links
     public static string MoreGames()
     {
         return string.Format("{0}?platform={1}", c_moreGamesUrl, Application.platform);
+    }
+
+    /// <summary>The game's page in the platform's store, where it is rated.</summary>
+    public static string RateGame()
+    {
+        return string.Format("{0}?platform={1}", c_rateGameUrl, Application.platform);
     }
 }
