@@ -195,6 +195,7 @@ namespace Player
                 }
                 prefabs.Add(prefab);
             }
+            SettingsScenes.PlaceSplash();
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
         }

@@ -23,6 +23,15 @@ namespace Player
             }
         }
 
+        // The boot scene's splash screen: the public service announcement that only the restrictions that ask for it show
+        public static void PlaceSplash()
+        {
+            ChinesePsa psa = Engine.Place("Splash", null, typeof(Canvas), typeof(ChinesePsa)).GetComponent<ChinesePsa>();
+            Text text = Rename(Get<Text>(psa, "m_text"), "PsaText");
+            text.text = "抵制不良游戏，拒绝盗版游戏。注意自我保护，谨防受骗上当。适度游戏益脑，沉迷游戏伤身。合理安排时间，享受健康生活。";
+            text.gameObject.SetActive(false);
+        }
+
         // The scenes of this file, each by the popup class it holds
         public static void Build(GameObject root)
         {
