@@ -147,7 +147,9 @@ public class DebugMenuTests : IDisposable
 
         Assert.False(MenuOpen);
         Assert.Equal(300.0, SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency).Value);
-        Assert.StartsWith("Popup: ChestSummary", player.Execute("show"));
+        string shown = player.Execute("show");
+        Assert.StartsWith("Popup: ChestSummary", shown);
+        Assert.Contains("m_premiumCurrencyText: +<img=premium/>300\n", shown);
     }
 
     [Fact]
