@@ -1,5 +1,7 @@
 // Stand-in for the app store client: catalogue from a shipped file; every purchase answers unpaid (PurchaseFailed "PaymentDeclined").
 // Only a test's own call may make purchases pay: StoreManager.TestPaymentsSucceed (default false); nothing in the game or the Player sets it.
+// As an app store does, it keeps a paid purchase that the game has not finished (on the device: PlayerPrefs) and hands
+// it to the game again when the catalogue is next updated, at the game's next start.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,6 +12,7 @@ namespace MelriLor.Store
     {
         public const string PaymentDeclined = "PaymentDeclined";
         public const string NoDeferredPurchase = "NoDeferredPurchase";
+        private const string UnfinishedKey = "MelriLor.Store.Unfinished";
 
         // Every instance is a view of the one store: Singleton<StoreManager> and StoreManager.Instance may each make one.
         private static readonly ProductCatalogue s_catalogue = new ProductCatalogue();
@@ -55,6 +58,45 @@ namespace MelriLor.Store
             }
             s_catalogue.NotifyUpdated();
             StoreUpdated?.Invoke();
+            foreach (Transaction transaction in LoadUnfinished())
+            {
+                PurchaseSucceeded?.Invoke(transaction);
+            }
+        }
+
+        // The unfinished purchases kept on the device, each the same transaction while this store runs
+        private static List<Transaction> LoadUnfinished()
+        {
+            var unfinished = new List<Transaction>();
+            string saved = PlayerPrefs.GetString(UnfinishedKey, string.Empty);
+            foreach (string entry in saved.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] fields = entry.Split('\t');
+                Transaction transaction = s_unfinished.Find(t => t.TransactionId == fields[0]);
+                if (transaction == null && fields.Length == 4 && s_catalogue.TryGetProduct(fields[1], out StoreProduct product)
+                    && product.GetPurchasingByName(fields[2]) is Purchasing purchasing && long.TryParse(fields[3], out long purchasedAt))
+                {
+                    transaction = new Transaction(fields[0], product, purchasing, DateTimeOffset.FromUnixTimeSeconds(purchasedAt).UtcDateTime);
+                }
+                if (transaction != null)
+                {
+                    unfinished.Add(transaction);
+                }
+            }
+            s_unfinished.Clear();
+            s_unfinished.AddRange(unfinished);
+            return unfinished;
+        }
+
+        private static void SaveUnfinished()
+        {
+            var entries = new List<string>();
+            foreach (Transaction t in s_unfinished)
+            {
+                entries.Add(string.Join("\t", t.TransactionId, t.Product.Identifier, t.BundleName, new DateTimeOffset(t.PurchasedAt).ToUnixTimeSeconds()));
+            }
+            PlayerPrefs.SetString(UnfinishedKey, string.Join("\n", entries));
+            PlayerPrefs.Save();
         }
 
         public bool PurchaseProduct(StoreProduct product, Purchasing purchasing)
@@ -76,6 +118,7 @@ namespace MelriLor.Store
                 }
                 var transaction = new Transaction(Guid.NewGuid().ToString("N"), product, purchasing, DateTime.UtcNow);
                 s_unfinished.Add(transaction);
+                SaveUnfinished();
                 s_paid[transaction.TransactionId] = transaction;
                 product.CountPurchase();
                 PurchaseSucceeded?.Invoke(transaction);
@@ -84,6 +127,15 @@ namespace MelriLor.Store
             finally
             {
                 s_purchasing = false;
+            }
+        }
+
+        /// <summary>A test's own call: the store's records of the paid purchases dated that much earlier, as if that time had gone by.</summary>
+        public static void TestBackdatePurchases(TimeSpan age)
+        {
+            foreach (Transaction transaction in s_paid.Values)
+            {
+                transaction.PurchasedAt -= age;
             }
         }
 
@@ -106,6 +158,7 @@ namespace MelriLor.Store
         {
             if (transaction != null && s_unfinished.Remove(transaction))
             {
+                SaveUnfinished();
                 PurchaseFinished?.Invoke(transaction);
             }
         }

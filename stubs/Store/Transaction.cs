@@ -37,6 +37,6 @@ namespace MelriLor.Store
 
         public string Receipt { get; }
 
-        internal DateTime PurchasedAt { get; }
+        internal DateTime PurchasedAt { get; set; }
     }
 }

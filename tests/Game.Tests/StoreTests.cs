@@ -1,5 +1,6 @@
 using System;
 using Clicker.Core;
+using MelriLor.Core.Storage;
 using MelriLor.Store;
 using Player;
 using UnityEngine;
@@ -183,5 +184,106 @@ public class StoreTests : IDisposable
         ManagerCollection.Get<OnlineServiceManager>().RefreshServicesImmediately();
         player.Execute("wait 5");
         Assert.Equal(30, Gems.Value);
+    }
+
+    private static MonthlyCardManager Cards => ManagerCollection.Get<MonthlyCardManager>();
+
+    [Fact]
+    public void APaidMonthlyCardGivesAChestThroughTheInboxEachDayUntilItsDaysRunOut()
+    {
+        GamePlayer player = OpenStore();
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute("press MonthlyCardPopulator.Purchase");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 2");
+        MonthlyCard card = Cards.GetMonthlyCard("MonthlyCard");
+        Assert.Equal(MonthlyCardManager.DAYS_IN_MONTH, card.DailyRewardsRemaining);
+        double gems = Gems.Value;
+
+        // Its saved next payout three days ago, with two days of it left, and the game started again
+        card.NextRewardTime = DateTime.UtcNow.AddDays(-3);
+        card.DailyRewardsRemaining = 2;
+        SingletonInstance<Profile>.Instance.QueueSave(Cards);
+        player.Execute("quit");
+        player = new GamePlayer();
+        player.Start();
+        player.Execute("wait 2");
+        Assert.Equal(2, ManagerCollection.Get<InboxManager>().GetMessages(InboxMessageType.CustomerSupport).FindAll(m => m.IsBoolToggled(InboxManager.Fields.MonthlyCardReward)).Count);
+        player.Execute("wait 600");
+        Assert.Null(Cards.GetMonthlyCard("MonthlyCard"));
+
+        player.Execute("press TopBar.OnHardCurrencyClicked");
+        player.Execute("wait 2");
+        player.Execute("press MonthlyCardPopulator.Collect");
+        player.Execute("wait 2");
+        Assert.True(Gems.Value > gems);
+    }
+
+    [Fact]
+    public void APurchaseLeftUnfinishedByQuittingIsHandedAgainAndGrantedWhenTheStoreNextOpens()
+    {
+        GamePlayer player = OpenStore();
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute("press MonthlyCardPopulator.Purchase");
+        player.Execute("wait 2");
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
+        // Saving is off until the chest is closed: the card is not kept, and the purchase is not finished
+        player.Execute("quit");
+        player = new GamePlayer();
+        player.Start();
+        player.Execute("wait 5");
+        Assert.Null(Cards.GetMonthlyCard("MonthlyCard"));
+
+        player.Execute("press TopBar.OnHardCurrencyClicked");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 2");
+        player.Execute("quit");
+        player = new GamePlayer();
+        player.Start();
+        player.Execute("wait 5");
+        Assert.Equal(MonthlyCardManager.DAYS_IN_MONTH, Cards.GetMonthlyCard("MonthlyCard").DailyRewardsRemaining);
+    }
+
+    [Fact]
+    public void TheInvestorSubscriptionMakesThePlayerAnInvestorUntilItExpires()
+    {
+        GamePlayer player = OpenStore();
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute("press SubscriptionPopulator.Purchase");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+        Assert.Contains("m_subtitleText: Thank you for investing!\n", player.Execute("show"));
+        player.Execute("back");
+        player.Execute("wait 2");
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 2");
+        Assert.Contains("m_investText: Investor bonus: bigger wheel bonus\n", player.Execute("show"));
+
+        // A month and a day later, as the store's record and the saved subscription say, the game starts again
+        player.Execute("quit");
+        StoreManager.TestBackdatePurchases(TimeSpan.FromDays(31));
+        DictionaryValue saved = (DictionaryValue)KeyValueStorage.GetValue("subs:sub:InvestmentScheme", null);
+        saved.BulkSet("expiryTimeStamp", saved.Get<float>("expiryTimeStamp") - 31 * 86400f);
+        KeyValueStorage.Flush();
+        player = new GamePlayer();
+        player.Start();
+        player.Execute("wait 5");
+        Assert.False(ManagerCollection.Get<InvestorManager>().IsInvestor);
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 2");
+        Assert.Contains("m_investText: Investors get a bigger wheel bonus\n", player.Execute("show"));
     }
 }
