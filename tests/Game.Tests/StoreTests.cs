@@ -286,4 +286,39 @@ public class StoreTests : IDisposable
         player.Execute("wait 2");
         Assert.Contains("m_investText: Investors get a bigger wheel bonus\n", player.Execute("show"));
     }
+
+    [Fact]
+    public void AnOfferSentThroughTheInboxIsSoldInTheStoreWithItsTimeLeftAndItsChestGranted()
+    {
+        long end = DateTimeOffset.UtcNow.AddDays(7).ToUnixTimeSeconds();
+        TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"loyalty-1\", \"RecipientType\": 0, \"MessageType\": 7, \"ExpiryTime\": " + end
+            + ", \"Data\": {\"EventID\": \"LoyaltyPack\", \"ProductID\": \"LoyaltyPack\"}}]}");
+        try
+        {
+            GamePlayer player = NewGame();
+            player.Execute("wait 5");
+            player.Execute("press TopBar.OnHardCurrencyClicked");
+            player.Execute("wait 2");
+            string shown = player.Execute("show");
+            Assert.Contains("OfferTitle: Loyalty Pack\n", shown);
+            Assert.Contains("OfferTimeLeft: 6d 23h\n", shown);
+            Assert.Contains("OfferPrice: $4.99\n", shown);
+
+            StoreManager.TestPaymentsSucceed = true;
+            double gems = Gems.Value;
+            player.Execute("press IAPChestStoreItemPopulator._Purchase");
+            player.Execute("wait 2");
+            Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+            player.Execute("press ThankYouPopup._Close");
+            player.Execute("wait 2");
+            Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
+            Assert.True(Gems.Value > gems);
+            player.Execute("press ChestOpenScreen._Close");
+            player.Execute("wait 2");
+        }
+        finally
+        {
+            TestData.PCubedFile("Messages.json", null);
+        }
+    }
 }
