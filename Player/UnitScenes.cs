@@ -11,6 +11,9 @@ namespace Player
 {
     public static class UnitScenes
     {
+        // How long a spell's visual plays
+        private const float VisualSeconds = 1f;
+
         // The spell cards' effects, at the paths of the spell card visual database: each casts its card when triggered
         public static void AddSpellCardEffects()
         {
@@ -28,7 +31,7 @@ namespace Player
         }
 
         // Each spell's visual, as the collection's inspector points at them: it shows the spell's value (the damage, the
-        // health healed) and plays once; its animation tells it when it is over, and it goes.
+        // health healed) and plays for a second; its animation tells it when it is over, and it goes.
         public static void SetSpellVisuals(SpellVisualsManager manager)
         {
             SpellVisualCollection collection = Get<SpellVisualCollection>(manager, "m_spellVisualsData");
@@ -41,7 +44,7 @@ namespace Player
                     Rename(Get<Text>(visual, "m_valueText"), collection[i].ID);
                     Set(visual, "m_animatorTrigger", "Play");
                     Animator animator = Rename(Get<Animator>(visual, "m_animator"), "Animator");
-                    Engine.AddStateBehaviour(animator, "Play", ScriptableObject.CreateInstance<SpellAnimationComplete>());
+                    Engine.AddStateBehaviour(animator, "Play", ScriptableObject.CreateInstance<SpellAnimationComplete>(), VisualSeconds);
                     Set(template, "m_template", visual);
                 }
             }

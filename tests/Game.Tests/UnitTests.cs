@@ -300,4 +300,84 @@ public class UnitTests : IDisposable
         Assert.Equal(0, Wallet(Currency.PremiumCurrency).Value);
         Assert.True(ManagerCollection.Get<AutoTapManager>().IsActive);
     }
+
+    [Fact]
+    public void ASpellCardCastInAPvPAttackHitsADefenderForTheDamageItsTextGivesAndShowsItsVisual()
+    {
+        GamePlayer player = NewGame(1);
+        Imp.AddDuplicates(1);
+        SpellCard fireball = ManagerCollection.Get<SpellCardManager>().SpellCards.First(c => c.Definition.ID == "fireball");
+        fireball.AddDuplicates(1);
+        player.Execute("wait 5");
+        foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })
+        {
+            player.Execute(command);
+            player.Execute("wait 3");
+        }
+        Assert.Contains("m_nameText: Fireball", player.Execute("show"));
+
+        // When the imp has reached a room with a defender, the card is sent in
+        Raid raid = Raids.GetCurrentRaid();
+        DefenseSetup defense = ManagerCollection.Get<DefenseSetupManager>().GetCurrentDefenseSetup();
+        PVPSpellCardPortrait card = Engine.FindAll<PVPSpellCardPortrait>()[0];
+        Character target = null;
+        WaitUntil(player, () => card.SendCooldownRemainingSeconds <= 0
+            && (target = defense.GetCharacterSpellTargets().OfType<Character>().FirstOrDefault(d => d.RoomIndex == raid.RoomIndexReached && d.IsAlive())) != null, 60);
+        int health = target.Health;
+        player.Execute("press PVPSpellCardPortrait.OnClicked");
+        int damage = health - target.Health;
+        Assert.True(damage > 0);
+        Assert.Contains("fireball_spell: " + damage + "\n", player.Execute("show"));
+        Assert.Equal("Hurls a fireball at a raider in the room for " + damage + " damage. Cooldown: 10.0s.",
+            LocalisationStrings.GetFullSpellDescription(fireball, fireball.ActiveSpell.Definition));
+        // The visual plays for a second
+        player.Execute("wait 2");
+        Assert.Empty(Engine.FindAll<SpellVisual>().Where(v => v.name.StartsWith("SpellVisual_fireball")));
+    }
+
+    [Fact]
+    public void ACouriersGoldSpellDoublesTheRoomsOutputForItsFiveMinutesThenEnds()
+    {
+        GamePlayer player = NewGame(2);
+        double output = HatcheryOutput;
+        PresentSpells courier = ManagerCollection.Get<PresentManager>().SpellController;
+        Assert.True(courier.AddSpell(ManagerCollection.Get<CharacterManager>().SpellDatabase.GetDefinitionByStringId("courier_gold_spell")));
+        player.Execute("wait 1");
+        Assert.Equal(output * 2, HatcheryOutput, 4);
+        Assert.Equal("Every room produces x2 gold for 5m 0.0s.", LocalisationStrings.GetFullSpellDescription(courier.Caster, courier.ActiveSpells[0].Definition, 300));
+        player.Execute("wait 298");
+        Assert.Equal(output * 2, HatcheryOutput, 4);
+        player.Execute("wait 2");
+        Assert.Equal(output, HatcheryOutput, 4);
+        Assert.Empty(courier.ActiveSpells);
+    }
+
+    [Fact]
+    public void TheCollectionBadgesTellNewUnitsAndUnitsReadyToLevelAndGoOnceSeen()
+    {
+        GamePlayer player = NewGame(4);
+        Assert.DoesNotContain("MonsterCollectionBadging", player.Execute("show"));
+
+        // A chest gives an imp: new on the rooms' defender buttons
+        Imp.AddDuplicates(1);
+        player.Execute("wait 1");
+        Assert.Contains("MonsterCollectionBadging: New!", player.Execute("show"));
+        // Two more: ready to level, counted
+        Imp.AddDuplicates(2);
+        player.Execute("wait 1");
+        Assert.Contains("MonsterCollectionBadging: 1\n", player.Execute("show"));
+        Assert.True(Imp.LevelUp());
+        player.Execute("wait 1");
+        Assert.Contains("MonsterCollectionBadging: New!", player.Execute("show"));
+
+        // The picker shows the monsters, then the traps the dungeon brought: each seen, its badge goes
+        OpenHatcheryPicker(player);
+        string shown = player.Execute("show");
+        Assert.DoesNotContain("MonsterCollectionBadging", shown);
+        Assert.Contains("TrapCollectionBadging: New!", shown);
+        player.Execute("press DefenderSelection.TrapsTabClicked");
+        player.Execute("press DefenderSelection.StaffTabClicked");
+        Assert.DoesNotContain("CollectionBadging", player.Execute("show"));
+    }
 }

@@ -73,6 +73,7 @@ namespace UnityEngine
         private readonly Dictionary<int, int> m_Integers = new Dictionary<int, int>();
         private readonly Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
         internal readonly Dictionary<int, List<StateMachineBehaviour>> StateBehaviours = new Dictionary<int, List<StateMachineBehaviour>>();
+        internal readonly Dictionary<int, float> StateLengths = new Dictionary<int, float>();
 
         public RuntimeAnimatorController runtimeAnimatorController
         {

@@ -27,7 +27,7 @@ namespace UnityEngine
         internal static bool BuildingPrefab;
         internal static bool Suspended;
         internal static readonly List<Action> PendingLoads = new List<Action>();
-        private static readonly List<Action> s_stateExits = new List<Action>();
+        private static readonly List<(Action exit, float at)> s_stateExits = new List<(Action, float)>();
         private static readonly List<(System.Threading.Tasks.Task task, DateTime started)> s_requests = new List<(System.Threading.Tasks.Task, DateTime)>();
 
         // How long a frame waits, in real time, for a web request in flight: a reply from this machine comes within
@@ -281,8 +281,8 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             WaitForRequests();
-            // A state entered during this frame exits on the next one
-            Action[] stateExits = s_stateExits.ToArray();
+            // A state entered during this frame exits on the next one (or once its length has played)
+            (Action exit, float at)[] stateExits = s_stateExits.Where(e => e.at <= Time.time).ToArray();
 
             foreach (Action load in PendingLoads.ToArray())
             {
@@ -305,10 +305,10 @@ namespace UnityEngine
                     mb.Call("Update");
                 }
             }
-            foreach (Action exit in stateExits)
+            foreach ((Action exit, float at) state in stateExits)
             {
-                s_stateExits.Remove(exit);
-                exit();
+                s_stateExits.Remove(state);
+                state.exit();
             }
             RunCoroutines(false);
             foreach (Invocation inv in s_invokes.Where(i => i.At <= Time.time).ToArray())
@@ -450,10 +450,11 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Gives an animator's state a behaviour, as the animator controller asset does.</summary>
-        public static void AddStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour)
+        /// <summary>Gives an animator's state a behaviour, as the animator controller asset does; the state plays for its length in seconds.</summary>
+        public static void AddStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour, float length = 0f)
         {
             int hash = Animator.StringToHash(state);
+            animator.StateLengths[hash] = length;
             if (!animator.StateBehaviours.TryGetValue(hash, out List<StateMachineBehaviour> behaviours))
             {
                 animator.StateBehaviours[hash] = behaviours = new List<StateMachineBehaviour>();
@@ -463,7 +464,8 @@ namespace UnityEngine
 
         internal static void ExitStateNextFrame(Animator animator, AnimatorStateInfo state, List<StateMachineBehaviour> behaviours)
         {
-            s_stateExits.Add(() =>
+            animator.StateLengths.TryGetValue(state.fullPathHash, out float length);
+            s_stateExits.Add((() =>
             {
                 if (Object.IsAlive(animator) && animator.isActiveAndEnabled)
                 {
@@ -472,7 +474,7 @@ namespace UnityEngine
                         behaviour.OnStateExit(animator, state, 0);
                     }
                 }
-            });
+            }, Time.time + length));
         }
 
         internal static void TrackRequest(System.Threading.Tasks.Task task)

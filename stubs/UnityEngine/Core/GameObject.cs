@@ -393,6 +393,10 @@ namespace UnityEngine
                     {
                         ((Animator)copy).StateBehaviours[state.Key] = state.Value;
                     }
+                    foreach (KeyValuePair<int, float> length in animator.StateLengths)
+                    {
+                        ((Animator)copy).StateLengths[length.Key] = length.Value;
+                    }
                 }
                 map[c] = copy;
             }
