@@ -326,9 +326,13 @@ public class UnitTests : IDisposable
             && (target = defense.GetCharacterSpellTargets().OfType<Character>().FirstOrDefault(d => d.RoomIndex == raid.RoomIndexReached && d.IsAlive())) != null, 60);
         int health = target.Health;
         player.Execute("press PVPSpellCardPortrait.OnClicked");
-        int damage = health - target.Health;
+        // Its visual shows the damage; the defender took it (and maybe a blow of the imp's besides)
+        string shown = player.Execute("show");
+        int at = shown.IndexOf("fireball_spell: ");
+        Assert.True(at >= 0, shown);
+        int damage = int.Parse(shown.Substring(at + 16, shown.IndexOf('\n', at) - at - 16));
         Assert.True(damage > 0);
-        Assert.Contains("fireball_spell: " + damage + "\n", player.Execute("show"));
+        Assert.True(target.Health == 0 || health - target.Health >= damage);
         Assert.Equal("Hurls a fireball at a raider in the room for " + damage + " damage. Cooldown: 10.0s.",
             LocalisationStrings.GetFullSpellDescription(fireball, fireball.ActiveSpell.Definition));
         // The visual plays for a second
