@@ -331,9 +331,10 @@ public class UnitTests : IDisposable
         int at = shown.IndexOf("fireball_spell: ");
         Assert.True(at >= 0, shown);
         int damage = int.Parse(shown.Substring(at + 16, shown.IndexOf('\n', at) - at - 16));
-        Assert.True(damage > 0);
         Assert.True(target.Health == 0 || health - target.Health >= damage);
-        Assert.Equal("Hurls a fireball at a raider in the room for " + damage + " damage. Cooldown: 10.0s.",
+        // Twice a card's damage roll, which its text gives from the lowest
+        Assert.InRange(damage, 2 * fireball.DetermineMinDamage(), 2 * fireball.DetermineMaxDamage());
+        Assert.Equal("Hurls a fireball at a raider in the room for " + 2 * fireball.DetermineMinDamage() + " damage. Cooldown: 10.0s.",
             LocalisationStrings.GetFullSpellDescription(fireball, fireball.ActiveSpell.Definition));
         // The visual plays for a second
         player.Execute("wait 2");
