@@ -188,6 +188,7 @@ namespace Player
                     ConfigureEnvironmentSounds(prefab.GetComponent<AudioManager>());
                 }
                 SettingsScenes.ConfigureManager(prefab);
+                TutorialScenes.BuildViews(prefab);
                 AssignDataAssets(prefab);
                 if (type == typeof(SpellVisualsManager))
                 {

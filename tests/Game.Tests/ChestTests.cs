@@ -15,6 +15,7 @@ public class ChestTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         var player = new GamePlayer();
         player.Start();
         return player;

@@ -22,6 +22,7 @@ public class DailyTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         return Boot();
     }
 

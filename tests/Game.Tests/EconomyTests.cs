@@ -15,6 +15,7 @@ public class EconomyTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         return Boot();
     }
 

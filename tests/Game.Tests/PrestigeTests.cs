@@ -16,6 +16,7 @@ public class PrestigeTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         var player = new GamePlayer();
         player.Start();
         return player;
@@ -58,6 +59,17 @@ public class PrestigeTests : IDisposable
         Assert.Equal(6, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
     }
 
+    // Taps the tutorial's speech away, line by line
+    private static void TapThroughSpeech(GamePlayer player)
+    {
+        for (int i = 0; i < 5 && player.Execute("show").Contains("SpeechText:"); i++)
+        {
+            player.Execute("wait 1");
+            player.Execute("press TutorialPopup.OnInteraction");
+        }
+        player.Execute("wait 1");
+    }
+
     private static void OpenPrestige(GamePlayer player)
     {
         player.Execute("press BottomBar.OnPrestigeClicked");
@@ -78,6 +90,12 @@ public class PrestigeTests : IDisposable
         Assert.Equal(0, DungeonDollars.Value);
         Assert.Equal(6, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
 
+        // Entering the boss room the first time, the tutorial tells what prestige does
+        player.Execute("wait 1");
+        Assert.Contains("SpeechText: This is the Boss Room", player.Execute("show"));
+        TapThroughSpeech(player);
+        Assert.True(ManagerCollection.Get<TutorialManager>().IsTutorialFinished("BOSSROOM_ENTER"));
+
         player.Execute("press PrestigeMenuScreen.Prestige");
         player.Execute("wait 1");
         Assert.Equal(PrestigeMenuScreen.State.Confirm, Menu.CurrentState);
@@ -88,9 +106,8 @@ public class PrestigeTests : IDisposable
         Assert.Equal(Profile.DefaultSoftCurrency, Gold.Value);
         Assert.Equal(0, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
         Assert.Equal(PrestigeMenuScreen.State.Completed, Menu.CurrentState);
-        player.Execute("back");
-        player.Execute("wait 1");
-        Assert.Null(Menu);
+        // With dungeon dollars to spend, the tutorial asks for the first relic
+        Assert.Contains("SpeechText: You have Dungeon Dollars!", player.Execute("show"));
     }
 
     [Fact]
@@ -100,6 +117,7 @@ public class PrestigeTests : IDisposable
         DungeonDollars.Add(3, EconomyTracking.Context.Debug);
         OpenPrestige(player);
         player.Execute("wait 1");
+        TapThroughSpeech(player);
 
         player.Execute("press PrestigeMenuScreen.OpenConjure");
         player.Execute("press PrestigeMenuScreen.OpenConjureNewArtifact");

@@ -16,6 +16,7 @@ public class StoreTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         var player = new GamePlayer();
         player.Start();
         // The store sells once the backend is reached

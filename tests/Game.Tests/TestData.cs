@@ -41,4 +41,12 @@ internal static class TestData
             Directory.Delete(cloud, true);
         }
     }
+
+    // A new profile that has done the first tutorial (APP_START) already: tests of other jobs start without its speech
+    // in front and with the areas opening as the rooms are bought.
+    internal static void PastFirstTutorial()
+    {
+        MelriLor.Core.Storage.KeyValueStorage.SetValue("NUF.APP_START", true);
+        MelriLor.Core.Storage.KeyValueStorage.Flush();
+    }
 }

@@ -24,6 +24,7 @@ public class UnitTests : IDisposable
     private static GamePlayer NewGame(int rooms)
     {
         Wipe();
+        TestData.PastFirstTutorial();
         GamePlayer player = Boot();
         Wallet(Currency.SoftCurrency).Add(1e7, EconomyTracking.Context.Debug);
         for (int i = 0; i < rooms; i++)

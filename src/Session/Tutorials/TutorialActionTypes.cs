@@ -27,5 +27,7 @@ public enum TutorialActionTypes
     NUFForceRaidTapToWin = 20,
     NUFPrestigeStart = 21,
     NUFPrestigePerform = 22,
-    UnlockGameArea = 23
+    UnlockGameArea = 23,
+    ShowFinger = 24,
+    HideFinger = 25
 }

@@ -130,10 +130,14 @@ public class TutorialManager : MonoBehaviour, IInitialised, IProfileDelegate
         ManagerCollection.Get<SceneTransitionManager>().CloseEverything();
         ManagerCollection.Get<PVPAttackRaidManager>().SkipBots();
 
-        this.ViewController.HideDarkenator();
-        this.ViewController.ResetOverrides();
-        this.ViewController.HidePopup();
-        this.ViewController.HideFinger();
+        // The skip may come before the tutorial views are made (Activate)
+        if (this.ViewController != null)
+        {
+            this.ViewController.HideDarkenator();
+            this.ViewController.ResetOverrides();
+            this.ViewController.HidePopup();
+            this.ViewController.HideFinger();
+        }
         CleanUpActiveTutorial();
         SaveProfile();
     }

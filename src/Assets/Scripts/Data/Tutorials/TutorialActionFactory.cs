@@ -114,6 +114,14 @@ public static class TutorialActionFactory
                 action = new UnlockGameAreaAction((GameAreas)(short)int.Parse(p[0]));
                 break;
 
+            case TutorialActionTypes.ShowFinger:
+                action = new ShowFingerAction((FingerDirection)int.Parse(p[0]), p[1]);
+                break;
+
+            case TutorialActionTypes.HideFinger:
+                action = new HideFingerAction();
+                break;
+
             default:
                 DKCLog.Error("Missing mapping for Tutorial Action Type: " + data.ActionType + " in TutorialActionFactory");
                 break;
