@@ -16,6 +16,7 @@ public class SettingsTests : IDisposable
     private static GamePlayer NewGame()
     {
         Wipe();
+        TestData.PastFirstTutorial();
         return Boot();
     }
 
