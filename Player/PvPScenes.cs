@@ -84,7 +84,35 @@ namespace Player
                 case DefenseResultsPopup defenseResults:
                     BuildDefenseResults(defenseResults);
                     break;
+                case TopEmployeeEventResultPopup eventResults:
+                    BuildEventResults(eventResults);
+                    break;
             }
+        }
+
+        // The event results popup: the results page (the top three and the player's row) and the payday page (the
+        // player's row, the reward chest and the tier); its animator plays the pages, its close state tells the popup it has closed
+        private static void BuildEventResults(TopEmployeeEventResultPopup popup)
+        {
+            Set(popup, "m_popAnimator", Animate(popup.gameObject, "Close"));
+            GameObject results = Engine.AddChild(popup.gameObject, "ResultsPage");
+            Set(popup, "m_resultsPageFields", new TopEmployeeEventResultPopup.ResultsPageFields
+            {
+                m_topEntry1 = Entry(results, "TopEntry1"), m_topEntry2 = Entry(results, "TopEntry2"), m_topEntry3 = Entry(results, "TopEntry3"), m_localEntry = Entry(results, "LocalEntry")
+            });
+            GameObject payday = Engine.AddChild(popup.gameObject, "PaydayPage");
+            var chestName = Engine.AddChild(payday, "ChestNameText", typeof(UnityEngine.UI.Text), typeof(MelriLor.Localisation.LocaliseText)).GetComponent<MelriLor.Localisation.LocaliseText>();
+            Set(chestName, "m_key", "PVP_TOURNAMENT_REWARD_CHEST");
+            Set(popup, "m_paydayPageFields", new TopEmployeeEventResultPopup.PaydayPageFields
+            {
+                m_localEntry = Entry(payday, "PaydayEntry"), m_chestIcon = Engine.AddChild(payday, "ChestIcon", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>(),
+                m_chestNameText = chestName, m_tierText = Engine.AddChild(payday, "TierText", typeof(UnityEngine.UI.Text), typeof(MelriLor.Localisation.LocaliseText)).GetComponent<MelriLor.Localisation.LocaliseText>()
+            });
+        }
+
+        private static LeaderboardEntryPopulator Entry(GameObject page, string name)
+        {
+            return Engine.AddChild(page, name, typeof(LeaderboardEntryPopulator)).GetComponent<LeaderboardEntryPopulator>();
         }
 
         // The name entry popup: ending the edit of its name field submits the name

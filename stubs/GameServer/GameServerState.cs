@@ -92,7 +92,7 @@ namespace GameServerStandIn
                     player.Raided.Clear();
                     return new JsonObject { ["ok"] = true };
                 case "/pcubed/messages":
-                    return new JsonObject { ["messages"] = new JsonArray(player.Raided.Select(m => m.DeepClone()).ToArray()) };
+                    return new JsonObject { ["messages"] = new JsonArray(player.Raided.Select(m => m.DeepClone()).Concat(EventResultMessages(player)).ToArray()) };
                 case "/2/chest/open":
                     return new JsonObject { ["chest"] = ChestJson(player, true, cooldown) };
                 case "/store/seed":
@@ -116,7 +116,7 @@ namespace GameServerStandIn
                     Standing standing = GetStanding(player, Ev());
                     int finalRank = Rank(player, Ev());
                     bool hasFinal = standing.Score > 0 && !standing.Claimed.Contains("final");
-                    return RewardsJson(Claim(player, Ev(), hasFinal ? new List<JsonObject> { Reward(0, TierFor(finalRank), finalRank, true) } : new List<JsonObject>()));
+                    return RewardsJson(Claim(player, Ev(), hasFinal ? new List<JsonObject> { Reward(FinalDay(Ev()), TierFor(finalRank), finalRank, true) } : new List<JsonObject>()));
                 case "/admin/event/claim_daily_reward":
                     int day = (int)Long(args, "day");
                     Tier tier = m_data.Config.Tiers.FirstOrDefault(t => t.Number == Long(args, "tier")) ?? TierFor(0);
@@ -171,6 +171,25 @@ namespace GameServerStandIn
             return new JsonObject { ["guid"] = Guid.NewGuid().ToString(), ["type"] = 3, ["expiry"] = Now + 7 * Day, ["data"] = data };
         }
 
+        // At an event's end, each player who scored in it is sent (through PCubed) the message of the event's result
+        // until the final reward is claimed.
+        private IEnumerable<JsonNode> EventResultMessages(Player player)
+        {
+            foreach (KeyValuePair<long, Standing> standing in player.Standings.ToList())
+            {
+                Event ev = GetEvent(standing.Key);
+                long end = ev.Start + ev.Length;
+                if (Now >= end && standing.Value.Score > 0 && !standing.Value.Claimed.Contains("final"))
+                {
+                    yield return new JsonObject
+                    {
+                        ["guid"] = "event-" + ev.Id + "-result-" + player.Id, ["type"] = 5, ["event_id"] = ev.Id, ["typed_id"] = 1, ["expiry"] = end + 7 * Day,
+                        ["data"] = new JsonObject { ["title"] = ev.Name }
+                    };
+                }
+            }
+        }
+
         // Up to three opponents: the stored dungeons of other players closest in defence power to the attack; bots where
         // no other player has stored one.
         private JsonArray Opponents(Player player, Event ev, long attackPower)
@@ -200,7 +219,7 @@ namespace GameServerStandIn
                 json["lb"] = new JsonArray(ranking.Take(50).Select((e, i) => (JsonNode)EntryJson(e, i + 1)).ToArray());
                 json["t"] = new JsonArray(m_data.Config.Tiers.Select(t => (JsonNode)new JsonObject { ["tier"] = t.Number, ["min_range"] = t.MinRank, ["max_range"] = t.MaxRank, ["is_bottom_tier"] = t == m_data.Config.Tiers.Last() }).ToArray());
                 JsonArray today = new JsonArray(m_data.Config.Tiers.Select(t => (JsonNode)Reward(Today(ev), t, 0, false)).ToArray());
-                JsonArray final = new JsonArray(m_data.Config.Tiers.Select(t => (JsonNode)Reward(0, t, 0, true)).ToArray());
+                JsonArray final = new JsonArray(m_data.Config.Tiers.Select(t => (JsonNode)Reward(FinalDay(ev), t, 0, true)).ToArray());
                 JsonArray unclaimed = new JsonArray(Unclaimed(player, ev, true).Select(r => (JsonNode)r).ToArray());
                 json["dr"] = new JsonObject { ["ets"] = Math.Min(ev.Start + Today(ev) * Day, ev.Start + ev.Length), ["dr"] = today, ["fr"] = new JsonObject { ["rewards"] = final }, ["ucdr"] = unclaimed };
             }
@@ -241,8 +260,13 @@ namespace GameServerStandIn
 
         private int Today(Event ev)
         {
-            int days = (int)Math.Max(1, ev.Length / Day);
-            return (int)Math.Clamp((Now - ev.Start) / Day + 1, 1, days);
+            return (int)Math.Clamp((Now - ev.Start) / Day + 1, 1, FinalDay(ev) - 1);
+        }
+
+        // The final reward comes after the event's last day
+        private static int FinalDay(Event ev)
+        {
+            return (int)Math.Max(1, ev.Length / Day) + 1;
         }
 
         // The daily rewards of the days that are over and not yet claimed, and with finalReward the final one once the event has ended.
@@ -255,7 +279,7 @@ namespace GameServerStandIn
             if (finalReward && ended && standing.Score > 0 && !standing.Claimed.Contains("final"))
             {
                 int rank = Rank(player, ev);
-                rewards.Add(Reward(0, TierFor(rank), rank, true));
+                rewards.Add(Reward(FinalDay(ev), TierFor(rank), rank, true));
             }
             return rewards;
         }
@@ -344,7 +368,7 @@ namespace GameServerStandIn
             return player;
         }
 
-        // An event the server has not seen starts now and runs for the configured length.
+        // An event the server has not seen starts now and runs for the configured length, unless PCubed's operators set its times.
         private Event GetEvent(long id)
         {
             Event ev;
@@ -352,6 +376,14 @@ namespace GameServerStandIn
             {
                 ev = new Event { Id = id, Start = Now, Length = m_data.Config.EventSeconds, Name = "Event " + id };
                 m_data.Events[id] = ev;
+            }
+            // An event of PCubed's operators (Events.json) runs at the times they set
+            MelriLor.PCubed.Services.LimitedTimeEvent configured = MelriLor.PCubed.AppServer.PCubedBackend.FindEvent(id);
+            if (configured != null)
+            {
+                ev.Start = configured.StartTimestamp;
+                ev.Length = configured.EndTimestamp - configured.StartTimestamp;
+                ev.Name = configured.Name;
             }
             return ev;
         }

@@ -18,6 +18,7 @@ public class PvPTests : IDisposable
     public void Dispose()
     {
         Wipe();
+        TestData.PCubedFile("Events.json", null);
         UseProfile(s_firstProfile);
     }
 
@@ -158,5 +159,46 @@ public class PvPTests : IDisposable
         Run(player, "press PVPPlayerNamePopulator.OnNameClicked", "type");
         Assert.Contains("Popup: PVPNameEntry", player.Execute("show"));
         Assert.Equal("DUNGEON LORD", ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.Alias);
+    }
+
+    // Jobs 1 and 2 of the events issue: once the event has ended, the next refresh brings the day's reward, claimed once with its
+    // chest, then the event's result with the player's rank and tier, and its final reward chest, claimed once
+    [Fact]
+    public void AfterTheEventsEndTheNextRefreshShowsItsDailyRewardThenItsResult()
+    {
+        GamePlayer player = NewPvPProfile(s_firstProfile);
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
+        Run(player, "press AttackResultsPopup.OkayButtonPressed");
+        int score = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
+        Assert.True(score > 0);
+
+        long end = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60;
+        TestData.PCubedFile("Events.json", "{\"EventMessageType\": 5, \"Events\": [{\"ID\": 1, \"Name\": \"PvP Leaderboard\", \"Type\": 0, \"StartTimestamp\": 1577836800, \"EndTimestamp\": " + end + "}]}");
+        FiveMinutesLater(player);
+        Assert.Contains("Popup: DailyRewards", player.Execute("show"));
+        Assert.Contains("m_dailyRewardCount: 1", player.Execute("show"));
+        Run(player, "press DailyRewardsPopup._Close");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Assert.Contains("Tournament payout", player.Execute("show"));
+
+        Run(player, "press ChestOpenScreen._Close");
+        TopEmployeeResult result = Assert.Single(ManagerCollection.Get<LeaderboardEventManager>().PendingEventRewards);
+        string screen = player.Execute("show");
+        Assert.Contains("Popup: PvPTournamentResults", screen);
+        Assert.Contains("m_rankText: " + result.UserScore.rank + "\nm_nameText: Keeper " + result.UserScore.id + "\nm_scoreText: " + score, screen);
+        Run(player, "press TopEmployeeEventResultPopup.ContinueClicked");
+        Assert.Contains("TierText: Tier " + result.UserScore.Tier, player.Execute("show"));
+        Run(player, "press TopEmployeeEventResultPopup.ClaimClicked");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Run(player, "press ChestOpenScreen._Close");
+        Assert.Contains("Popup: PvPHub", player.Execute("show"));
+
+        // Claimed once: the next refreshes bring neither
+        FiveMinutesLater(player);
+        Assert.Contains("Popup: PvPHub", player.Execute("show"));
+        Assert.Empty(ManagerCollection.Get<LeaderboardEventManager>().PendingEventRewards);
+        Assert.Empty(ManagerCollection.Get<InboxManager>().GetMessages(InboxMessageType.LeaderboardEvent));
+        Assert.False(ManagerCollection.Get<LeaderboardEventManager>().HasUnclaimedDailyRewards());
     }
 }

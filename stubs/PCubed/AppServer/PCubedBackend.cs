@@ -19,6 +19,7 @@ namespace MelriLor.PCubed.AppServer
         private const string AccountsKey = "pcubed.accounts";
         private const string DataFolderSetting = "PCUBED_DATA_DIR";
         private const string AnonymousAuthType = "guid";
+        private const long ResultsSeconds = 7 * 86400;
 
         private static readonly System.Random s_random = new System.Random();
         private static readonly HttpClient s_http = new HttpClient();
@@ -157,10 +158,16 @@ namespace MelriLor.PCubed.AppServer
             return true;
         }
 
+        // The events that have started, until a week after their end (while their results are handed out)
         internal static List<LimitedTimeEvent> RunningEvents()
         {
             long now = Now;
-            return LoadEvents().Events.FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp);
+            return LoadEvents().Events.FindAll(e => e.StartTimestamp <= now && now < e.EndTimestamp + ResultsSeconds);
+        }
+
+        internal static LimitedTimeEvent FindEvent(long id)
+        {
+            return LoadEvents().Events.Find(e => e.ID == id);
         }
 
         internal static bool TryGetRank(int eventID, long pcubedID, out long rank, out long score)
@@ -234,6 +241,8 @@ namespace MelriLor.PCubed.AppServer
                     messages.Add(new Message(entry.GetProperty("guid").GetString(), Message.MessageRecipientType.User, pcubedID, (Dictionary<string, object>)ToObject(entry.GetProperty("data")))
                     {
                         MessageType = (int)Int(entry, "type"),
+                        EventID = (int)Int(entry, "event_id"),
+                        TypedMessageID = (int)Int(entry, "typed_id"),
                         ExpiryTime = Int(entry, "expiry")
                     });
                 }
