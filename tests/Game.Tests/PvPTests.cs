@@ -84,6 +84,8 @@ public class PvPTests : IDisposable
     {
         string defenderFolder = s_firstProfile + "-defender";
         GamePlayer player = NewPvPProfile(defenderFolder);
+        // A server stand-in of its own on the same port, where these two are the only players
+        GameServerStandIn.GameServer.Start(new Uri(GameServerStandIn.GameServer.Url).Port, defenderFolder + "-server");
         // The defence setup screen: the imp defends the first room, and Done sends the dungeon to the server
         Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._DefenceButtonClicked", "press RoomUIPurchasedState.StartDefenderSelection",
             "press DefenderSelectItem.OnClicked", "press CollectableInfoPopup.SelectPressed", "press PVPDefenseSetupUI.DoneClicked");
