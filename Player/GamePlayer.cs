@@ -127,7 +127,10 @@ namespace Player
             }
             try
             {
-                method.Invoke(instances[index], args);
+                if (argument != null || !AudioScenes.TapWiredButton(instances[index], methodName))
+                {
+                    method.Invoke(instances[index], args);
+                }
             }
             catch (TargetInvocationException ex)
             {

@@ -363,7 +363,7 @@ namespace Player
 
             Rename(Get<GameObject>(topBar, "m_playGamesServicesButton"), "PlayGamesButton").SetActive(false);
             Rename(Get<GameObject>(topBar, "m_gameCenterButton"), "GameCenterButton").SetActive(false);
-            SettingsScenes.Badge(Rename(Get<GameObject>(topBar, "m_settingsButton"), "SettingsButton"), "InboxBadge", GameAreas.Inbox);
+            SettingsScenes.SettingsButton(topBar, Rename(Get<GameObject>(topBar, "m_settingsButton"), "SettingsButton"));
             Rename(Get<GameObject>(topBar, "m_darkenator"), "Darkenator");
             Rename(Get<GameObject>(topBar, "m_limitedTimeOfferContainer"), "LimitedTimeOffers");
             StoreScenes.PlaceOfferIcons(Get<GameObject>(topBar, "m_limitedTimeOfferContainer"));

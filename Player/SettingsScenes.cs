@@ -21,6 +21,10 @@ namespace Player
                 Set(rateGame, "m_environmentIndex", 1);
                 Set(rateGame, "m_triggerPoints", new[] { 1, 3 });
             }
+            if (prefab.GetComponent<MusicManager>() != null)
+            {
+                AudioScenes.ConfigureMusic(prefab.GetComponent<MusicManager>());
+            }
         }
 
         // The boot scene's splash screen: the public service announcement that only the restrictions that ask for it show
@@ -94,6 +98,13 @@ namespace Player
             Set(popup, "m_inboxBadge", Badge(tabs[(int)SettingsPopup.TabType.Inbox].InactiveButton.transform.parent.gameObject, "InboxBadge", GameAreas.Inbox));
         }
 
+        // The top bar's settings button: a tap (with its sound) opens the settings, its badge counts the unseen messages
+        public static void SettingsButton(TopBar topBar, GameObject button)
+        {
+            AudioScenes.SoundingButton(button, "Tap", topBar, "OnSettingsClicked");
+            Badge(button, "InboxBadge", GameAreas.Inbox);
+        }
+
         // A badge that shows the game area's badge (the inbox's on the settings button and the inbox tab)
         public static GameObject Badge(GameObject parent, string name, GameAreas area)
         {
@@ -150,7 +161,8 @@ namespace Player
             GameObject spinner = Get<GameObject>(tab, "m_facebookSpinner");
             spinner.transform.SetParent(facebook.transform, false);
             spinner.SetActive(false);
-            Keyed(Engine.AddChild(go, "CreditsButton", typeof(Button)), "Label", "SETTINGS_CREDITS");
+            Keyed(AudioScenes.SoundingButton(go, "CreditsButton", tab, "OnCredits").gameObject, "Label", "SETTINGS_CREDITS");
+            AudioScenes.SoundingButton(Get<GameObject>(tab, "m_languageButtonContainer"), "Tap", tab, "OnLanguage");
 
             AudioSlider(go, VolumeControl.Channel.Music, "SETTINGS_MUSIC");
             AudioSlider(go, VolumeControl.Channel.SFX, "SETTINGS_SOUND");

@@ -230,4 +230,38 @@ public class SettingsTests : IDisposable
             TestData.PCubedFile("Messages.json", null);
         }
     }
+
+    // What the game writes to the log while the action runs
+    private static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void TheDungeonMusicPlaysOnBootOnceUnlockedAndATapOnASoundingButtonPlaysItsSound()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        player.Execute("wait 1");
+        player.Execute("quit");
+        string boot = Logged(() => player = Boot());
+        Assert.Contains("AudioSource | Music_Dungeon plays music_dungeon", boot);
+        Assert.Equal(MusicKey.Dungeon, ManagerCollection.Get<MusicManager>().CurrentTrackType);
+
+        string tapped = Logged(() => player.Execute("press TopBar.OnSettingsClicked"));
+        Assert.Contains("plays ui_button_generic", tapped);
+        player.Execute("wait 1");
+        Assert.Contains("Popup: Settings", player.Execute("show"));
+    }
 }

@@ -211,12 +211,23 @@ namespace UnityEngine
             m_StartTime = Time.time - (m_Playing ? 0f : m_Time);
             m_Time = 0f;
             m_Playing = true;
+            Played(m_Clip);
+        }
+
+        // What is heard, as the log tells it
+        private void Played(AudioClip clip)
+        {
+            if (clip != null)
+            {
+                Debug.Log("AudioSource | " + name + " plays " + clip.name + (m_Mute ? " (muted)" : string.Empty));
+            }
         }
 
         public void PlayOneShot(AudioClip clip)
         {
             if (clip != null && isActiveAndEnabled)
             {
+                Played(clip);
                 m_OneShotEnd = Mathf.Max(m_OneShotEnd, Time.time + clip.length);
             }
         }

@@ -355,7 +355,13 @@ namespace UnityEngine
             value = null;
             if (typeof(Object).IsAssignableFrom(type))
             {
-                return false;
+                // An asset reference, by the asset's path under Resources: the asset, else a blank placeholder of that name
+                if (json.ValueKind != JsonValueKind.String || string.IsNullOrEmpty(json.GetString()))
+                {
+                    return false;
+                }
+                value = Resources.Load(json.GetString(), type);
+                return value != null;
             }
             if (type == typeof(string))
             {
