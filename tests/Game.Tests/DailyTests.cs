@@ -36,6 +36,7 @@ public class DailyTests : IDisposable
     public void Dispose()
     {
         Wipe();
+        m_restoreRestrictions();
     }
 
     private static void Wipe()
@@ -194,6 +195,101 @@ public class DailyTests : IDisposable
         player.Execute("wait 240");
         Assert.DoesNotContain("SpellText", player.Execute("show"));
         Assert.Equal(perSecond, GoldPerSecond, 6);
+    }
+
+    #endregion
+
+    #region Wheel
+
+    private Action m_restoreRestrictions = () => { };
+
+    // Turns on a restriction the shipped data leaves off, as the data for a region would (the loaded data is kept for
+    // the tests that follow, so it is set back when the test ends)
+    private void Restrict(string field, object value)
+    {
+        RestrictionsDefinition restrictions = ManagerCollection.Get<RestrictionsManager>().Restrictions;
+        System.Reflection.FieldInfo info = typeof(RestrictionsDefinition).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        object shipped = info.GetValue(restrictions);
+        m_restoreRestrictions += () => info.SetValue(restrictions, shipped);
+        info.SetValue(restrictions, value);
+    }
+
+    [Fact]
+    public void TheWheelSpunByVideoMultipliesGoldUntilItsTimeIsUpAndTheDailyCapRefusesASecondSpin()
+    {
+        GamePlayer player = NewGame();
+        BuyRooms(player, 3);
+        Restrict("m_wheelLimit", 1);
+        ManagerCollection.Get<WheelCapManager>().PostLoadProfile();
+        SuperChargerManager wheel = ManagerCollection.Get<SuperChargerManager>();
+        double perSecond = GoldPerSecond;
+
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 1");
+        Assert.Contains("Popup: SuperCharger", player.Execute("show"));
+        wheel.ForceNextMultiplierValue(3);
+        player.Execute("press SuperChargerPopup.WatchVideo");
+        player.Execute("wait 30");
+        string shown = player.Execute("show");
+        Assert.Contains("m_3xMultiplerText: 3x\nm_multiplerTimerInfo: 29m ", shown);
+        Assert.Equal(3 * perSecond, GoldPerSecond, 6);
+
+        // The cap: one spin a day
+        wheel.ForceNextMultiplierValue(4);
+        player.Execute("press SuperChargerPopup.WatchVideo");
+        player.Execute("wait 30");
+        Assert.Equal(3, wheel.MultiplierBonus);
+        Assert.Equal(3 * perSecond, GoldPerSecond, 6);
+
+        // Half an hour later (the spin saved as that long ago) the bonus is over
+        player.Execute("press SuperChargerPopup._Close");
+        player.Execute("wait 1");
+        player.Execute("quit");
+        DictionaryValue saved = KeyValueStorage.GrabDictionary("SuperCharger");
+        saved.BulkSet("StartTimestamp", saved.Get<DateTime>("StartTimestamp") - TimeSpan.FromMinutes(31));
+        saved.FinishBulk();
+        KeyValueStorage.Flush();
+        player = Boot();
+        player.Execute("wait 1");
+        Assert.False(ManagerCollection.Get<SuperChargerManager>().IsMultiplierBonusActive);
+        Assert.Equal(perSecond, GoldPerSecond, 6);
+    }
+
+    [Fact]
+    public void WhereGemsReplaceVideosTheFirstSpinIsFreeThenEachCostsGemsAndWithoutThemTheStoreIsOffered()
+    {
+        GamePlayer player = NewGame();
+        BuyRooms(player, 3);
+        Restrict("m_replaceIVIWithPremiumCurrency", true);
+        SuperChargerManager wheel = ManagerCollection.Get<SuperChargerManager>();
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 1");
+        Assert.True(wheel.HasFreeSpin());
+        double gems = Gems.Value;
+        wheel.ForceNextMultiplierValue(2);
+        player.Execute("press SuperChargerPopup.Spin");
+        player.Execute("wait 30");
+        Assert.Equal(2, wheel.MultiplierBonus);
+        Assert.Equal(gems, Gems.Value);
+        Assert.False(wheel.HasFreeSpin());
+
+        // The respin costs 10 gems
+        player.Execute("press SuperChargerPopup._Close");
+        player.Execute("wait 1");
+        Gems.Set(15);
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 1");
+        Assert.Contains("PayToRespinCost: 10", player.Execute("show"));
+        wheel.ForceNextMultiplierValue(4);
+        player.Execute("press SuperChargerPopup.WatchVideo");
+        player.Execute("wait 30");
+        Assert.Equal(4, wheel.MultiplierBonus);
+        Assert.Equal(5, Gems.Value);
+
+        player.Execute("press SuperChargerPopup.WatchVideo");
+        player.Execute("wait 2");
+        Assert.Contains("Popup: NotEnoughGems", player.Execute("show"));
+        Assert.Equal(5, Gems.Value);
     }
 
     #endregion
