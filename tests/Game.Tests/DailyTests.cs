@@ -36,7 +36,7 @@ public class DailyTests : IDisposable
     public void Dispose()
     {
         Wipe();
-        m_restoreRestrictions();
+        m_undo();
     }
 
     private static void Wipe()
@@ -138,6 +138,37 @@ public class DailyTests : IDisposable
         Assert.Contains("Label: Claimed\nDayNumber: Day 2\nRewardGems: <img=premium/> 10\nLabel: Claimed\nDayNumber: Day 3", player.Execute("show"));
     }
 
+    [Fact]
+    public void ADailyLoginEventMessageBringsItsSpecialCalendarAndAfterItsSeventhDayTheServerStartsTheNormalOneAgain()
+    {
+        // The operators send a daily-login event: its calendar type is the special one
+        string operators = Path.Combine(Application.persistentDataPath, "operators");
+        Directory.CreateDirectory(operators);
+        File.WriteAllText(Path.Combine(operators, "Messages.json"), "{\"Messages\": [{\"GUID\": \"daily-event-1\", \"RecipientType\": 0, \"MessageType\": "
+            + (int)InboxMessageType.DailyLoginEvent + ", \"ExpiryTime\": 0, \"Data\": {\"" + InboxManager.Fields.DailyLoginEventType + "\": \"special\"}}]}");
+        Environment.SetEnvironmentVariable("PCUBED_DATA_DIR", operators);
+        m_undo += () => Environment.SetEnvironmentVariable("PCUBED_DATA_DIR", null);
+        GamePlayer player = NewGame();
+        DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
+        BuyRooms(player, 2);
+        player.Execute("wait 5");
+        Assert.Equal("special_1", calendar.CurrentCalendarDefinition.ID);
+
+        // Its seventh day (the six before claimed): 50 gems, then the server's new calendar is the normal one's first
+        calendar.DEBUG_SetNextRewardIndex(6);
+        player.Execute("press BottomBar.OnDailyLoginClicked");
+        player.Execute("wait 1");
+        double gems = Gems.Value;
+        player.Execute("press DailyLoginItem.ClaimButtonPressed 6");
+        player.Execute("wait 1");
+        Assert.Equal(gems + 50, Gems.Value);
+        player.Execute("press ChestOpenScreen._Close");
+        player.Execute("wait 2");
+        Assert.Equal("normal_1", calendar.CurrentCalendarDefinition.ID);
+        Assert.Equal(0, calendar.NextRewardIndex);
+        Assert.Contains("DayNumber: Day 1\nRewardCount: 1\nType: Common Monster\nTimeToNext: Next in 23h 59m", player.Execute("show"));
+    }
+
     #endregion
 
     #region Couriers
@@ -201,7 +232,8 @@ public class DailyTests : IDisposable
 
     #region Wheel
 
-    private Action m_restoreRestrictions = () => { };
+    // What a test changed outside the profile (the loaded data, settings), set back when it ends
+    private Action m_undo = () => { };
 
     // Turns on a restriction the shipped data leaves off, as the data for a region would (the loaded data is kept for
     // the tests that follow, so it is set back when the test ends)
@@ -210,7 +242,7 @@ public class DailyTests : IDisposable
         RestrictionsDefinition restrictions = ManagerCollection.Get<RestrictionsManager>().Restrictions;
         System.Reflection.FieldInfo info = typeof(RestrictionsDefinition).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         object shipped = info.GetValue(restrictions);
-        m_restoreRestrictions += () => info.SetValue(restrictions, shipped);
+        m_undo += () => info.SetValue(restrictions, shipped);
         info.SetValue(restrictions, value);
     }
 
