@@ -232,6 +232,9 @@ public class DailyTests : IDisposable
 
     #region Wheel
 
+    // A spin takes up to about half a minute: up to six turns of the wheel at 100 degrees a second, and the slowing down
+    private const string WhileItSpins = "wait 40";
+
     // What a test changed outside the profile (the loaded data, settings), set back when it ends
     private Action m_undo = () => { };
 
@@ -261,7 +264,7 @@ public class DailyTests : IDisposable
         Assert.Contains("Popup: SuperCharger", player.Execute("show"));
         wheel.ForceNextMultiplierValue(3);
         player.Execute("press SuperChargerPopup.WatchVideo");
-        player.Execute("wait 30");
+        player.Execute(WhileItSpins);
         string shown = player.Execute("show");
         Assert.Contains("m_3xMultiplerText: 3x\nm_multiplerTimerInfo: 29m ", shown);
         Assert.Equal(3 * perSecond, GoldPerSecond, 6);
@@ -269,7 +272,7 @@ public class DailyTests : IDisposable
         // The cap: one spin a day
         wheel.ForceNextMultiplierValue(4);
         player.Execute("press SuperChargerPopup.WatchVideo");
-        player.Execute("wait 30");
+        player.Execute(WhileItSpins);
         Assert.Equal(3, wheel.MultiplierBonus);
         Assert.Equal(3 * perSecond, GoldPerSecond, 6);
 
@@ -300,7 +303,7 @@ public class DailyTests : IDisposable
         double gems = Gems.Value;
         wheel.ForceNextMultiplierValue(2);
         player.Execute("press SuperChargerPopup.Spin");
-        player.Execute("wait 30");
+        player.Execute(WhileItSpins);
         Assert.Equal(2, wheel.MultiplierBonus);
         Assert.Equal(gems, Gems.Value);
         Assert.False(wheel.HasFreeSpin());
@@ -314,7 +317,7 @@ public class DailyTests : IDisposable
         Assert.Contains("PayToRespinCost: 10", player.Execute("show"));
         wheel.ForceNextMultiplierValue(4);
         player.Execute("press SuperChargerPopup.WatchVideo");
-        player.Execute("wait 30");
+        player.Execute(WhileItSpins);
         Assert.Equal(4, wheel.MultiplierBonus);
         Assert.Equal(5, Gems.Value);
 
