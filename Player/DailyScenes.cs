@@ -99,10 +99,8 @@ namespace Player
         {
             GameObject button = Rename(Get<GameObject>(bottomBar, "m_dailyLoginButton"), "DailyLoginButton");
             button.transform.SetParent(content.transform, false);
-            BadgeUI badge = Rename(Get<BadgeUI>(bottomBar, "m_dailyLoginBadge"), "Badge");
-            badge.transform.SetParent(button.transform, false);
+            BadgeUI badge = SettingsScenes.Badge(button, "Badge", GameAreas.DailyLogin).GetComponent<BadgeUI>();
             Label(Get<Badge>(badge, "m_exclaimBadge").gameObject, "Exclamation").text = "!";
-            Label(Get<Badge>(badge, "m_newBadge").gameObject, "New").text = "New!";
             button.SetActive(false);
         }
 

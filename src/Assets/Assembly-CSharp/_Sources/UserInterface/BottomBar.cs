@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The bar of buttons at the bottom of the game screen: store, PvP hub, prestige and the daily login calendar (shown
-/// once its game area is open, with the area's badge).
+/// once its game area is open).
 /// </summary>
 public class BottomBar : MonoBehaviour
 {
@@ -17,9 +17,6 @@ public class BottomBar : MonoBehaviour
 
     [SerializeField]
     private GameObject m_dailyLoginButton = null;
-
-    [SerializeField]
-    private BadgeUI m_dailyLoginBadge = null;
 
     private void OnEnable()
     {
@@ -42,7 +39,6 @@ public class BottomBar : MonoBehaviour
         if (state.GameArea == GameAreas.DailyLogin)
         {
             m_dailyLoginButton.SetActive(state.IsAvailable);
-            m_dailyLoginBadge.SetBadge(state.Badge, state.BadgeCount);
         }
     }
 
