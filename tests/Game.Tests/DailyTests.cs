@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Clicker.Core;
 using MelriLor.Core.Storage;
@@ -21,7 +20,7 @@ public class DailyTests : IDisposable
 
     private static GamePlayer NewGame()
     {
-        Wipe();
+        TestData.Wipe();
         TestData.PastFirstTutorial();
         return Boot();
     }
@@ -35,19 +34,8 @@ public class DailyTests : IDisposable
 
     public void Dispose()
     {
-        Wipe();
+        TestData.Wipe();
         m_undo();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = Path.Combine(Application.persistentDataPath, "cloud");
-        if (Directory.Exists(cloud))
-        {
-            Directory.Delete(cloud, true);
-        }
     }
 
     // Buys the first rooms, which the tutorial answers by opening the game's areas (2: daily login, 3: wheel and couriers)
@@ -142,12 +130,9 @@ public class DailyTests : IDisposable
     public void ADailyLoginEventMessageBringsItsSpecialCalendarAndAfterItsSeventhDayTheServerStartsTheNormalOneAgain()
     {
         // The operators send a daily-login event: its calendar type is the special one
-        string operators = Path.Combine(Application.persistentDataPath, "operators");
-        Directory.CreateDirectory(operators);
-        File.WriteAllText(Path.Combine(operators, "Messages.json"), "{\"Messages\": [{\"GUID\": \"daily-event-1\", \"RecipientType\": 0, \"MessageType\": "
+        TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"daily-event-1\", \"RecipientType\": 0, \"MessageType\": "
             + (int)InboxMessageType.DailyLoginEvent + ", \"ExpiryTime\": 0, \"Data\": {\"" + InboxManager.Fields.DailyLoginEventType + "\": \"special\"}}]}");
-        Environment.SetEnvironmentVariable("PCUBED_DATA_DIR", operators);
-        m_undo += () => Environment.SetEnvironmentVariable("PCUBED_DATA_DIR", null);
+        m_undo += () => TestData.PCubedFile("Messages.json", null);
         GamePlayer player = NewGame();
         DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
         BuyRooms(player, 2);
