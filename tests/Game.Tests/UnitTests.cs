@@ -386,4 +386,23 @@ public class UnitTests : IDisposable
         player.Execute("press DefenderSelection.StaffTabClicked");
         Assert.DoesNotContain("CollectionBadging", player.Execute("show"));
     }
+
+    [Fact]
+    public void TheGoblinsHealingSpellHealsTheDefenderOfItsRoomAndShowsTheHealthHealed()
+    {
+        GamePlayer player = NewGame(4);
+        Defender goblin = ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("goblin");
+        goblin.AddDuplicates(1);
+        OpenHatcheryPicker(player);
+        PickForHatchery(player, "DefenderSelectItem");
+        player.Execute("press DefenderSelection._Close");
+        StartAudit(player);
+        goblin.Damage(new DamageInfo(30, DamageType.None));
+        Assert.Equal(50, goblin.Health);
+
+        // 30% of its 80 health
+        player.Execute("press SpellButton.OnSpellButtonPressed");
+        Assert.Equal(74, goblin.Health);
+        Assert.Contains("healing_spell: 24\n", player.Execute("show"));
+    }
 }
