@@ -33,7 +33,12 @@ namespace Player
 
             MonthlyCardPanel(Rename(Get<MonthlyCardPopulator>(store, "m_monthlyCard"), "MonthlyCard"), PurchaseManager.MONTHLY_CARD_NAME);
             MonthlyCardPanel(Rename(Get<MonthlyCardPopulator>(store, "m_monthlyInvestment"), "MonthlyInvestment"), "MonthlyInvestmentPlan");
-            Rename(Get<SubscriptionPopulator>(store, "m_subscription"), "Subscription");
+            SubscriptionPopulator subscription = Rename(Get<SubscriptionPopulator>(store, "m_subscription"), "Subscription");
+            Rename(Get<MelriLor.Localisation.LocaliseText>(subscription, "m_titleText"), "SubscriptionTitle");
+            Rename(Get<Text>(subscription, "m_subtitleText"), "SubscriptionSubtitle");
+            Rename(Get<Text>(subscription, "m_pricing"), "SubscriptionPrice");
+            Rename(Get<Text>(subscription, "m_multiplierBonus"), "SubscriptionBonus");
+            Rename(Get<MelriLor.Localisation.LocaliseText>(subscription, "m_disclaimerText"), "SubscriptionTerms");
 
             // The offerwall button, enabled while the offerwall is there
             GameObject offerwall = Rename(Get<RectTransform>(store, "m_offerwall"), "Offerwall").gameObject;
@@ -99,6 +104,7 @@ namespace Player
         public static void BuildThankYou(ThankYouPopup popup)
         {
             GemPackRow(Get<IAPGemStoreItemPopulator>(popup, "m_gemPackPopulator"));
+            Rename(Get<MelriLor.Localisation.LocaliseText>(popup, "m_firstTimeOfferText"), "ThankYouProduct");
         }
 
         // A gem pack row: its two looks (each starting hidden until populated) and its buy button showing the price
@@ -143,6 +149,12 @@ namespace Player
         private static void MonthlyCardPanel(MonthlyCardPopulator panel, string productIdentifier)
         {
             Set(panel, "m_expectedProductIdentifier", productIdentifier);
+            Rename(Get<MelriLor.Localisation.LocaliseText>(panel, "m_titleText"), "CardTitle");
+            Rename(Get<Text>(panel, "m_subtitleText"), "CardSubtitle");
+            Rename(Get<Text>(panel, "m_nowText"), "CardGemsNow");
+            Rename(Get<Text>(panel, "m_totalText"), "CardGemsInAMonth");
+            Rename(Get<Text>(panel, "m_daysRemaining"), "CardDaysLeft");
+            Rename(Get<Text>(panel, "m_nextPayoutTime"), "CardNextPayout");
             PriceText(Get<StoreItemText>(panel, "m_costText"), Get<DKCButton>(panel, "m_buyButton"), "CardPrice");
         }
     }

@@ -266,7 +266,7 @@ public class StoreTests : IDisposable
         Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
         player.Execute("press ThankYouPopup._Close");
         player.Execute("wait 2");
-        Assert.Contains("m_subtitleText: Thank you for investing!\n", player.Execute("show"));
+        Assert.Contains("SubscriptionSubtitle: Thank you for investing!\n", player.Execute("show"));
         player.Execute("back");
         player.Execute("wait 2");
         player.Execute("press IVIDisplay.OnSuperChargerClicked");
