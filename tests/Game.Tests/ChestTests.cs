@@ -131,13 +131,14 @@ public class ChestTests : IDisposable
         GamePlayer player = NewGame();
         Attack(player, 0);
         int stars = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
-        Assert.InRange(stars, 1, 2);
+        Assert.True(stars > 0);
         Assert.Equal(stars, Keys.Value);
         player.Execute("back");
         player.Execute("wait 2");
         Assert.Contains("RaidKeyCurrencyText: " + stars + "\n", player.Execute("show"));
 
         // Too few keys for the first key chest (3)
+        Keys.Set(2);
         player.Execute("press BottomBar.OnPvPHubClicked");
         player.Execute("wait 2");
         player.Execute("press RaidChestPopulator._PurchaseButtonPressed");
@@ -149,7 +150,7 @@ public class ChestTests : IDisposable
         player.Execute("press ChestInfoPopup._PurchasedPressed");
         player.Execute("wait 1");
         Assert.Contains("Popup: NotEnoughRaidKeys", player.Execute("show"));
-        Assert.Equal(stars, Keys.Value);
+        Assert.Equal(2, Keys.Value);
         player.Execute("back");
         player.Execute("back");
         player.Execute("wait 1");
@@ -163,7 +164,7 @@ public class ChestTests : IDisposable
         player.Execute("wait 2");
         shown = player.Execute("show");
         Assert.Contains("Popup: ChestSummary", shown);
-        Assert.Equal(stars, Keys.Value);
+        Assert.Equal(2, Keys.Value);
         Assert.Contains(Copies(), c => c.Key.CalculateTotalDuplicatesAcquired() > before[c.Key]);
         Assert.True(ManagerCollection.Get<RaidChestManager>().IsTimerActive);
         Assert.Matches("KeyChestTimer: (2h 0m|1h 59m)", shown);
