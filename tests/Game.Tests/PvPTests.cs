@@ -52,9 +52,7 @@ public class PvPTests : IDisposable
     // Five minutes of play since the last online refresh (its time put in the past; the device clock is not changed)
     private static void FiveMinutesLater(GamePlayer player)
     {
-        OnlineServiceRefresher refresher = ManagerCollection.Get<OnlineServiceManager>().Refresher;
-        typeof(OnlineServiceRefresher).GetField("m_lastRefreshTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .SetValue(refresher, refresher.LastRefreshTime - TimeSpan.FromMinutes(5));
+        SetLastRefresh(ManagerCollection.Get<OnlineServiceManager>().Refresher, TimeSpan.FromMinutes(5) + TimeSpan.FromSeconds(1));
         player.Execute("wait 5");
     }
 
@@ -202,5 +200,72 @@ public class PvPTests : IDisposable
         Assert.Empty(ManagerCollection.Get<LeaderboardEventManager>().PendingEventRewards);
         Assert.Empty(ManagerCollection.Get<InboxManager>().GetMessages(InboxMessageType.LeaderboardEvent));
         Assert.False(ManagerCollection.Get<LeaderboardEventManager>().HasUnclaimedDailyRewards());
+    }
+
+    // Job 4 of the events issue: what the operators send after the login's refresh comes with the refresh five minutes of play later
+    [Fact]
+    public void TheOnlineRefreshRunsEveryFiveMinutesOfPlay()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("wait 10");
+        TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"refresh-gift\", \"RecipientType\": 0, \"MessageType\": 1, \"Data\": {\"title\": \"A gift\", \"PremiumCurrency\": 5}}]}");
+        try
+        {
+            OnlineServiceRefresher refresher = ManagerCollection.Get<OnlineServiceManager>().Refresher;
+            Assert.Equal(TimeSpan.FromMinutes(5), refresher.RefreshDelay);
+            SetLastRefresh(refresher, TimeSpan.FromMinutes(4));
+            player.Execute("wait 5");
+            Assert.Empty(ManagerCollection.Get<InboxManager>().GetInboxMessages());
+
+            SetLastRefresh(refresher, TimeSpan.FromMinutes(5));
+            player.Execute("wait 5");
+            Assert.Equal("A gift", Assert.Single(ManagerCollection.Get<InboxManager>().GetInboxMessages()).GetOrNull(InboxManager.Fields.Title));
+        }
+        finally
+        {
+            TestData.PCubedFile("Messages.json", null);
+        }
+    }
+
+    private static void SetLastRefresh(OnlineServiceRefresher refresher, TimeSpan ago)
+    {
+        typeof(OnlineServiceRefresher).GetField("m_lastRefreshTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(refresher, DateTime.UtcNow - ago);
+    }
+
+    // Job 2 of the hub issue: with every key of the energy earned (kept across quit and restart), an attack asks to refill it
+    // for gems, refused without enough of them
+    [Fact]
+    public void AnAttackWithTheEnergySpentOffersARefillForGems()
+    {
+        GamePlayer player = NewPvPProfile(s_firstProfile);
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
+        Run(player, "press AttackResultsPopup.OkayButtonPressed");
+        EnergyManager energy = ManagerCollection.Get<EnergyManager>();
+        Assert.True(energy.ResetTimeStamp > DKCTime.UtcNowTimestamp);
+        // The rest of the keys, as the next attacks would earn them
+        while (!energy.HasEarnedMaxKeys)
+        {
+            energy.AddKeys(1);
+        }
+        player.Execute("quit");
+        player = Boot();
+        Wallet gems = SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency);
+        gems.Set(0);
+
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked");
+        Assert.Contains("Popup: EnergyPurchase", player.Execute("show"));
+        Assert.Contains("m_costText: <img=premium/> " + ManagerCollection.Get<EnergyManager>().RefillGemCost, player.Execute("show"));
+        Run(player, "press EnergyPurchasePopup._Purchase");
+        Assert.Contains("Popup: NotEnoughGems", player.Execute("show"));
+        Assert.False(ManagerCollection.Get<EnergyManager>().CanEarnMoreKeys());
+
+        Run(player, "back");
+        gems.Add(ManagerCollection.Get<EnergyManager>().RefillGemCost, EconomyTracking.Context.Debug);
+        Run(player, "press PVPHubRaidingTab._StartRaidClicked", "press EnergyPurchasePopup._Purchase");
+        Assert.Equal(0, gems.Value);
+        Assert.True(ManagerCollection.Get<EnergyManager>().CanEarnMoreKeys());
+        Assert.Equal(PVPHubPopupNew.PageType.AttackerPicker, ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PVPHubPopupNew>().CurrentPage.Type);
     }
 }
