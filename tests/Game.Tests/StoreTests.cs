@@ -281,6 +281,7 @@ public class StoreTests : IDisposable
         KeyValueStorage.Flush();
         player = new GamePlayer();
         player.Start();
+        Assert.True(Engine.RunUntil(() => ManagerCollection.Get<OnlineServiceManager>().IsPCubedConnected(), 30));
         player.Execute("wait 5");
         Assert.False(ManagerCollection.Get<InvestorManager>().IsInvestor);
         player.Execute("press IVIDisplay.OnSuperChargerClicked");
