@@ -12,29 +12,10 @@ using Xunit;
 // The chest jobs, played as the Player plays them: each test starts a new profile and boots the game.
 public class ChestTests : IDisposable
 {
-    private static GamePlayer NewGame()
-    {
-        Wipe();
-        TestData.PastFirstTutorial();
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
 
     public void Dispose()
     {
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = Path.Combine(Application.persistentDataPath, "cloud");
-        if (Directory.Exists(cloud))
-        {
-            Directory.Delete(cloud, true);
-        }
+        TestData.Wipe();
     }
 
     private static Wallet Keys => SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency);
@@ -59,7 +40,7 @@ public class ChestTests : IDisposable
     [Fact]
     public void AWonAuditsChestOpensTheSummaryListingWhatItAddedToTheCollectionAndWallet()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency).Add(1e6, EconomyTracking.Context.Debug);
         for (int i = 0; i < 4; i++)
         {
@@ -128,7 +109,7 @@ public class ChestTests : IDisposable
     [Fact]
     public void APvPAttacksKeysReachTheWalletAndBuyAKeyChestWhichStartsItsCooldownButTooFewOpenTheNotEnoughKeysPopup()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         Attack(player, 0);
         int stars = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
         Assert.True(stars > 0);
@@ -174,7 +155,7 @@ public class ChestTests : IDisposable
     [Fact]
     public void TheEnergyBonusChestsSummaryShowsOverItsPopupAndTheHubComesBackOnceItIsClosed()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         Attack(player, 9);
         Assert.Contains("Popup: EnergyBonus", player.Execute("show"));
         player.Execute("press EnergyBonusPopup._Collect");
@@ -193,7 +174,7 @@ public class ChestTests : IDisposable
     [Fact]
     public void WithADailyCapSetAGemChestCannotBeBoughtPastIt()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         // Off in the shipped data: the test sets the cap
         RestrictionsDefinition restrictions = ManagerCollection.Get<RestrictionsManager>().Restrictions;
         FieldInfo limit = typeof(RestrictionsDefinition).GetField("m_gachaLimit", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -275,7 +256,7 @@ public class ChestTests : IDisposable
     [Fact]
     public void EveryChestAndRewardThatTheCodeTheDataAndTheServerNameIsShipped()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 5");
         player.Execute("press BottomBar.OnPvPHubClicked");

@@ -18,20 +18,6 @@ public class DailyTests : IDisposable
 
     private static int Monsters => ManagerCollection.Get<CharacterManager>().Defenders.Sum(d => d.Duplicates + (d.IsOwned ? 1 : 0));
 
-    private static GamePlayer NewGame()
-    {
-        TestData.Wipe();
-        TestData.PastFirstTutorial();
-        return Boot();
-    }
-
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
-
     public void Dispose()
     {
         TestData.Wipe();
@@ -64,7 +50,7 @@ public class DailyTests : IDisposable
     [Fact]
     public void TheCalendarOpensOnceUnlockedAndGivesEachDaysChestOncePerDay()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
         BuyRooms(player, 1);
         Assert.DoesNotContain("Exclamation: !", player.Execute("show"));
@@ -110,7 +96,7 @@ public class DailyTests : IDisposable
         saved.BulkSet("ts", saved.Get<double>("ts") - DKCTime.SECONDS_PER_DAY);
         saved.FinishBulk();
         KeyValueStorage.Flush();
-        player = Boot();
+        player = TestData.Boot();
         calendar = ManagerCollection.Get<DailyLoginManager>();
         player.Execute("wait 1");
         Assert.Contains("Exclamation: !", player.Execute("show"));
@@ -133,7 +119,7 @@ public class DailyTests : IDisposable
         TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"daily-event-1\", \"RecipientType\": 0, \"MessageType\": "
             + (int)InboxMessageType.DailyLoginEvent + ", \"ExpiryTime\": 0, \"Data\": {\"" + InboxManager.Fields.DailyLoginEventType + "\": \"special\"}}]}");
         m_undo += () => TestData.PCubedFile("Messages.json", null);
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
         BuyRooms(player, 2);
         player.Execute("wait 5");
@@ -166,7 +152,7 @@ public class DailyTests : IDisposable
     [Fact]
     public void ACourierPaysOnceWhenTappedAndLeaves()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         BuyRooms(player, 3);
         Assert.True(WaitFor(player, () => ActiveCourier<BasicCourierPresent>() != null, 120));
 
@@ -181,13 +167,13 @@ public class DailyTests : IDisposable
     [Fact]
     public void AnAdCouriersSpellIsChosenByVideoAndItsBannerCountsDownUntilItEnds()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         BuyRooms(player, 3);
         player.Execute("quit");
         // The ad courier comes 2 to 3 minutes (of the clock) after the couriers open: saved as due in a second
         KeyValueStorage.SetValue("PresentFactory.LastIviSpawn", DateTime.UtcNow.AddSeconds(1));
         KeyValueStorage.Flush();
-        player = Boot();
+        player = TestData.Boot();
         System.Threading.Thread.Sleep(1000);
         Assert.True(WaitFor(player, () => ActiveCourier<IVIPresent>() != null, 10));
 
@@ -237,7 +223,7 @@ public class DailyTests : IDisposable
     [Fact]
     public void TheWheelSpunByVideoMultipliesGoldUntilItsTimeIsUpAndTheDailyCapRefusesASecondSpin()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         BuyRooms(player, 3);
         Restrict("m_wheelLimit", 1);
         ManagerCollection.Get<WheelCapManager>().PostLoadProfile();
@@ -269,7 +255,7 @@ public class DailyTests : IDisposable
         saved.BulkSet("StartTimestamp", saved.Get<DateTime>("StartTimestamp") - TimeSpan.FromMinutes(31));
         saved.FinishBulk();
         KeyValueStorage.Flush();
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         Assert.False(ManagerCollection.Get<SuperChargerManager>().IsMultiplierBonusActive);
         Assert.Equal(perSecond, GoldPerSecond, 6);
@@ -278,7 +264,7 @@ public class DailyTests : IDisposable
     [Fact]
     public void WhereGemsReplaceVideosTheFirstSpinIsFreeThenEachCostsGemsAndWithoutThemTheStoreIsOffered()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         BuyRooms(player, 3);
         Restrict("m_replaceIVIWithPremiumCurrency", true);
         SuperChargerManager wheel = ManagerCollection.Get<SuperChargerManager>();

@@ -12,15 +12,6 @@ public class DebugMenuTests : IDisposable
 
     private static bool MenuOpen => Engine.FindAll<DebugMenuPopup>().Count > 0;
 
-    private static GamePlayer NewGame()
-    {
-        Wipe();
-        TestData.PastFirstTutorial();
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
-
     private static void OpenMenu(GamePlayer player, int tab)
     {
         player.Execute("press SceneTransitionManager.ShowPopup(Debug)");
@@ -42,24 +33,13 @@ public class DebugMenuTests : IDisposable
 
     public void Dispose()
     {
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
-        if (System.IO.Directory.Exists(cloud))
-        {
-            System.IO.Directory.Delete(cloud, true);
-        }
+        TestData.Wipe();
     }
 
     [Fact]
     public void TheWalletScreenSetsTheGemsTheTopBarShows()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         OpenMenu(player, 0);
         player.Execute("press Slider.set_value(500)");
         player.Execute("press DebugWalletScreen.DebugSetMoney(1)");
@@ -71,7 +51,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void TheRaidingScreenStartsAnAuditAndClosesTheMenuWhichOpensAgain()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         OpenMenu(player, Raiding);
         RaidManager raids = ManagerCollection.Get<RaidManager>();
@@ -88,7 +68,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void TheDefendersScreenPromotesTheChosenDefenderByTheLevelsTypedAndNotByText()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         OpenMenu(player, Defenders);
         player.Execute("press DebugDefendersScreen.UnlockAllDefenders");
         string first = Shown(player, "m_idText");
@@ -113,7 +93,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void TheSpellCardsScreenPromotesAnOwnedSpellCardByTheLevelsTyped()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         OpenMenu(player, SpellCards);
         player.Execute("press DebugSpellCardsScreen.UnlockAllSpellCards");
         SpellCard card = ManagerCollection.Get<SpellCardManager>().GetSpellCardByStringId(Shown(player, "m_idText"));
@@ -137,7 +117,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void TheChestsScreenGrantsTheChestFilteredAndItsSummaryShowsWhatItGave()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         OpenMenu(player, Chests);
         Type(player, 0, "MonthlyCardChest");
         player.Execute("press DebugChestsScreen.FilterButtonPressed");
@@ -156,7 +136,7 @@ public class DebugMenuTests : IDisposable
     [Fact]
     public void TheDailyLoginScreenResetsAClaimedCalendarSoItCanBeClaimedAgain()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         DailyLoginManager calendar = ManagerCollection.Get<DailyLoginManager>();
         for (int i = 0; i < 2; i++)
         {

@@ -12,29 +12,10 @@ public class EconomyTests : IDisposable
 
     private static CurrencyGeneratorManager Rooms => ManagerCollection.Get<CurrencyGeneratorManager>();
 
-    private static GamePlayer NewGame()
-    {
-        Wipe();
-        TestData.PastFirstTutorial();
-        return Boot();
-    }
-
     // The tests that follow find a new profile too
     public void Dispose()
     {
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
         TestData.Wipe();
-    }
-
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
     }
 
     // Gold spent (positive) or gained (negative) by a command, apart from what production adds meanwhile
@@ -61,7 +42,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void BuyingTheFirstRoomThenUpgradingItAtX1AndX10SpendsThePricesAndRaisesCountLevelAndStars()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         CurrencyGenerator lair = Rooms.GetGenerator(0, 0);
 
         Assert.Equal(1.0, Spent(player, "press RoomUIUnpurchasedState.OnBuyButton"), 6);
@@ -99,7 +80,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void RoomsProduceTheirOutputPerSecondWhilePlayingAndWhileAwayAndTheWelcomeBackPopupShowsTheAwayGold()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 1");
         Gold.Add(100, EconomyTracking.Context.Debug);
@@ -113,7 +94,7 @@ public class EconomyTests : IDisposable
         double gold = Gold.Value;
         player.Execute("quit");
         MoveSavedTimesBack(3600);
-        player = Boot();
+        player = TestData.Boot();
 
         double away = SingletonInstance<Profile>.Instance.LastAwayEarnings.earnings;
         Assert.Equal(perSecond * 3600, away, perSecond * 10);
@@ -127,7 +108,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void TheNextLocationUnlocksOnceAffordableAndTheTopBarArrowsMoveBetweenLocations()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("press TopBar.NavigationRightPressed");
         player.Execute("wait 1");
@@ -155,7 +136,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void XpLevelsThePlayerUpTurningOnPerksAndMissionsMoveOnWithRoomPurchasesAndRarities()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         PlayerLevel level = ManagerCollection.Get<PlayerLevel>();
         MissionManager missions = ManagerCollection.Get<MissionManager>();
         Mission buyRooms = missions.GetMissions((uint)MissionDefinition.Type.UnlockRoom)[0];
@@ -202,7 +183,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void APvPAttackEarnsItsStarsAsXp()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         // An imp, as the first raid chest gives it
         ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
@@ -227,7 +208,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void EachUnitCostsMoreThanTheLastAndMaxBuysAsManyAsTheGoldAffords()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         CurrencyGenerator lair = Rooms.GetGenerator(0, 0);
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 1");
@@ -256,7 +237,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void RoomLevelsBeginAtTheirCountsEachSpeedingTheRoomUpAndSilverDoublingItsGold()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         CurrencyGenerator lair = Rooms.GetGenerator(0, 0);
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         Gold.Add(1e6, EconomyTracking.Context.Debug);
@@ -278,7 +259,7 @@ public class EconomyTests : IDisposable
     [Fact]
     public void TheWheelMultipliesGoldWhileOnAndAwayTimeCountsItOnlyForThePartItWasOn()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 1");
         SuperChargerManager wheel = ManagerCollection.Get<SuperChargerManager>();
@@ -290,18 +271,18 @@ public class EconomyTests : IDisposable
         player.Execute("quit");
         // An hour away: the wheel's half hour, then half an hour at the plain rate
         MoveSavedTimesBack(3600);
-        Boot();
+        TestData.Boot();
         Assert.Equal(3 * 1800.0 + 1800.0, SingletonInstance<Profile>.Instance.LastAwayEarnings.earnings, 15.0);
     }
 
     [Fact]
     public void UnderAMinuteAwayAddsGoldWithoutThePopupAndAClockSetBackAddsNothing()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("quit");
         MoveSavedTimesBack(30);
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         Assert.Equal(30.0, SingletonInstance<Profile>.Instance.LastAwayEarnings.earnings, 5.0);
         Assert.DoesNotContain("Popup:", player.Execute("show"));
@@ -309,7 +290,7 @@ public class EconomyTests : IDisposable
         double gold = Gold.Value;
         player.Execute("quit");
         MoveSavedTimesBack(-3600);
-        Boot();
+        TestData.Boot();
         Assert.Equal(0.0, SingletonInstance<Profile>.Instance.LastAwayEarnings.earnings);
         Assert.Equal(gold, Gold.Value, 1.0);
     }

@@ -13,36 +13,16 @@ public class PrestigeTests : IDisposable
 
     private static PrestigeMenuScreen Menu => ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PrestigeMenuScreen>();
 
-    private static GamePlayer NewGame()
-    {
-        Wipe();
-        TestData.PastFirstTutorial();
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
-
     public void Dispose()
     {
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
-        if (System.IO.Directory.Exists(cloud))
-        {
-            System.IO.Directory.Delete(cloud, true);
-        }
+        TestData.Wipe();
     }
 
     // The relic views' field that refers to their own prestige screen points at it, as in the scene file
     [Fact]
     public void ThePrestigePopupHoldsOnePrestigeScreen()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press BottomBar.OnPrestigeClicked");
         player.Execute("wait 1");
         Assert.Single(Engine.FindAll<PrestigeMenuScreen>());
@@ -79,7 +59,7 @@ public class PrestigeTests : IDisposable
     [Fact]
     public void PrestigeOnceTheEntryHasPlayedResetsGoldAndRoomsAndGrantsDungeonDollars()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         BuyAllRooms(player);
         OpenPrestige(player);
 
@@ -113,7 +93,7 @@ public class PrestigeTests : IDisposable
     [Fact]
     public void ConjuringARelicSpendsDungeonDollarsLevellingItSpendsMoreAndRaisesItsBonusAndRelicsSurviveARestart()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         DungeonDollars.Add(3, EconomyTracking.Context.Debug);
         OpenPrestige(player);
         player.Execute("wait 1");

@@ -11,33 +11,15 @@ public class PvPTests : IDisposable
 
     private static GamePlayer NewGame()
     {
-        Wipe();
-        return Boot();
+        TestData.Wipe();
+        return TestData.Boot();
     }
 
     public void Dispose()
     {
-        Wipe();
+        TestData.Wipe();
         TestData.PCubedFile("Events.json", null);
         UseProfile(s_firstProfile);
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = Path.Combine(Application.persistentDataPath, "cloud");
-        if (Directory.Exists(cloud))
-        {
-            Directory.Delete(cloud, true);
-        }
-    }
-
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
     }
 
     private static void Run(GamePlayer player, params string[] commands)
@@ -106,7 +88,7 @@ public class PvPTests : IDisposable
         player.Execute("quit");
 
         UseProfile(defenderFolder);
-        player = Boot();
+        player = TestData.Boot();
         FiveMinutesLater(player);
         Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._CollectDefenseResultsClicked");
         string screen = player.Execute("show");
@@ -250,7 +232,7 @@ public class PvPTests : IDisposable
             energy.AddKeys(1);
         }
         player.Execute("quit");
-        player = Boot();
+        player = TestData.Boot();
         Wallet gems = SingletonInstance<Profile>.Instance.GetWallet(Currency.PremiumCurrency);
         gems.Set(0);
 

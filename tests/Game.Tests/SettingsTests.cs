@@ -17,7 +17,7 @@ public class SettingsTests : IDisposable
     {
         Wipe();
         TestData.PastFirstTutorial();
-        return Boot();
+        return TestData.Boot();
     }
 
     public void Dispose()
@@ -32,17 +32,10 @@ public class SettingsTests : IDisposable
         TestData.Wipe();
     }
 
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
-
     private static GamePlayer Restart(GamePlayer player)
     {
         player.Execute("quit");
-        return Boot();
+        return TestData.Boot();
     }
 
     [Fact]
@@ -136,12 +129,12 @@ public class SettingsTests : IDisposable
         player.Execute("quit");
         string cloudCopy = File.ReadAllText(CloudFile);
 
-        player = Boot();
+        player = TestData.Boot();
         Gold.Add(5000, EconomyTracking.Context.Debug);
         player.Execute("quit");
         File.WriteAllText(CloudFile, cloudCopy);
 
-        player = Boot();
+        player = TestData.Boot();
         string shown = player.Execute("show");
         Assert.Contains("Popup: CloudConflict", shown);
         Assert.Contains("m_cashText: 5,00", shown);
@@ -255,7 +248,7 @@ public class SettingsTests : IDisposable
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 1");
         player.Execute("quit");
-        string boot = Logged(() => player = Boot());
+        string boot = Logged(() => player = TestData.Boot());
         Assert.Contains("AudioSource | Music_Dungeon plays music_dungeon", boot);
         Assert.Equal(MusicKey.Dungeon, ManagerCollection.Get<MusicManager>().CurrentTrackType);
 

@@ -15,10 +15,7 @@ public class StoreTests : IDisposable
 
     private static GamePlayer NewGame()
     {
-        Wipe();
-        TestData.PastFirstTutorial();
-        var player = new GamePlayer();
-        player.Start();
+        GamePlayer player = TestData.NewGame();
         // The store sells once the backend is reached
         Assert.True(Engine.RunUntil(() => ManagerCollection.Get<OnlineServiceManager>().IsPCubedConnected(), 30));
         return player;
@@ -27,18 +24,7 @@ public class StoreTests : IDisposable
     public void Dispose()
     {
         StoreManager.TestPaymentsSucceed = false;
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
-        if (System.IO.Directory.Exists(cloud))
-        {
-            System.IO.Directory.Delete(cloud, true);
-        }
+        TestData.Wipe();
     }
 
     private static GamePlayer OpenStore()

@@ -42,6 +42,22 @@ internal static class TestData
         }
     }
 
+    // The game booted as the Player boots it
+    internal static Player.GamePlayer Boot()
+    {
+        var player = new Player.GamePlayer();
+        player.Start();
+        return player;
+    }
+
+    // A new player's game, past the first tutorial
+    internal static Player.GamePlayer NewGame()
+    {
+        Wipe();
+        PastFirstTutorial();
+        return Boot();
+    }
+
     // A new profile that has done the first tutorial (APP_START) already: tests of other jobs start without its speech
     // in front and with the areas opening as the rooms are bought.
     internal static void PastFirstTutorial()

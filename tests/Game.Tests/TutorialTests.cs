@@ -15,13 +15,6 @@ public class TutorialTests : IDisposable
         "FIRST_RAID_PVP", "PVP_ABOUT_KEYS", "BOSSROOM_ENTER", "BOSSROOM_MADETECH"
     };
 
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
-    }
-
     public void Dispose()
     {
         TestData.PCubedFile("Messages.json", null);
@@ -32,7 +25,7 @@ public class TutorialTests : IDisposable
     public void ANewProfileSpeaksPointsAtTheFirstRoomAndCompletesOnceItIsBoughtForGood()
     {
         TestData.Wipe();
-        GamePlayer player = Boot();
+        GamePlayer player = TestData.Boot();
         player.Execute("wait 1");
         Assert.Equal("APP_START", Tutorials.ActiveTutorialID);
         Assert.Contains("SpeechText: Welcome to your new dungeon", player.Execute("show"));
@@ -58,7 +51,7 @@ public class TutorialTests : IDisposable
         Assert.True(ManagerCollection.Get<GameAreaManager>().GetArea(GameAreas.Multibuy).IsAvailable);
 
         player.Execute("quit");
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         Assert.False(Tutorials.IsTutorialActive());
         Assert.DoesNotContain("SpeechText:", player.Execute("show"));
@@ -69,7 +62,7 @@ public class TutorialTests : IDisposable
     public void TheOperatorsSkipMessageCompletesEveryTutorial()
     {
         TestData.Wipe();
-        GamePlayer player = Boot();
+        GamePlayer player = TestData.Boot();
         player.Execute("wait 1");
         Assert.True(Tutorials.IsTutorialActive());
         player.Execute("quit");
@@ -77,7 +70,7 @@ public class TutorialTests : IDisposable
         // An admin command message (InboxMessageCommand.SkipNUF), claimed as it arrives
         TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"skip-tutorial\", \"RecipientType\": 0, \"RecipientID\": 0, "
             + "\"MessageType\": 2, \"ExpiryTime\": 0, \"Data\": {\"Command\": \"1\", \"AutoClaim\": true}}]}");
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         Assert.False(Tutorials.IsTutorialActive());
         Assert.DoesNotContain("SpeechText:", player.Execute("show"));

@@ -23,9 +23,9 @@ public class UnitTests : IDisposable
 
     private static GamePlayer NewGame(int rooms)
     {
-        Wipe();
+        TestData.Wipe();
         TestData.PastFirstTutorial();
-        GamePlayer player = Boot();
+        GamePlayer player = TestData.Boot();
         Wallet(Currency.SoftCurrency).Add(1e7, EconomyTracking.Context.Debug);
         for (int i = 0; i < rooms; i++)
         {
@@ -37,25 +37,7 @@ public class UnitTests : IDisposable
 
     public void Dispose()
     {
-        Wipe();
-    }
-
-    private static void Wipe()
-    {
-        Application.Quit();
-        PlayerPrefs.DeleteAll();
-        string cloud = System.IO.Path.Combine(Application.persistentDataPath, "cloud");
-        if (System.IO.Directory.Exists(cloud))
-        {
-            System.IO.Directory.Delete(cloud, true);
-        }
-    }
-
-    private static GamePlayer Boot()
-    {
-        var player = new GamePlayer();
-        player.Start();
-        return player;
+        TestData.Wipe();
     }
 
     // Picks the first unit of the picker's open tab for the Hatchery (or takes it off), through its info popup
@@ -186,7 +168,7 @@ public class UnitTests : IDisposable
         Assert.True(saved.Get<DateTime>("rev") > DateTime.UtcNow);
         saved.BulkSet("rev", DateTime.UtcNow.AddSeconds(-1));
         KeyValueStorage.Flush();
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         Assert.True(Imp.IsAssigned());
         Assert.True(Imp.IsAlive());
@@ -237,7 +219,7 @@ public class UnitTests : IDisposable
 
         // The next start goes on with the next audit; tapped on its timer, it starts at once
         player.Execute("quit");
-        player = Boot();
+        player = TestData.Boot();
         player.Execute("wait 1");
         audit = StartAudit(player);
         Assert.Equal("dungeon_raid_2", audit.Definition.ID);
