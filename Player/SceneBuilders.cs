@@ -197,6 +197,7 @@ namespace Player
                 prefabs.Add(prefab);
             }
             SettingsScenes.PlaceSplash();
+            Engine.Place("Initialisation", null);
             GameObject app = Engine.Place("App", null, typeof(App), typeof(TimeManager), typeof(DKCCloudSaveHelper));
             SetField(app.GetComponent<App>(), "m_managersToCreate", prefabs);
         }

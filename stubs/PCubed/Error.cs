@@ -12,6 +12,7 @@ namespace MelriLor.PCubed
         UserBanned = 1005,
         InvalidFacebookToken = 1006,
         InvalidGoogleToken = 1007,
-        InvalidReceipt = 1008
+        InvalidReceipt = 1008,
+        UpgradeRequired = 1009
     }
 }

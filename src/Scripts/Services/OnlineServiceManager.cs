@@ -312,6 +312,10 @@ public sealed class OnlineServiceManager : MonoBehaviour, IInitialised
         yield return StartCoroutine(request.Run(m_pcubedServer, 10.0f));
 
         m_banned = (request.Error == Error.UserBanned);
+        if (request.Error == Error.UpgradeRequired)
+        {
+            MelriLor.Core.App.Instance.Services.Get<MelriLor.PCubed.AppIntegration.ForceUpgradeHandler>().Startup();
+        }
 
         //if the user is already logged into the app server (e.g., after a reconnect), no need to continue
         if (m_appServer.UserService.IsLoggedIn)

@@ -1,5 +1,5 @@
 // Stand-in for the PCubed server, in-process: accounts (with the messages each has read) kept in PlayerPrefs; the events
-// and the messages its operators send read from Events.json and Messages.json (src/Resources/PCubed, or the folder named
+// and the messages its operators send read from Events.json and Messages.json, the required client version from Client.json (src/Resources/PCubed, or the folder named
 // by the PCUBED_DATA_DIR setting) at each request; the messages the game's app server sends a user asked of it
 // (GAME_SERVER_URL + /pcubed/messages); messages sent from code, ranks and receipts kept in memory.
 using System;
@@ -45,6 +45,12 @@ namespace MelriLor.PCubed.AppServer
         private class AccountList
         {
             public List<Account> Accounts = new List<Account>();
+        }
+
+        [Serializable]
+        private class ClientSettings
+        {
+            public string RequiredVersion;
         }
 
         [Serializable]
@@ -248,6 +254,29 @@ namespace MelriLor.PCubed.AppServer
                 }
             }
             return messages;
+        }
+
+        // Client.json: {"RequiredVersion": "1.2.0"}, the oldest app version the operators let log in (empty: any)
+        internal static bool IsClientOutOfDate()
+        {
+            string json = ReadDataFile("Client");
+            string required = json != null ? JsonUtility.FromJson<ClientSettings>(json).RequiredVersion : null;
+            if (string.IsNullOrEmpty(required))
+            {
+                return false;
+            }
+            string[] have = Application.version.Split('.');
+            string[] need = required.Split('.');
+            for (int i = 0; i < Math.Max(have.Length, need.Length); i++)
+            {
+                int a = i < have.Length && int.TryParse(have[i], out int x) ? x : 0;
+                int b = i < need.Length && int.TryParse(need[i], out int y) ? y : 0;
+                if (a != b)
+                {
+                    return a < b;
+                }
+            }
+            return false;
         }
 
         private static EventList LoadEvents()

@@ -29,6 +29,11 @@ namespace MelriLor.PCubed.Services
         {
             return Send("user/login", r =>
             {
+                if (PCubedBackend.IsClientOutOfDate())
+                {
+                    r.Fail(Error.UpgradeRequired, "This client is older than the required version");
+                    return new LoginResult { RequestStatus = r.Status };
+                }
                 User user = PCubedBackend.FindAccount(authServiceType, token);
                 if (user == null)
                 {

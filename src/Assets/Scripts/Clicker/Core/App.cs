@@ -12,6 +12,13 @@ namespace MelriLor.Core
         {
             private readonly List<Service> m_services = new List<Service>();
 
+            // Registers a service, in place of one of the same type (a new boot registers its own)
+            public void Add(Service service)
+            {
+                m_services.RemoveAll(s => s.GetType() == service.GetType());
+                m_services.Add(service);
+            }
+
             // The service of the given type, or null when the app holds none
             public T Get<T>() where T : Service
             {

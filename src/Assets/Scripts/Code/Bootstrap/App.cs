@@ -160,6 +160,7 @@ public sealed class App : MonoBehaviour, IManagerCollection
         Singleton<SessionTracking>.Instance.Boot();
 
         SetPCubedIdTracker();
+        MelriLor.Core.App.Instance.Services.Add(new DKCForcedUpgradeHandler());
 
         SceneManager.sceneLoaded += OnSceneLoaded;
         UnityEngine.Random.InitState((int)System.DateTime.Now.Ticks);

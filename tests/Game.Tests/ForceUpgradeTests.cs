@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Player;
+using Xunit;
+
+// The force upgrade: the PCubed operators' required client version (Client.json) refuses an older build's login, and
+// the game shows the force-upgrade dialog, whose button opens the store page.
+public class ForceUpgradeTests : IDisposable
+{
+    public void Dispose()
+    {
+        TestData.PCubedFile("Client.json", null);
+        TestData.Wipe();
+    }
+
+    private static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void ABuildOlderThanTheRequiredVersionShowsTheDialogWhoseButtonOpensTheStoreAndACurrentOneShowsNothing()
+    {
+        TestData.Wipe();
+        TestData.PastFirstTutorial();
+        TestData.PCubedFile("Client.json", "{\"RequiredVersion\": \"1.0.1\"}");
+        var player = new GamePlayer();
+        player.Start();
+        string shown = player.Execute("show");
+        Assert.Contains("Title: Update required", shown);
+        Assert.Contains("Button: Update", shown);
+
+        string pressed = Logged(() => player.Execute("press UIModalMessageView.OnButtonPressed"));
+        Assert.Contains("Application.OpenURL: " + DKCForcedUpgradeHandler.ForceUpgradeLink, pressed);
+        Assert.DoesNotContain("Title: Update required", player.Execute("show"));
+
+        // The shipped requirement is this build's own version
+        player.Execute("quit");
+        TestData.PCubedFile("Client.json", null);
+        player = new GamePlayer();
+        player.Start();
+        Assert.DoesNotContain("Title: Update required", player.Execute("show"));
+    }
+}
