@@ -32,11 +32,8 @@ public class ForceUpgradeTests : IDisposable
     [Fact]
     public void ABuildOlderThanTheRequiredVersionShowsTheDialogWhoseButtonOpensTheStoreAndACurrentOneShowsNothing()
     {
-        TestData.Wipe();
-        TestData.PastFirstTutorial();
         TestData.PCubedFile("Client.json", "{\"RequiredVersion\": \"1.0.1\"}");
-        var player = new GamePlayer();
-        player.Start();
+        GamePlayer player = TestData.NewGame();
         string shown = player.Execute("show");
         Assert.Contains("Title: Update required", shown);
         Assert.Contains("Button: Update", shown);
@@ -48,8 +45,7 @@ public class ForceUpgradeTests : IDisposable
         // The shipped requirement is this build's own version
         player.Execute("quit");
         TestData.PCubedFile("Client.json", null);
-        player = new GamePlayer();
-        player.Start();
+        player = TestData.Boot();
         Assert.DoesNotContain("Title: Update required", player.Execute("show"));
     }
 }
