@@ -27,6 +27,17 @@ public class StoreTests : IDisposable
         TestData.Wipe();
     }
 
+    // A purchase the store stand-in is set to pay: thanked for, and the thank-you popup closed
+    private static void BuyPaid(GamePlayer player, string press)
+    {
+        StoreManager.TestPaymentsSucceed = true;
+        player.Execute(press);
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
+        player.Execute("press ThankYouPopup._Close");
+        player.Execute("wait 2");
+    }
+
     private static GamePlayer OpenStore()
     {
         GamePlayer player = NewGame();
@@ -119,12 +130,7 @@ public class StoreTests : IDisposable
     public void TheFirstTimeOfferShowsWithItsTimeLeftAndAPaidOneGrantsItsChestAndEnds()
     {
         GamePlayer player = FirstTimeOffer();
-        StoreManager.TestPaymentsSucceed = true;
-        player.Execute("press LimitedTimeOfferPopup._Purchase");
-        player.Execute("wait 2");
-        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
-        player.Execute("press ThankYouPopup._Close");
-        player.Execute("wait 2");
+        BuyPaid(player, "press LimitedTimeOfferPopup._Purchase");
         Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
         player.Execute("press ChestOpenScreen._Close");
         player.Execute("wait 2");
@@ -179,12 +185,7 @@ public class StoreTests : IDisposable
     public void APaidMonthlyCardGivesAChestThroughTheInboxEachDayUntilItsDaysRunOut()
     {
         GamePlayer player = OpenStore();
-        StoreManager.TestPaymentsSucceed = true;
-        player.Execute("press MonthlyCardPopulator.Purchase");
-        player.Execute("wait 2");
-        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
-        player.Execute("press ThankYouPopup._Close");
-        player.Execute("wait 2");
+        BuyPaid(player, "press MonthlyCardPopulator.Purchase");
         Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
         player.Execute("press ChestOpenScreen._Close");
         player.Execute("wait 2");
@@ -246,12 +247,7 @@ public class StoreTests : IDisposable
     public void TheInvestorSubscriptionMakesThePlayerAnInvestorUntilItExpires()
     {
         GamePlayer player = OpenStore();
-        StoreManager.TestPaymentsSucceed = true;
-        player.Execute("press SubscriptionPopulator.Purchase");
-        player.Execute("wait 2");
-        Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
-        player.Execute("press ThankYouPopup._Close");
-        player.Execute("wait 2");
+        BuyPaid(player, "press SubscriptionPopulator.Purchase");
         Assert.Contains("SubscriptionSubtitle: Thank you for investing!\n", player.Execute("show"));
         player.Execute("back");
         player.Execute("wait 2");
@@ -292,13 +288,8 @@ public class StoreTests : IDisposable
             Assert.Contains("OfferTimeLeft: 6d 23h\n", shown);
             Assert.Contains("OfferPrice: $4.99\n", shown);
 
-            StoreManager.TestPaymentsSucceed = true;
             double gems = Gems.Value;
-            player.Execute("press IAPChestStoreItemPopulator._Purchase");
-            player.Execute("wait 2");
-            Assert.Equal(PopupType.ThankYou, Scenes.CurrentPopupOrSectionType);
-            player.Execute("press ThankYouPopup._Close");
-            player.Execute("wait 2");
+            BuyPaid(player, "press IAPChestStoreItemPopulator._Purchase");
             Assert.Equal(PopupType.ChestSummary, Scenes.CurrentPopupOrSectionType);
             Assert.True(Gems.Value > gems);
             player.Execute("press ChestOpenScreen._Close");
