@@ -257,4 +257,31 @@ public class SettingsTests : IDisposable
         player.Execute("wait 1");
         Assert.Contains("Popup: Settings", player.Execute("show"));
     }
+
+    [Fact]
+    public void TheTrackingProvidersGetTheGamesEventsAndPassOnThoseTheirRulesPick()
+    {
+        TestData.Wipe();
+        TestData.PastFirstTutorial();
+        GamePlayer player = null;
+        string boot = Logged(() => player = TestData.Boot());
+        Assert.Contains("Analytics | funnel.boot Step=1,", boot);
+        Assert.DoesNotContain("[AppsFlyer]", boot);
+
+        // An environment unlock goes on to both, once
+        string unlocked = Logged(() =>
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                MelriLor.Analytics.Analytics.Event("Progress").AddString("ProgressionType", "Environments").AddInt("ProgressAchieved", 2).Send();
+            }
+        });
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[Facebook] App event environment_unlock_2"));
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[AppsFlyer] In-app event environment_unlock_2"));
+
+        // A watched video goes on to AppsFlyer
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 1");
+        Assert.Contains("[AppsFlyer] In-app event IVICompleted", Logged(() => player.Execute("press SuperChargerPopup.WatchVideo")));
+    }
 }

@@ -157,6 +157,11 @@ public sealed class App : MonoBehaviour, IManagerCollection
 
         DontDestroyOnLoad(gameObject);
 
+        var appsFlyer = ScriptableObject.CreateInstance<MelriLor.Analytics.AppsFlyerAnalyticsProvider>();
+        appsFlyer.EventHandler = new MelriLor.Analytics.DKCAppsFlyerProcessor();
+        MelriLor.Analytics.Analytics.Instance.AddProvider(appsFlyer);
+        MelriLor.Analytics.Analytics.Instance.AddProvider(ScriptableObject.CreateInstance<DKCFBAnalyticsProvider>());
+
         Singleton<SessionTracking>.Instance.Boot();
 
         SetPCubedIdTracker();

@@ -7,13 +7,15 @@ using UnityEngine;
 namespace MelriLor.Analytics
 {
     /// <summary>
-    /// Sends the game's analytic events. No analytics SDK is linked in this build: each event is written to the log.
+    /// Sends the game's analytic events: each event is written to the log and handed to every tracking provider the app registers.
     /// </summary>
     public class Analytics : Singleton<Analytics>
     {
         private const float c_hourSeconds = 3600f;
 
         private readonly Queue<float> m_sendTimes = new Queue<float>();
+
+        private readonly List<AnalyticsProvider> m_providers = new List<AnalyticsProvider>();
 
         public int EventCountPastHour
         {
@@ -34,6 +36,13 @@ namespace MelriLor.Analytics
             Instance.Record(analyticEvent);
         }
 
+        // Registers a tracking provider, in place of one of the same type (a new boot registers its own)
+        public void AddProvider(AnalyticsProvider provider)
+        {
+            m_providers.RemoveAll(p => p.GetType() == provider.GetType());
+            m_providers.Add(provider);
+        }
+
         private void Record(AnalyticEvent analyticEvent)
         {
             if (analyticEvent == null)
@@ -45,6 +54,11 @@ namespace MelriLor.Analytics
             PruneSendTimes();
 
             Log.Info("Analytics | {0}", Describe(analyticEvent));
+
+            for (int i = 0; i < m_providers.Count; i++)
+            {
+                m_providers[i].Send(analyticEvent);
+            }
         }
 
         private void PruneSendTimes()
