@@ -3,7 +3,6 @@
 // handler wired to it) plays its sound, then calls the handler, as the button's click event does in the scene.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using static Player.GameScene;
 
@@ -11,9 +10,6 @@ namespace Player
 {
     public static class AudioScenes
     {
-        // The handlers wired to a sounding button in the scenes: (component, handler) -> the button
-        private static readonly Dictionary<(Component, string), DKCButton> s_wired = new Dictionary<(Component, string), DKCButton>();
-
         public static void ConfigureMusic(MusicManager manager)
         {
             foreach (MusicKey key in Enum.GetValues(typeof(MusicKey)))
@@ -37,22 +33,7 @@ namespace Player
         public static DKCButton SoundingButton(GameObject parent, string name, Component target, string handler)
         {
             GameObject go = Engine.AddChild(parent, name, typeof(DKCButton), typeof(ButtonSoundTrigger));
-            DKCButton button = go.GetComponent<DKCButton>();
-            MethodInfo method = target.GetType().GetMethod(handler, Type.EmptyTypes);
-            button.OnClick.AddListener(position => method.Invoke(target, null));
-            s_wired[(target, handler)] = button;
-            return button;
-        }
-
-        /// <summary>Taps the active button wired to the handler, if there is one: true when it was tapped.</summary>
-        public static bool TapWiredButton(Component target, string handler)
-        {
-            if (s_wired.TryGetValue((target, handler), out DKCButton button) && button != null && button.isActiveAndEnabled)
-            {
-                button.Click();
-                return true;
-            }
-            return false;
+            return WiredButton.Wire(go, target, handler).GetComponent<DKCButton>();
         }
     }
 }

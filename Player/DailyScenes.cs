@@ -17,6 +17,7 @@ namespace Player
         // The courier's burst animations (a trigger each), after which its controller rests in the burst idle state
         private static readonly string[] s_courierBursts = { "Coins", "Gems", "IVI" };
         private const string CourierBurstIdle = "CourierPresentBurstIdle";
+        private const float BurstLength = 1f;
 
         public static void BuildPopup(Popup popup)
         {
@@ -97,7 +98,7 @@ namespace Player
         // reward can be claimed)
         public static void SetUpBottomBar(BottomBar bottomBar, GameObject content)
         {
-            GameObject button = Rename(Get<GameObject>(bottomBar, "m_dailyLoginButton"), "DailyLoginButton");
+            GameObject button = Rename(WiredButton.Wire(Get<GameObject>(bottomBar, "m_dailyLoginButton"), bottomBar, "OnDailyLoginClicked"), "DailyLoginButton");
             button.transform.SetParent(content.transform, false);
             BadgeUI badge = SettingsScenes.Badge(button, "Badge", GameAreas.DailyLogin).GetComponent<BadgeUI>();
             Label(Get<Badge>(badge, "m_exclaimBadge").gameObject, "Exclamation").text = "!";
@@ -149,15 +150,17 @@ namespace Player
             Set(Get<CharacterBounds>(present, "m_visualBounds"), "m_size", new Vector3(640f, 420f, 1000f));
         }
 
-        // A courier's prefab: its burst animation rests in the burst idle state once played
+        // A courier's prefab: its body, where a tap takes it (an eighth of a room wide), and its burst animation, which
+        // plays for its clip's second, then rests in the burst idle state
         public static BasePresent SetUpCourier(BasePresent courier)
         {
+            Set(courier.CharacterBounds, "m_size", new Vector3(80f, 100f, 10f));
             Animator burst = Get<Animator>(courier, "m_burstAnimation");
             foreach (string trigger in s_courierBursts)
             {
                 var next = ScriptableObject.CreateInstance<NextStateBehaviour>();
                 next.NextState = CourierBurstIdle;
-                Engine.AddStateBehaviour(burst, trigger, next);
+                Engine.AddStateBehaviour(burst, trigger, next, BurstLength);
             }
             return courier;
         }
@@ -183,6 +186,13 @@ namespace Player
             Set(popup, "m_states", states);
             Set(popup, "m_payToSpinCostText", new[] { Label(states.PayToSpinButton, "PayToSpinCost") });
             Set(popup, "m_payToRespinCostText", new[] { Label(states.PayToRespinButton, "PayToRespinCost") });
+
+            // Each multiplier's text inside its look, and the time left inside the active multiplier's info, which the popup hides
+            foreach (string multiplier in new[] { "m_2xMultipler", "m_3xMultipler", "m_4xMultipler" })
+            {
+                Get<Text>(popup, multiplier + "Text").transform.SetParent(Get<GameObject>(popup, multiplier).transform, false);
+            }
+            Get<Text>(popup, "m_multiplerTimerInfo").transform.SetParent(Get<GameObject>(popup, "m_multiplerInfoActive").transform, false);
         }
 
         #endregion

@@ -17,7 +17,7 @@ namespace Player
 
         private static string s_serverUrl;
 
-        /// <summary>Builds the boot scene and runs frames until App has finished loading (or the time runs out).</summary>
+        /// <summary>Builds the boot scene and runs frames until App has finished loading and takes input (or the time runs out).</summary>
         public void Start()
         {
             Engine.Reset();
@@ -25,6 +25,8 @@ namespace Player
             SceneBuilders.Register();
             Engine.Boot("AppStart");
             Engine.RunUntil(() => App.HasInitialized && App.CurrentLoadStep == App.LoadStep.Completed, 120f);
+            // The dungeon scrolls to its room on showing, and takes taps once it is there
+            Engine.RunUntil(() => ManagerCollection.Get<InputManager>().IsEnabled, 5f);
         }
 
         // The app server stand-in, once a process; the game finds it through the GAME_SERVER_URL setting.
@@ -120,16 +122,29 @@ namespace Player
                 return "No active " + typeName + " [" + index + "]\n";
             }
             object[] args = null;
-            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == methodName && Arguments(m, argument, out args));
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public).OrderBy(m => m.GetParameters().Count(p => !p.HasDefaultValue))
+                .FirstOrDefault(m => m.Name == methodName && Arguments(m, argument, out args));
             if (method == null)
             {
                 return "No public handler " + target + "(" + argument + ")\n";
             }
+            // Nothing takes a tap while the game blocks input
+            if (!ManagerCollection.Get<InputManager>().IsEnabled)
+            {
+                return "Input is blocked: the tap does nothing\n";
+            }
             try
             {
-                if (argument != null || !AudioScenes.TapWiredButton(instances[index], methodName))
+                string refusal = instances[index] is BasePresent courier && methodName == nameof(BasePresent.PresentTapped)
+                    ? TapCourier(courier)
+                    : WiredButton.Tap(instances[index], method, args);
+                if (refusal == string.Empty)
                 {
                     method.Invoke(instances[index], args);
+                }
+                else if (refusal != null)
+                {
+                    return refusal;
                 }
             }
             catch (TargetInvocationException ex)
@@ -140,14 +155,29 @@ namespace Player
             return string.Empty;
         }
 
-        // The handler's arguments: the button's constant for the first parameter, if it has one, and the defaults for the rest.
+        // A courier takes a tap through the dungeon's tap area, where it stands on the screen: PresentManager.PresentAreaTapped
+        // passes over a courier already tapped or leaving.
+        private static string TapCourier(BasePresent courier)
+        {
+            const string refusal = "The courier takes no tap\n";
+            if (courier.CharacterBounds == null)
+            {
+                return refusal;
+            }
+            Vector3 viewport = SingletonInstance<Cameras>.Instance.EnvironmentCamera.WorldToViewportPoint(courier.CharacterBounds.GetBounds().center);
+            var screen = new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
+            return ManagerCollection.Get<PresentManager>().PresentAreaTapped(screen) ? null : refusal;
+        }
+
+        // The handler's arguments: the button's constant for the first parameter, if it has one, and the defaults for the rest
+        // (each parameter's type's default where it has none of its own).
         private static bool Arguments(MethodInfo method, string argument, out object[] args)
         {
             ParameterInfo[] parameters = method.GetParameters();
-            args = parameters.Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+            args = parameters.Select(p => p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
             if (argument == null)
             {
-                return parameters.All(p => p.HasDefaultValue);
+                return true;
             }
             if (parameters.Length == 0 || parameters.Skip(1).Any(p => !p.HasDefaultValue))
             {

@@ -228,6 +228,7 @@ namespace Player
             GameObject revive = Rename(Get<GameObject>(status, "m_reviveContainer"), "Revive");
             Rename(Get<Text>(status, "m_reviveTimeText"), "ReviveTime").transform.SetParent(revive.transform, false);
             DKCButton reviveButton = Rename(Get<DKCButton>(status, "m_reviveCostButton"), "ReviveButton");
+            WiredButton.Wire(reviveButton.gameObject, status, "_PurchaseRevive");
             reviveButton.transform.SetParent(revive.transform, false);
             Button(reviveButton, "ReviveCost");
             revive.SetActive(false);
@@ -249,6 +250,7 @@ namespace Player
             GameObject trapCharges = Rename(Get<GameObject>(status, "m_trapChargesContainer"), "TrapCharges");
             Rename(Get<Text>(status, "m_trapChargesRestoreTimeText"), "RechargeTime").transform.SetParent(trapCharges.transform, false);
             DKCButton rechargeButton = Rename(Get<DKCButton>(status, "m_trapChargesCostButton"), "RechargeButton");
+            WiredButton.Wire(rechargeButton.gameObject, status, "_PurchaseTrapRecharge");
             rechargeButton.transform.SetParent(trapCharges.transform, false);
             Button(rechargeButton, "RechargeCost");
             trapCharges.SetActive(false);
@@ -309,9 +311,10 @@ namespace Player
 
             BottomBar bottomBar = Rename(Get<BottomBar>(manager, "m_bottombar"), "BottomBar");
             GameObject bottomContent = Rename(Get<GameObject>(bottomBar, "m_content"), "Content");
-            Rename(Get<GameObject>(bottomBar, "m_storeButton"), "StoreButton").transform.SetParent(bottomContent.transform, false);
-            Rename(Get<GameObject>(bottomBar, "m_pvpHubButton"), "PvPHubButton").transform.SetParent(bottomContent.transform, false);
-            Engine.AddChild(bottomContent, "PrestigeButton", typeof(Image));
+            // Its buttons, each wired to its handler; the game hides those of the areas not yet open
+            Rename(WiredButton.Wire(Get<GameObject>(bottomBar, "m_storeButton"), bottomBar, "OnStoreClicked"), "StoreButton").transform.SetParent(bottomContent.transform, false);
+            Rename(WiredButton.Wire(Get<GameObject>(bottomBar, "m_pvpHubButton"), bottomBar, "OnPvPHubClicked"), "PvPHubButton").transform.SetParent(bottomContent.transform, false);
+            WiredButton.Wire(Engine.AddChild(bottomContent, "PrestigeButton", typeof(Image)), bottomBar, "OnPrestigeClicked");
             DailyScenes.SetUpBottomBar(bottomBar, bottomContent);
 
             // The multi-buy toggle over the rooms: x1, x10, x50, MAX

@@ -31,6 +31,8 @@ namespace Player
             AnimationEvent(animator, "PrestigeStart", "OnScrollShown", "OnScrollShown");
             AnimationEvent(animator, "PrestigeConfirm", "PrestigeSequenceAnimationFinished", "NUFDefaultReached");
             AnimationEvent(animator, "ConjurePopup", "OnConjureShown", "OnConjureShown");
+            // The prestige button, which the menu disables while the prestige would bring nothing
+            WiredButton.Wire(Get<DKCButton>(menu, "m_prestigeButton").gameObject, menu, "Prestige");
         }
 
         private static void BuildConjured(ArtifactConjuredPopup popup)

@@ -66,6 +66,9 @@ namespace Player
             OnDemandAnimator attackAnimator = Get<OnDemandAnimator>(raidingTab, "m_animator");
             DestroyFilled(attackAnimator, "m_animator");
             Set(attackAnimator, "m_animator", Animate(raidingTab.gameObject, "Attack"));
+            // The defence buttons: the setup one, or the collect one while defence results wait
+            WiredButton.Wire(Get<DKCButton>(raidingTab, "m_defenseSetupButton").gameObject, raidingTab, "_DefenceButtonClicked");
+            WiredButton.Wire(Get<DKCButton>(raidingTab, "m_defenseCollectButton").gameObject, raidingTab, "_CollectDefenseResultsClicked");
 
             // The player's rank in the event and PvP name (tapping it opens the name entry) on the raiding tab
             Transform raidingContainer = Get<Transform>(raidingTab, "m_contentContainer");

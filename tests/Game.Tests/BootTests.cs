@@ -36,7 +36,8 @@ public class BootTests
     {
         string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-exit-" + Guid.NewGuid().ToString("N"));
 
-        string first = RunPlayer(dataDir, "press RoomUIUnpurchasedState.OnBuyButton", "back", "wait 1", "show", "press ExitConfirmationPopup._Confirm", "wait 5");
+        string first = RunPlayer(dataDir, "wait 1", "press TutorialPopup.OnInteraction", "wait 1", "press RoomUIUnpurchasedState.OnBuyButton", "wait 1",
+            "press TutorialPopup.OnInteraction", "wait 1", "back", "wait 1", "show", "press ExitConfirmationPopup._Confirm", "wait 5");
         Assert.Contains("Popup: ExitConfirmation", first);
 
         string second = RunPlayer(dataDir, "show", "quit");

@@ -90,6 +90,7 @@ public class ChestTests : IDisposable
     {
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        TestData.OpenPvP();
         player.Execute("wait 5");
         foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
             "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })
@@ -258,6 +259,7 @@ public class ChestTests : IDisposable
     {
         GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        TestData.OpenPvP();
         player.Execute("wait 5");
         player.Execute("press BottomBar.OnPvPHubClicked");
         player.Execute("wait 3");

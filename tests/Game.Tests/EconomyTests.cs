@@ -187,6 +187,7 @@ public class EconomyTests : IDisposable
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         // An imp, as the first raid chest gives it
         ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        TestData.OpenPvP();
         player.Execute("wait 5");
         foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
             "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })

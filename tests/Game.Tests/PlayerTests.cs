@@ -49,6 +49,10 @@ public class PlayerTests : IDisposable
         player.Start();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 5");
+        // The hub's button stays hidden until PvP opens
+        Assert.Equal("The button of BottomBar.OnPvPHubClicked is hidden: the tap does nothing\n", player.Execute("press BottomBar.OnPvPHubClicked"));
+        Assert.DoesNotContain("Popup: PvPHub", player.Execute("show"));
+        TestData.OpenPvP();
         player.Execute("press BottomBar.OnPvPHubClicked");
         player.Execute("wait 3");
         Assert.DoesNotContain("m_scoreText", player.Execute("show"));

@@ -58,6 +58,12 @@ internal static class TestData
         return Boot();
     }
 
+    // PvP open, as the first raid's tutorial opens it: the bottom bar shows the hub's button
+    internal static void OpenPvP()
+    {
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.PvPRaids);
+    }
+
     // A new profile that has done the first tutorial (APP_START) already: tests of other jobs start without its speech
     // in front and with the areas opening as the rooms are bought.
     internal static void PastFirstTutorial()

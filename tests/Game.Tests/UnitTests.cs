@@ -291,6 +291,7 @@ public class UnitTests : IDisposable
         Imp.AddDuplicates(1);
         SpellCard fireball = ManagerCollection.Get<SpellCardManager>().SpellCards.First(c => c.Definition.ID == "fireball");
         fireball.AddDuplicates(1);
+        TestData.OpenPvP();
         player.Execute("wait 5");
         foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
             "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })

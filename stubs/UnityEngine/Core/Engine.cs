@@ -371,15 +371,15 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Every live, active component of the given type in the loaded scenes, in creation order.</summary>
-        public static List<T> FindAll<T>()
+        /// <summary>Every live, active (or with includeInactive, every) component of the given type in the loaded scenes, in creation order.</summary>
+        public static List<T> FindAll<T>(bool includeInactive = false)
         {
             var result = new List<T>();
             foreach (SceneData scene in LoadedScenes)
             {
                 foreach (GameObject root in scene.Roots.ToArray())
                 {
-                    result.AddRange(root.GetComponentsInChildren<T>());
+                    result.AddRange(root.GetComponentsInChildren<T>(includeInactive));
                 }
             }
             return result;

@@ -40,6 +40,8 @@ public class BottomBar : MonoBehaviour
         {
             m_dailyLoginButton.SetActive(state.IsAvailable);
         }
+        // The store and PvP hub buttons show as their areas open
+        RefreshButtons();
     }
 
     public void Show(bool visible)
