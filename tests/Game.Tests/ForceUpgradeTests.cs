@@ -34,6 +34,7 @@ public class ForceUpgradeTests : IDisposable
     {
         TestData.PCubedFile("Client.json", "{\"RequiredVersion\": \"1.0.1\"}");
         GamePlayer player = TestData.NewGame();
+        player.Execute("wait 5");
         string shown = player.Execute("show");
         Assert.Contains("Title: Update required", shown);
         Assert.Contains("Button: Update", shown);

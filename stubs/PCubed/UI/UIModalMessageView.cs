@@ -12,6 +12,8 @@ namespace MelriLor.PCubed
         public static UIModalMessageView ShowStore(string title, string body, string button)
         {
             var go = new GameObject("UIModalMessageView");
+            // The SDK's dialog is its own overlay: it stays over every scene until its button is pressed
+            DontDestroyOnLoad(go);
             AddText(go, "Title", title);
             AddText(go, "Body", body);
             AddText(go, "Button", button);
