@@ -150,6 +150,38 @@ public class SettingsTests : IDisposable
         Assert.InRange(Gold.Value, 1.0, 100.0);
     }
 
+    // Another device's cloud copy brings that profile's PCubed user, which the backend (every device's) lets log in here
+    [Fact]
+    public void AnotherDevicesCloudCopyPickedHereLogsInAsItsPCubedUserAndGetsTheInbox()
+    {
+        string thisDevice = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        UseDevice(thisDevice + "-other");
+        GamePlayer player = NewGame();
+        long otherUser = ManagerCollection.Get<OnlineServiceManager>().GetPCubedService<MelriLor.PCubed.Services.UserService>().CurrentUser.PCubedID;
+        player.Execute("quit");
+        string cloudCopy = File.ReadAllText(CloudFile);
+        Wipe();
+
+        UseDevice(thisDevice);
+        player = NewGame();
+        Gold.Add(5000, EconomyTracking.Context.Debug);
+        player.Execute("quit");
+        File.WriteAllText(CloudFile, cloudCopy);
+        player = TestData.Boot();
+        player.Execute("press CloudConflictPopup.SelectCloudSave");
+        player.Execute("press CloudConflictPopup.ConfirmSelection");
+        player.Execute("quit");
+        string boot = Logged(() => player = TestData.Boot());
+        Assert.Contains("Logged in with user " + otherUser + "\n", boot);
+        Assert.Contains("InboxManager: Received", boot);
+    }
+
+    private static void UseDevice(string dataFolder)
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataFolder);
+        MelriLor.CloudSave.CloudSaveManager.Shutdown();
+    }
+
     [Fact]
     public void BuyingTheSecondLocationOpensTheRatePromptAndBackClosesIt()
     {

@@ -1,4 +1,5 @@
-// Stand-in for the PCubed server, in-process: accounts (with the messages each has read) kept in PlayerPrefs; the events
+// Stand-in for the PCubed server, in-process: accounts (with the messages each has read) kept in Accounts.json beside its
+// data (the PCUBED_DATA_DIR folder, else the shipped one), where every device's stand-in finds them; the events
 // and the messages its operators send read from Events.json and Messages.json, the required client version from Client.json (src/Resources/PCubed, or the folder named
 // by the PCUBED_DATA_DIR setting) at each request; the messages the game's app server sends a user asked of it
 // (GAME_SERVER_URL + /pcubed/messages); messages sent from code, ranks and receipts kept in memory.
@@ -16,7 +17,7 @@ namespace MelriLor.PCubed.AppServer
 {
     public static class PCubedBackend
     {
-        private const string AccountsKey = "pcubed.accounts";
+        private const string AccountsFile = "Accounts.json";
         private const string DataFolderSetting = "PCUBED_DATA_DIR";
         private const string AnonymousAuthType = "guid";
         private const long ResultsSeconds = 7 * 86400;
@@ -361,16 +362,23 @@ namespace MelriLor.PCubed.AppServer
             return file != null ? file.text : null;
         }
 
+        // The backend's accounts are every device's: a file beside its data, not this device's PlayerPrefs
+        private static string AccountsPath()
+        {
+            string folder = Environment.GetEnvironmentVariable(DataFolderSetting);
+            return Path.Combine(string.IsNullOrEmpty(folder) ? Path.Combine(AppContext.BaseDirectory, "Resources", "PCubed") : folder, AccountsFile);
+        }
+
         private static AccountList LoadAccounts()
         {
-            string json = PlayerPrefs.GetString(AccountsKey, string.Empty);
+            string json = File.Exists(AccountsPath()) ? File.ReadAllText(AccountsPath()) : string.Empty;
             return string.IsNullOrEmpty(json) ? new AccountList() : JsonUtility.FromJson<AccountList>(json);
         }
 
         private static void SaveAccounts(AccountList list)
         {
-            PlayerPrefs.SetString(AccountsKey, JsonUtility.ToJson(list));
-            PlayerPrefs.Save();
+            Directory.CreateDirectory(Path.GetDirectoryName(AccountsPath()));
+            File.WriteAllText(AccountsPath(), JsonUtility.ToJson(list));
         }
 
         private static User ToUser(Account account)

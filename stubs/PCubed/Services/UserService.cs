@@ -1,4 +1,4 @@
-// Stand-in for the PCubed client's UserService: an anonymous account kept in PlayerPrefs by the in-process backend, with login, logout and alias change.
+// Stand-in for the PCubed client's UserService: an anonymous account kept by the in-process backend (for every device), with login, logout and alias change.
 using System;
 using MelriLor.PCubed.AppServer;
 
