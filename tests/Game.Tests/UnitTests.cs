@@ -325,6 +325,34 @@ public class UnitTests : IDisposable
         Assert.Empty(Engine.FindAll<SpellVisual>().Where(v => v.name.StartsWith("SpellVisual_fireball")));
     }
 
+    // The Player issue's job 6: a skeleton archer's arrows hit without an exception
+    [Fact]
+    public void SkeletonArchersShootThroughAPvPAttackWithoutAnException()
+    {
+        GamePlayer player = NewGame(1);
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("skeleton_archer").AddDuplicates(1);
+        TestData.OpenPvP();
+        player.Execute("wait 5");
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+                "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 60" })
+            {
+                player.Execute(command);
+                player.Execute("wait 3");
+            }
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("no Projectile visual for skeleton_archer", log.ToString());
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
     [Fact]
     public void ACouriersGoldSpellDoublesTheRoomsOutputForItsFiveMinutesThenEnds()
     {

@@ -139,6 +139,7 @@ public abstract class RaidCharacter : MonoBehaviour
         if (m_soundController == null)
         {
             m_soundController = gameObject.AddComponent<SilentSoundController>();
+            m_soundController.SoundsEnabled = false;
         }
         m_soundController.Initialize(this);
 
