@@ -56,7 +56,7 @@ namespace Player
             Set(cameraScroll, "m_scrollRect", scrollRect);
             // The camera's travel: from the top floor down to the last room
             Set(cameraScroll, "m_minOffset", 0f);
-            Set(cameraScroll, "m_maxOffset", 5 * RoomSpacing);
+            Set(cameraScroll, "m_maxOffset", 7 * RoomSpacing);
             Set(cameraScroll, "m_distanceOffset", 0f);
 
             GameObject dungeon = Engine.Place("Dungeon", content, typeof(EnvironmentManager), typeof(EnvironmentConstructor));
@@ -122,7 +122,7 @@ namespace Player
                 };
             }
 
-            const int roomsPerLocation = 6;
+            const int roomsPerLocation = 8;
             data.Rooms = new RoomData[roomsPerLocation];
             for (int i = 0; i < roomsPerLocation; i++)
             {

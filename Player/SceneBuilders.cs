@@ -111,6 +111,10 @@ namespace Player
             {
                 UnitScenes.BuildDefenderSelect(root.GetComponent<DefenderSelection>());
             }
+            if (popupClass == typeof(CollectableInfoPopup))
+            {
+                UnitScenes.BuildCollectableInfo(root.GetComponent<CollectableInfoPopup>());
+            }
             if (popupClass == typeof(StorePopup))
             {
                 StoreScenes.BuildStore(root.GetComponent<StorePopup>());

@@ -1,6 +1,7 @@
 // The scenes of defenders, traps and spells, as their scene files and prefabs hold them: the not-enough-gems popup
-// (its texts and the button to the store), the collection badges (new units, units ready to level), the spell visuals
-// (one prefab a spell, set in the spell visual collection) and the spell cards' effect prefabs (files under Resources/Spells).
+// (its texts and the button to the store), a unit card's level-up button, the collection badges (new units, units
+// ready to level), the spell visuals (one prefab a spell, set in the spell visual collection) and the spell cards'
+// effect prefabs (files under Resources/Spells).
 using System;
 using MelriLor.Localisation;
 using UnityEngine;
@@ -67,6 +68,16 @@ namespace Player
         public static void BuildDefenderSelect(DefenderSelection picker)
         {
             Badge(Get<GameObject>(picker, "m_trapInactiveTab"), typeof(TrapCollectionBadging));
+        }
+
+        // The card of a unit: its level-up button, shown while the unit can level
+        public static void BuildCollectableInfo(CollectableInfoPopup popup)
+        {
+            GameObject levelUp = Rename(Get<GameObject>(popup, "m_levelUpButton"), "LevelUpButton");
+            levelUp.AddComponent<Image>();
+            levelUp.AddComponent<Button>().onClick.AddListener(popup.LevelUpPressed);
+            Localised(levelUp, "Label", "LEVEL_UP_UNIT");
+            levelUp.SetActive(false);
         }
 
         // A badge on a button or tab: the BadgeUI with its four looks (the "!", "New!", the count and the special one),

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// What a monster, trap or spell card does: its spells' descriptions (and a trap's charges).
+/// What a monster, trap or spell card does: its spells' descriptions.
 /// </summary>
 public class MonsterSkillsDisplay : MonoBehaviour
 {
@@ -47,8 +47,7 @@ public class MonsterSkillsDisplay : MonoBehaviour
             return;
         }
 
-        string name = Localisation.Instance.Translate(LocalisationStrings.GetCollectableName(trap));
-        SetText(m_activeSkillText, string.Format("{0} ({1})", name, trap.MaxCharges));
+        SetText(m_activeSkillText, DescribeSpell(trap, trap.ActiveSpell));
         SetPassive(null);
     }
 

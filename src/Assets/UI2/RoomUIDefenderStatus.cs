@@ -77,6 +77,11 @@ public class RoomUIDefenderStatus : MonoBehaviour
         ManagerCollection.Get<CharacterManager>().OnNewStatusChanged              += HandleNewDefender;
         ManagerCollection.Get<DefenseSetupManager>().OnDefenderAssigned           += OnDefenderChanged;
         ManagerCollection.Get<DefenseSetupManager>().OnTrapAssigned               += OnTrapChanged;
+
+        // The room's defender and trap in the setup in play, as the profile loaded them
+        DefenseSetup setup = ManagerCollection.Get<DefenseSetupManager>().GetCurrentDefenseSetup();
+        OnDefenderChanged(setup.GetAssignedCharacter(generator.List.Index, generator.Index), generator.List.Index, generator.Index);
+        OnTrapChanged(setup.GetAssignedTrap(generator.List.Index, generator.Index), generator.List.Index, generator.Index);
     }
 
     public void Unregister()

@@ -26,4 +26,10 @@ public interface ICollectable : IDataBasedUnit
     int FirstTimeWeight { get; }
 
     int CalculateTotalDuplicatesAcquired();
+
+    // Owned, below its top level, with the copies its next level needs
+    bool IsReadyToLevel { get; }
+
+    // Levels up once, spending the copies its next level needs
+    bool LevelUp();
 }

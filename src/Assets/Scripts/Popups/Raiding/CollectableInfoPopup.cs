@@ -26,6 +26,9 @@ public class CollectableInfoPopup : Popup
     [SerializeField]
     private GameObject m_deselectButton = null;
 
+    [SerializeField]
+    private GameObject m_levelUpButton = null;
+
     private readonly List<ICollectable> m_collectables = new List<ICollectable>();
     private int m_index = 0;
     private SelectMenu m_menu;
@@ -148,6 +151,22 @@ public class CollectableInfoPopup : Popup
         Close();
     }
 
+    //Called By Button: levels the card shown up, spending its copies
+    public void LevelUpPressed()
+    {
+        ICollectable current = Current;
+        if (CanLevelUp(current))
+        {
+            current.LevelUp();
+            Refresh();
+        }
+    }
+
+    private static bool CanLevelUp(ICollectable collectable)
+    {
+        return collectable != null && collectable.IsReadyToLevel;
+    }
+
     private void Refresh()
     {
         ICollectable current = Current;
@@ -196,6 +215,10 @@ public class CollectableInfoPopup : Popup
         if (m_deselectButton != null)
         {
             m_deselectButton.SetActive(canSelect && isSelected);
+        }
+        if (m_levelUpButton != null)
+        {
+            m_levelUpButton.SetActive(CanLevelUp(current));
         }
     }
 }

@@ -254,6 +254,8 @@ public class Defender : Character, ICollectable
         m_reviveTime = DateTime.MinValue;
         base.Revive();
         m_collection.SaveChange();
+        // The room shows it alive
+        m_manager.RaiseNewStatusChanged();
     }
 
     protected override void OnKilled()

@@ -41,6 +41,21 @@ public class DefenseSetupManager : MonoBehaviour, IProfileDelegate
         {
             DKCLog.Log("DefenseSetupManager: {0} -> {1}", m_setupType, type);
             m_setupType = type;
+            RaiseAssignments();
+        }
+    }
+
+    // The rooms show the setup now in play: each room's defender and trap in it (or none)
+    private void RaiseAssignments()
+    {
+        DefenseSetup setup = GetCurrentDefenseSetup();
+        for (int location = 0; location < m_locationCount; location++)
+        {
+            for (int room = 0; room < m_roomCount; room++)
+            {
+                HandleDefenderAssigned(setup.GetAssignedCharacter(location, room), location, room);
+                HandleTrapAssigned(setup.GetAssignedTrap(location, room), location, room);
+            }
         }
     }
 
@@ -116,6 +131,7 @@ public class DefenseSetupManager : MonoBehaviour, IProfileDelegate
 
     public void PostLoadProfile()
     {
+        RaiseAssignments();
     }
 
     #endregion
