@@ -250,4 +250,23 @@ public class PvPTests : IDisposable
         Assert.True(ManagerCollection.Get<EnergyManager>().CanEarnMoreKeys());
         Assert.Equal(PVPHubPopupNew.PageType.AttackerPicker, ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PVPHubPopupNew>().CurrentPage.Type);
     }
+
+    // After an attack the rooms show the player's own defenders again: the imp that died in the Lair, with its revive
+    [Fact]
+    public void AfterAnAttackTheRoomsShowThePlayersOwnDefenders()
+    {
+        GamePlayer player = NewPvPProfile(s_firstProfile);
+        Defender imp = ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp");
+        Run(player, "press RoomUIPurchasedState.StartDefenderSelection", "press DefenderSelectItem.OnClicked", "press CollectableInfoPopup.SelectPressed",
+            "press DefenderSelection._Close");
+        imp.Kill();
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("goblin").AddDuplicates(1);
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
+        Run(player, "press AttackResultsPopup.OkayButtonPressed");
+        Assert.Equal(0, imp.RoomIndex);
+        string shown = player.Execute("show");
+        Assert.Contains("ReviveCost: 1\n", shown);
+        Assert.DoesNotContain("ReviveTime: 0s", shown);
+    }
 }

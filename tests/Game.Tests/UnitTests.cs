@@ -17,6 +17,8 @@ public class UnitTests : IDisposable
 
     private static Defender Imp => ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp");
 
+    private static Defender Goblin => ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("goblin");
+
     private static Trap Spikes => ManagerCollection.Get<TrapManager>().GetTrapByStringId("spikes");
 
     private static RaidManager Raids => ManagerCollection.Get<RaidManager>();
@@ -263,15 +265,27 @@ public class UnitTests : IDisposable
         Wallet poison = Wallet(Currency.PoisonCurrency);
         poison.Add(2, EconomyTracking.Context.Debug);
         Audit audit = StartAudit(player);
-        Raider raider = RaiderInLair(player, audit);
+        RaiderInLair(player, audit);
         player.Execute("press AutoTapBtn.OnClick");
         Assert.Equal(1, poison.Value);
         Assert.True(ManagerCollection.Get<AutoTapManager>().IsActive);
-        // Poison rain: a tap's damage each second, with nobody tapping
-        int health = raider.Health;
-        player.Execute("wait 1");
-        Assert.True(raider.Health < health);
-        WaitUntil(player, () => !RaidManager.IsActive(audit), 300);
+        // Poison rain on every room: each room's raider loses a tap's damage each second, with nobody tapping
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Raider[] raiders = audit.RaidingParty.AliveRaiders.Where(r => r.RoomIndex >= 0).ToArray();
+            int[] health = raiders.Select(r => r.Health).ToArray();
+            player.Execute("wait 1");
+            Assert.All(raiders.Select((r, i) => r.Health < health[i]), Assert.True);
+            WaitUntil(player, () => !RaidManager.IsActive(audit), 300);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
         CloseRaidSummary(player);
         Assert.False(ManagerCollection.Get<AutoTapManager>().IsActive);
 
@@ -387,4 +401,85 @@ public class UnitTests : IDisposable
         Assert.Equal(74, goblin.Health);
         Assert.Contains("healing_spell: 24\n", player.Execute("show"));
     }
+
+    [Fact]
+    public void AnAssignedDefenderIsShownInItsRoomAfterARestartAndItsSpellButtonCastsItsSpell()
+    {
+        GamePlayer player = NewGame(4);
+        Goblin.AddDuplicates(1);
+        OpenHatcheryPicker(player);
+        PickForHatchery(player, "DefenderSelectItem");
+        player.Execute("press DefenderSelection._Close");
+        player.Execute("quit");
+
+        player = TestData.Boot();
+        player.Execute("wait 1");
+        StartAudit(player);
+        Goblin.Damage(new DamageInfo(30, DamageType.None));
+        player.Execute("press SpellButton.OnSpellButtonPressed");
+        Assert.Equal(74, Goblin.Health);
+    }
+
+    [Fact]
+    public void ADefenderKilledInAnAuditIsShownAliveOnceRevivedForGemsAndItsPassiveIsOffWhileItIsDead()
+    {
+        GamePlayer player = NewGame(4);
+        double output = HatcheryOutput;
+        GuardHatchery(player);
+        Audit audit = StartAudit(player);
+        Imp.Kill();
+        WaitUntil(player, () => !RaidManager.IsActive(audit), 120);
+        CloseRaidSummary(player);
+        // Dead, its x1.1 gold is off, as it is after a restart
+        Assert.Equal(output, HatcheryOutput, 4);
+        Assert.Contains("ReviveCost: 1", player.Execute("show"));
+
+        Wallet(Currency.PremiumCurrency).Add(1, EconomyTracking.Context.Debug);
+        player.Execute("press RoomUIDefenderStatus._PurchaseRevive 1");
+        player.Execute("wait 1");
+        string shown = player.Execute("show");
+        Assert.True(Imp.IsAlive());
+        Assert.DoesNotContain("ReviveCost", shown);
+        Assert.DoesNotContain("ReviveTime", shown);
+        Assert.Equal(output * 1.1, HatcheryOutput, 4);
+    }
+
+    [Fact]
+    public void AUnitWithEnoughCopiesLevelsUpFromItsInfoPopupWithTooFewIsOfferedNoneAndATrapsInfoTellsWhatItDoes()
+    {
+        GamePlayer player = NewGame(4);
+        // Owned with one copy of the two its next level needs
+        Imp.AddDuplicates(2);
+        Spikes.AddDuplicates(1);
+        OpenHatcheryPicker(player);
+        player.Execute("press DefenderSelectItem.OnClicked");
+        player.Execute("wait 1");
+        Assert.DoesNotContain("Level up", player.Execute("show"));
+        player.Execute("press CollectableInfoPopup.LevelUpPressed");
+        Assert.Equal(1, Imp.Level);
+        player.Execute("back");
+
+        Imp.AddDuplicates(1);
+        player.Execute("wait 1");
+        Assert.Contains("MonsterCollectionBadging: 1\n", player.Execute("show"));
+        player.Execute("press DefenderSelectItem.OnClicked");
+        player.Execute("wait 1");
+        Assert.Contains("m_progressText: 2/2", player.Execute("show"));
+        player.Execute("press CollectableInfoPopup.LevelUpPressed");
+        player.Execute("wait 1");
+        Assert.Equal(2, Imp.Level);
+        Assert.Equal(0, Imp.Duplicates);
+        string shown = player.Execute("show");
+        Assert.Contains("m_progressText: 0/4", shown);
+        Assert.DoesNotContain("Level up", shown);
+        Assert.DoesNotContain("MonsterCollectionBadging: 1\n", shown);
+
+        // A trap's card tells what it does, as a monster's does
+        player.Execute("back");
+        player.Execute("press DefenderSelection.TrapsTabClicked");
+        player.Execute("press DefenderSelectTrap.OnClicked");
+        player.Execute("wait 1");
+        Assert.Contains("m_activeSkillText: Spikes stab the first raider to step on them for 5 damage.\n", player.Execute("show"));
+    }
+
 }
