@@ -158,6 +158,8 @@ public class DailyTests : IDisposable
 
         double gold = Gold.Value, gems = Gems.Value;
         player.Execute("press BasicCourierPresent.PresentTapped");
+        // Tapped, it drops its box and leaves: a second tap passes over it
+        Assert.Equal("The courier takes no tap\n", player.Execute("press BasicCourierPresent.PresentTapped"));
         player.Execute("wait 5");
         Assert.True(Gold.Value - gold > GoldPerSecond * 60 || Gems.Value > gems);
         Assert.Empty(Engine.FindAll<BasicCourierPresent>());
@@ -235,6 +237,9 @@ public class DailyTests : IDisposable
         Assert.Contains("Popup: SuperCharger", player.Execute("show"));
         wheel.ForceNextMultiplierValue(3);
         player.Execute("press SuperChargerPopup.WatchVideo");
+        // While it spins the game takes no taps
+        player.Execute("wait 1");
+        Assert.Equal("Input is blocked: the tap does nothing\n", player.Execute("press SuperChargerPopup.WatchVideo"));
         player.Execute(WhileItSpins);
         string shown = player.Execute("show");
         Assert.Contains("m_3xMultiplerText: 3x\nm_multiplerTimerInfo: 29m ", shown);
@@ -291,6 +296,9 @@ public class DailyTests : IDisposable
         player.Execute(WhileItSpins);
         Assert.Equal(4, wheel.MultiplierBonus);
         Assert.Equal(5, Gems.Value);
+        // Only the new multiplier shows
+        Assert.Contains("m_4xMultiplerText: 4x", player.Execute("show"));
+        Assert.DoesNotContain("m_2xMultiplerText", player.Execute("show"));
 
         player.Execute("press SuperChargerPopup.WatchVideo");
         player.Execute("wait 2");

@@ -28,15 +28,15 @@ public class PrestigeTests : IDisposable
         Assert.Single(Engine.FindAll<PrestigeMenuScreen>());
     }
 
-    // The first location's six rooms bought earn one dungeon dollar
-    private static void BuyAllRooms(GamePlayer player)
+    // The first location's six rooms bought earn one dungeon dollar, five none
+    private static void BuyRooms(GamePlayer player, int rooms)
     {
         Gold.Add(2000000, EconomyTracking.Context.Debug);
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < rooms; i++)
         {
             player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         }
-        Assert.Equal(6, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
+        Assert.Equal(rooms, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
     }
 
     // Taps the tutorial's speech away, line by line
@@ -56,11 +56,28 @@ public class PrestigeTests : IDisposable
         Assert.True(Engine.RunUntil(() => Menu != null, 5f));
     }
 
+    // The Player issue's job 1: with nothing to earn the menu disables its prestige button, which takes no press
+    [Fact]
+    public void WithoutARewardThePrestigeButtonIsDisabledAndTakesNoPress()
+    {
+        GamePlayer player = TestData.NewGame();
+        BuyRooms(player, 5);
+        OpenPrestige(player);
+        player.Execute("wait 1");
+        TapThroughSpeech(player);
+        Assert.Contains("m_RewardText: 0.00", player.Execute("show"));
+
+        Assert.Equal("The button of PrestigeMenuScreen.Prestige is disabled: the tap does nothing\n", player.Execute("press PrestigeMenuScreen.Prestige"));
+        player.Execute("press PrestigeMenuScreen.ConfirmPrestige");
+        Assert.Equal(5, ManagerCollection.Get<CurrencyGeneratorManager>().GeneratorsUnlocked);
+        Assert.Equal(0, DungeonDollars.Value);
+    }
+
     [Fact]
     public void PrestigeOnceTheEntryHasPlayedResetsGoldAndRoomsAndGrantsDungeonDollars()
     {
         GamePlayer player = TestData.NewGame();
-        BuyAllRooms(player);
+        BuyRooms(player, 6);
         OpenPrestige(player);
 
         // Before its entry animation has played the menu takes no presses

@@ -146,6 +146,12 @@ public class StoreTests : IDisposable
         player.Execute("back");
         player.Execute("wait 1");
         Assert.Contains("OfferIconTimeLeft: 2d 23h\n", player.Execute("show"));
+        // Its HUD icon opens it again (the Player issue's job 7)
+        Assert.Equal(string.Empty, player.Execute("press LimitedTimeOfferDisplay._Pressed"));
+        player.Execute("wait 1");
+        Assert.Equal(PopupType.LimitedTimeEvent, Scenes.CurrentPopupOrSectionType);
+        player.Execute("back");
+        player.Execute("wait 1");
         // Its saved end, as if three days had gone by, and the game started again
         foreach (IInboxMessage message in ManagerCollection.Get<InboxManager>().GetMessages(InboxMessageType.LimitedTimeOffer))
         {
