@@ -159,14 +159,9 @@ namespace Player
         // passes over a courier already tapped or leaving.
         private static string TapCourier(BasePresent courier)
         {
-            const string refusal = "The courier takes no tap\n";
-            if (courier.CharacterBounds == null)
-            {
-                return refusal;
-            }
             Vector3 viewport = SingletonInstance<Cameras>.Instance.EnvironmentCamera.WorldToViewportPoint(courier.CharacterBounds.GetBounds().center);
             var screen = new Vector3(viewport.x * Screen.width, viewport.y * Screen.height, 0f);
-            return ManagerCollection.Get<PresentManager>().PresentAreaTapped(screen) ? null : refusal;
+            return ManagerCollection.Get<PresentManager>().PresentAreaTapped(screen) ? null : "The courier takes no tap\n";
         }
 
         // The handler's arguments: the button's constant for the first parameter, if it has one, and the defaults for the rest

@@ -75,7 +75,7 @@ namespace Player
         {
             GameObject levelUp = Rename(Get<GameObject>(popup, "m_levelUpButton"), "LevelUpButton");
             levelUp.AddComponent<Image>();
-            levelUp.AddComponent<Button>().onClick.AddListener(popup.LevelUpPressed);
+            WiredButton.Wire(levelUp, popup, "LevelUpPressed").AddComponent<Button>();
             Localised(levelUp, "Label", "LEVEL_UP_UNIT");
             levelUp.SetActive(false);
         }
