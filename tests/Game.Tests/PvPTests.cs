@@ -22,6 +22,8 @@ public class PvPTests : IDisposable
         UseProfile(s_firstProfile);
     }
 
+    private static Wallet Keys => SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency);
+
     private static void Run(GamePlayer player, params string[] commands)
     {
         foreach (string command in commands)
@@ -85,6 +87,8 @@ public class PvPTests : IDisposable
         Run(player, "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
         Run(player, "press AttackResultsPopup.OkayButtonPressed");
         int attackScore = (int)ManagerCollection.Get<StarManager>().AttackStarWallet.Value;
+        // The attack's keys are added once
+        Assert.Equal(attackScore, Keys.Value);
         player.Execute("quit");
 
         UseProfile(defenderFolder);
@@ -96,13 +100,16 @@ public class PvPTests : IDisposable
         Assert.Contains("m_nameText: Keeper " + attackerId + "\nm_powerLevelText: <img=power_level/> 10\nm_scoreText: " + attackScore, screen);
         Assert.Contains("m_totalKeysText: +<img=attack_key/>" + (rooms - attackScore), screen);
 
-        // Collecting earns the defence's keys once
+        // Collecting earns the defence's keys once, in the key wallet that buys the key chest (3 keys)
         Run(player, "press DefenseResultsPopup._Collect");
         Assert.Contains("Popup: PvPHub", player.Execute("show"));
-        Assert.Equal(rooms - attackScore, ManagerCollection.Get<StarManager>().AttackStarWallet.Value);
+        Assert.Equal(rooms - attackScore, Keys.Value);
         FiveMinutesLater(player);
         Assert.Empty(ManagerCollection.Get<LeaderboardEventManager>().UnreadDefenseResults);
-        Assert.Equal(rooms - attackScore, ManagerCollection.Get<StarManager>().AttackStarWallet.Value);
+        Assert.Equal(rooms - attackScore, Keys.Value);
+        Run(player, "press RaidChestPopulator._PurchaseButtonPressed", "press ChestInfoPopup._PurchasedPressed");
+        Assert.Contains("Popup: ChestSummary", player.Execute("show"));
+        Assert.Equal(rooms - attackScore - 3, Keys.Value);
     }
 
     // Job 1 of the hub issue: the player's rank, the pay grades with their rewards, and the PvP name typed (an empty one refused)

@@ -41,6 +41,8 @@ public class StarWallet
         }
 
         m_value += stars;
+        // The stars of an attack or a defence are its keys: they reach the raid key wallet that the top bar shows and key chests cost
+        SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency).Add(stars, context, lteID);
         DKCLog.Log(string.Format("StarWallet {0}: +{1} stars ({2}, {3}), now {4}", m_key, stars, context, lteID, m_value));
         SingletonInstance<Profile>.Instance.QueueSave(m_owner);
     }

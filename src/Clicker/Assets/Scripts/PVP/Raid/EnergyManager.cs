@@ -84,9 +84,8 @@ public class EnergyManager : MonoBehaviour, IProfileDelegate
             Refill();
         }
 
+        // Counts the keys towards the limit; the attack's stars (StarWallet) bring them to the raid key wallet
         m_keysEarned = Mathf.Clamp(m_keysEarned + keys, 0, m_maxKeys);
-        // The keys earned go to the raid key wallet, which key chests cost
-        SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency).Add(keys, EconomyTracking.Context.PvP_Attack);
     }
 
     public void ParseEnergyRequest(Request request)
