@@ -109,10 +109,11 @@ public class StoreTests : IDisposable
 
     private static LimitedTimeOfferManager Offers => ManagerCollection.Get<LimitedTimeOfferManager>();
 
-    // The first-time offer comes once the profile's time passes the first-time offer time
+    // The first-time offer comes once the profile's time passes the first-time offer time, with the store open (as the third room's tutorial opens it)
     private static GamePlayer FirstTimeOffer()
     {
         GamePlayer player = NewGame();
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.IAPStore);
         int offerSeconds = ManagerCollection.Get<MiscValuesManager>().TimerValues.FirstTimeOfferSeconds;
         player.Execute("wait " + (offerSeconds - 5));
         Assert.Empty(Offers.GetTodaysOffers());
@@ -137,6 +138,34 @@ public class StoreTests : IDisposable
         Assert.Equal(250, Gems.Value);
         Assert.Empty(Offers.GetTodaysOffers());
         Assert.DoesNotContain("OfferIconTimeLeft", player.Execute("show"));
+    }
+
+    // Job 2 of issue 27: the offer's time reached during a PvP attack waits for its results, whose Okay submits them and adds the keys
+    [Fact]
+    public void TheFirstTimeOfferReachedInAPvPAttackOpensOnceTheAttackIsDone()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.IAPStore);
+        ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.PvPRaids);
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        player.Execute("wait " + (ManagerCollection.Get<MiscValuesManager>().TimerValues.FirstTimeOfferSeconds - 60));
+        foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150" })
+        {
+            player.Execute(command);
+            player.Execute("wait 3");
+        }
+        Assert.Equal(PopupType.PvPAttackResults, Scenes.CurrentPopupOrSectionType);
+        long score = ManagerCollection.Get<LeaderboardEventManager>().UserScore.score;
+        player.Execute("press AttackResultsPopup.OkayButtonPressed");
+        player.Execute("wait 5");
+        Assert.Equal(PopupType.PvPHub, Scenes.CurrentPopupOrSectionType);
+        Assert.True(SingletonInstance<Profile>.Instance.GetWallet(Currency.RaidKeyCurrency).Value > 0);
+        Assert.True(ManagerCollection.Get<LeaderboardEventManager>().UserScore.score > score);
+        player.Execute("back");
+        player.Execute("wait 2");
+        Assert.Equal(PopupType.LimitedTimeEvent, Scenes.CurrentPopupOrSectionType);
     }
 
     [Fact]

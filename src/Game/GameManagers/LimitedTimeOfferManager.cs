@@ -114,14 +114,20 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
         if (popup == PopupType.LimitedTimeOffer || popup == PopupType.LimitedTimeEvent)
             return;
 
-        if (m_transitionManager.CurrentPopupOrSectionType == PopupType.None && 
-            ManagerCollection.Get<GameAreaManager>().GetArea(GameAreas.IAPStore).IsAvailable &&
-            !ManagerCollection.Get<TutorialManager>().IsTutorialActive() &&
-            !ManagerCollection.Get<RaidManager>().IsInRaid() &&
-            ManagerCollection.Get<DefenseSetupManager>().SetupType == DefenseSetupType.OwnAuditDefense)
+        if (IsOfferMoment())
         {
             StartCoroutine(DisplayLimitedTimeOfferPopupsCoroutine(LimitedTimeOfferPopup.Origin.none));
         }
+    }
+
+    // No popup or section open, the store area available, no tutorial, no raid and no defence setup
+    private bool IsOfferMoment()
+    {
+        return m_transitionManager.CurrentPopupOrSectionType == PopupType.None && 
+            ManagerCollection.Get<GameAreaManager>().GetArea(GameAreas.IAPStore).IsAvailable &&
+            !ManagerCollection.Get<TutorialManager>().IsTutorialActive() &&
+            !ManagerCollection.Get<RaidManager>().IsInRaid() &&
+            ManagerCollection.Get<DefenseSetupManager>().SetupType == DefenseSetupType.OwnAuditDefense;
     }
 
     public void CatalogueUpdated()
@@ -299,6 +305,11 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
         int offerSeconds = ManagerCollection.Get<MiscValuesManager>().TimerValues.FirstTimeOfferSeconds;
         if (m_profileSeconds >= 0.0 && m_profileSeconds < offerSeconds && seconds >= offerSeconds)
         {
+            // It waits for the offers' moment with no other popup open (or loading); until then the time stays before it
+            if (!IsOfferMoment() || m_transitionManager.IsPopupVisible || m_transitionManager.IsLoadInProgress)
+            {
+                return;
+            }
             ActivateFirstTimeOffer();
         }
         m_profileSeconds = seconds;
