@@ -112,6 +112,18 @@ public class PvPTests : IDisposable
         Assert.Equal(rooms - attackScore - 3, Keys.Value);
     }
 
+    // Job 3 of issue 27: a starter bot's name is English text on the opponent and results screens
+    [Fact]
+    public void AStarterBotOpponentIsNamedInEnglish()
+    {
+        GamePlayer player = NewPvPProfile(s_firstProfile);
+        Run(player, "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked");
+        Assert.Contains("m_opponentNameText: Grimble the Greedy\n", player.Execute("show"));
+        Run(player, "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 150");
+        Assert.Contains("Grimble the Greedy", player.Execute("show"));
+    }
+
     // Job 1 of the hub issue: the player's rank, the pay grades with their rewards, and the PvP name typed (an empty one refused)
     [Fact]
     public void TheHubShowsTheRankAndPayGradesAndTakesATypedName()
