@@ -355,6 +355,8 @@ namespace Clicker.Core
 
         public void Shutdown()
         {
+            // The room views are gone by now: clearing tells no one
+            OnMultipliersChanged = null;
             ForEachCollection(collection => collection.Clear());
         }
 

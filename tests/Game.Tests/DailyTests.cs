@@ -225,6 +225,14 @@ public class DailyTests : IDisposable
     {
         GamePlayer player = TestData.NewGame();
         BuyRooms(player, 3);
+        // A defender assigned, as the first raid chest gives it
+        ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("imp").AddDuplicates(1);
+        foreach (string command in new[] { "press RoomUIPurchasedState.StartDefenderSelection", "press DefenderSelectItem.OnClicked", "press CollectableInfoPopup.SelectPressed" })
+        {
+            player.Execute(command);
+            player.Execute("wait 1");
+        }
+        Assert.NotNull(ManagerCollection.Get<DefenseSetupManager>().GetCurrentDefenseSetup().GetAssignedCharacter(0, 0));
         Restrict("m_wheelLimit", 1);
         ManagerCollection.Get<WheelCapManager>().PostLoadProfile();
         SuperChargerManager wheel = ManagerCollection.Get<SuperChargerManager>();
@@ -247,10 +255,10 @@ public class DailyTests : IDisposable
         Assert.Equal(3, wheel.MultiplierBonus);
         Assert.Equal(3 * perSecond, GoldPerSecond, 6);
 
-        // Half an hour later (the spin saved as that long ago) the bonus is over
+        // Half an hour later (the spin saved as that long ago) the bonus is over; quitting, with the defender assigned, records no exception
         player.Execute("press SuperChargerPopup._Close");
         player.Execute("wait 1");
-        player.Execute("quit");
+        Assert.DoesNotContain("Exception", TestData.Logged(() => player.Execute("quit")));
         DictionaryValue saved = KeyValueStorage.GrabDictionary("SuperCharger");
         saved.BulkSet("StartTimestamp", saved.Get<DateTime>("StartTimestamp") - TimeSpan.FromMinutes(31));
         saved.FinishBulk();

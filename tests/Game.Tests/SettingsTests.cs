@@ -224,22 +224,7 @@ public class SettingsTests : IDisposable
         }
     }
 
-    // What the game writes to the log while the action runs
-    private static string Logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
+    private static string Logged(Action action) => TestData.Logged(action);
 
     [Fact]
     public void TheDungeonMusicPlaysOnBootOnceUnlockedAndATapOnASoundingButtonPlaysItsSound()

@@ -42,6 +42,23 @@ internal static class TestData
         }
     }
 
+    // What the game writes to the log while the action runs
+    internal static string Logged(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     // The game booted as the Player boots it
     internal static Player.GamePlayer Boot()
     {
