@@ -296,6 +296,8 @@ namespace Clicker.Core
 
             group.SetPurchased(true);
             QueueSave(wallet);
+            // The location unlocked: the tracking providers pass it on once (an environment unlock)
+            Tracking.TrackProgress(Tracking.ProgressionType.Environments, group.Definition.ID, group.Index);
 
             if (OnGeneratorGroupPurchased != null)
             {

@@ -253,16 +253,16 @@ public class SettingsTests : IDisposable
         Assert.Contains("Analytics | funnel.boot Step=1,", boot);
         Assert.DoesNotContain("[AppsFlyer]", boot);
 
-        // An environment unlock goes on to both, once
-        string unlocked = Logged(() =>
-        {
-            for (int i = 0; i < 2; i++)
-            {
-                MelriLor.Analytics.Analytics.Event("Progress").AddString("ProgressionType", "Environments").AddInt("ProgressAchieved", 2).Send();
-            }
-        });
-        Assert.Single(unlocked.Split('\n'), line => line.Contains("[Facebook] App event environment_unlock_2"));
-        Assert.Single(unlocked.Split('\n'), line => line.Contains("[AppsFlyer] In-app event environment_unlock_2"));
+        // Buying the second location: its environment unlock goes on to both, once
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        player.Execute("press TopBar.NavigationRightPressed");
+        player.Execute("wait 1");
+        Gold.Add(251000, EconomyTracking.Context.Debug);
+        string unlocked = Logged(() => player.Execute("press EnvironmentUI._OnUnlockLocation"));
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[Facebook] App event environment_unlock_1"));
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[AppsFlyer] In-app event environment_unlock_1"));
+        player.Execute("back");
+        player.Execute("wait 1");
 
         // A watched video goes on to AppsFlyer
         player.Execute("press IVIDisplay.OnSuperChargerClicked");

@@ -17,7 +17,8 @@ public class Tracking
 
     public enum ProgressionType
     {
-        Relics
+        Relics,
+        Environments
     }
 
     // Set from the remote config per funnel (App sets "EnableFunnel.Boot"); funnels are on unless set to 0.
