@@ -256,22 +256,7 @@ public class SettingsTests : IDisposable
         }
     }
 
-    // What the game writes to the log while the action runs
-    private static string Logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
+    private static string Logged(Action action) => TestData.Logged(action);
 
     [Fact]
     public void TheDungeonMusicPlaysOnBootOnceUnlockedAndATapOnASoundingButtonPlaysItsSound()
@@ -300,16 +285,16 @@ public class SettingsTests : IDisposable
         Assert.Contains("Analytics | funnel.boot Step=1,", boot);
         Assert.DoesNotContain("[AppsFlyer]", boot);
 
-        // An environment unlock goes on to both, once
-        string unlocked = Logged(() =>
-        {
-            for (int i = 0; i < 2; i++)
-            {
-                MelriLor.Analytics.Analytics.Event("Progress").AddString("ProgressionType", "Environments").AddInt("ProgressAchieved", 2).Send();
-            }
-        });
-        Assert.Single(unlocked.Split('\n'), line => line.Contains("[Facebook] App event environment_unlock_2"));
-        Assert.Single(unlocked.Split('\n'), line => line.Contains("[AppsFlyer] In-app event environment_unlock_2"));
+        // Buying the second location: its environment unlock goes on to both, once
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        player.Execute("press TopBar.NavigationRightPressed");
+        player.Execute("wait 1");
+        Gold.Add(251000, EconomyTracking.Context.Debug);
+        string unlocked = Logged(() => player.Execute("press EnvironmentUI._OnUnlockLocation"));
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[Facebook] App event environment_unlock_1"));
+        Assert.Single(unlocked.Split('\n'), line => line.Contains("[AppsFlyer] In-app event environment_unlock_1"));
+        player.Execute("back");
+        player.Execute("wait 1");
 
         // A watched video goes on to AppsFlyer
         player.Execute("press IVIDisplay.OnSuperChargerClicked");
