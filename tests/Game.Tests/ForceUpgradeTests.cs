@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Player;
 using Xunit;
 
@@ -13,22 +12,6 @@ public class ForceUpgradeTests : IDisposable
         TestData.Wipe();
     }
 
-    private static string Logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
-    }
-
     [Fact]
     public void ABuildOlderThanTheRequiredVersionShowsTheDialogWhoseButtonOpensTheStoreAndACurrentOneShowsNothing()
     {
@@ -39,7 +22,7 @@ public class ForceUpgradeTests : IDisposable
         Assert.Contains("Title: Update required", shown);
         Assert.Contains("Button: Update", shown);
 
-        string pressed = Logged(() => player.Execute("press UIModalMessageView.OnButtonPressed"));
+        string pressed = TestData.Logged(() => player.Execute("press UIModalMessageView.OnButtonPressed"));
         Assert.Contains("Application.OpenURL: " + DKCForcedUpgradeHandler.ForceUpgradeLink, pressed);
         Assert.DoesNotContain("Title: Update required", player.Execute("show"));
 

@@ -347,10 +347,7 @@ public class UnitTests : IDisposable
         ManagerCollection.Get<CharacterManager>().GetDefenderByStringId("skeleton_archer").AddDuplicates(1);
         TestData.OpenPvP();
         player.Execute("wait 5");
-        var log = new System.IO.StringWriter();
-        System.IO.TextWriter console = Console.Out;
-        Console.SetOut(log);
-        try
+        string log = TestData.Logged(() =>
         {
             foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
                 "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 60" })
@@ -358,13 +355,9 @@ public class UnitTests : IDisposable
                 player.Execute(command);
                 player.Execute("wait 3");
             }
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("no Projectile visual for skeleton_archer", log.ToString());
-        Assert.DoesNotContain("Exception", log.ToString());
+        });
+        Assert.Contains("no Projectile visual for skeleton_archer", log);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]
