@@ -298,6 +298,17 @@ public class UnitTests : IDisposable
         Assert.True(ManagerCollection.Get<AutoTapManager>().IsActive);
     }
 
+    // A PvP attack from the hub, as in the Player, up to the first monster sent in
+    private static void SendInTheFirstMonster(GamePlayer player)
+    {
+        foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
+            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })
+        {
+            player.Execute(command);
+            player.Execute("wait 3");
+        }
+    }
+
     [Fact]
     public void ASpellCardCastInAPvPAttackHitsADefenderForTheDamageItsTextGivesAndShowsItsVisual()
     {
@@ -307,12 +318,7 @@ public class UnitTests : IDisposable
         fireball.AddDuplicates(1);
         TestData.OpenPvP();
         player.Execute("wait 5");
-        foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
-            "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked" })
-        {
-            player.Execute(command);
-            player.Execute("wait 3");
-        }
+        SendInTheFirstMonster(player);
         Assert.Contains("m_nameText: Fireball", player.Execute("show"));
 
         // When the imp has reached a room with a defender, the card is sent in
@@ -349,12 +355,8 @@ public class UnitTests : IDisposable
         player.Execute("wait 5");
         string log = TestData.Logged(() =>
         {
-            foreach (string command in new[] { "press BottomBar.OnPvPHubClicked", "press PVPHubRaidingTab._StartRaidClicked", "press RaiderPicker.AutoChoose",
-                "press PVPHubRaidingTab._RaiderPickerReadyClicked", "press PVPMatchmakingPopup.OkayButtonPressed", "press PVPMonsterPortrait.OnClicked", "wait 60" })
-            {
-                player.Execute(command);
-                player.Execute("wait 3");
-            }
+            SendInTheFirstMonster(player);
+            player.Execute("wait 60");
         });
         Assert.Contains("no Projectile visual for skeleton_archer", log);
         Assert.DoesNotContain("Exception", log);
