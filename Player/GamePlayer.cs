@@ -133,6 +133,11 @@ namespace Player
             {
                 return "Input is blocked: the tap does nothing\n";
             }
+            string covered = WiredButton.Covered(instances[index], methodName);
+            if (covered != null)
+            {
+                return covered;
+            }
             try
             {
                 string refusal = instances[index] is BasePresent courier && methodName == nameof(BasePresent.PresentTapped)

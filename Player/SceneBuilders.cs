@@ -135,7 +135,8 @@ namespace Player
             }
         }
 
-        // The scene transition manager's lists of screens and popups, as set in its prefab.
+        // The scene transition manager's lists of screens and popups, as set in its prefab: each section is seen with both
+        // bars, as the dungeon is; a popup leaves them as they are.
         private static void ConfigureSceneTransitions(SceneTransitionManager manager)
         {
             var screens = new List<SceneTransitionManager.ScreenName>
@@ -147,7 +148,9 @@ namespace Player
             var sections = new List<SceneTransitionManager.PopupName>();
             foreach (PopupType type in s_popups.Keys)
             {
-                (s_sections.Contains(type) ? sections : popups).Add(new SceneTransitionManager.PopupName { Name = type.ToString(), Type = type, UIState = SceneTransitionManager.UIState.DontChange, Sorting = SceneTransitionManager.PopupSort.InfrontUiFrame });
+                bool section = s_sections.Contains(type);
+                (section ? sections : popups).Add(new SceneTransitionManager.PopupName { Name = type.ToString(), Type = type, Sorting = SceneTransitionManager.PopupSort.InfrontUiFrame,
+                    UIState = section ? SceneTransitionManager.UIState.ShowBothBars : SceneTransitionManager.UIState.DontChange });
             }
             SetField(manager, "m_screens", screens);
             SetField(manager, "m_popups", popups);

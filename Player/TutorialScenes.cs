@@ -1,6 +1,7 @@
 // The tutorial's views, as the TutorialManager prefab's view prefab holds them: the speech popup (its text, its bubbles,
-// the tap-to-continue prompt, the darkening behind it and its animator, whose intro and outro states tell the popup
-// when they have played), the darkenator with its holes and the pointing finger, on a canvas.
+// the tap-to-continue prompt and the area over the whole screen that takes its taps, the darkening behind it and its
+// animator, whose intro and outro states tell the popup when they have played), the darkenator with its holes and the
+// pointing finger, on a canvas.
 using MelriLor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,6 +36,7 @@ namespace Player
                 Engine.AddStateBehaviour(animator, state, ScriptableObject.CreateInstance<AnimationStateCompleteBehaviour>());
             }
             Rename(Get<Image>(popup, "m_darkenator"), "SpeechDarkening");
+            WiredButton.Wire(Engine.AddChild(popup.gameObject, "TapToContinueArea", typeof(Button)), popup, nameof(TutorialPopup.OnInteraction), true);
 
             Rename(Get<TutorialDarkenator>(views, "m_darkenator"), "Darkenator");
             Rename(Get<TutorialFinger>(views, "m_finger"), "Finger");

@@ -1,5 +1,6 @@
 // A button wired to a handler, as the scene file's click listener is: a tap on the button calls the handler. The
-// Player's press of a wired handler goes through its button, so a hidden or disabled button takes no press.
+// Player's press of a wired handler goes through its button, so a hidden or disabled button takes no press. A button
+// that covers the screen (the tutorial speech's tap-to-continue area) takes every tap while it is shown.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -14,6 +15,9 @@ namespace Player
 
         [SerializeField]
         private string m_handler;
+
+        [SerializeField]
+        private bool m_coversScreen;
 
         // Why the button takes no tap now (hidden or disabled), or null when it takes one
         private string Refusal
@@ -30,12 +34,20 @@ namespace Player
         }
 
         /// <summary>Wires the button object's click to the handler of the target (a component of the same scene).</summary>
-        public static GameObject Wire(GameObject button, Component target, string handler)
+        public static GameObject Wire(GameObject button, Component target, string handler, bool coversScreen = false)
         {
             WiredButton wired = button.AddComponent<WiredButton>();
             wired.m_target = target;
             wired.m_handler = handler;
+            wired.m_coversScreen = coversScreen;
             return button;
+        }
+
+        /// <summary>Why a tap meant for the target's handler does not reach it: a shown button that covers the screen over it; null when none does.</summary>
+        public static string Covered(Component target, string handler)
+        {
+            WiredButton cover = Engine.FindAll<WiredButton>().FirstOrDefault(w => w.m_coversScreen && (w.m_target != target || w.m_handler != handler));
+            return cover == null ? null : "The screen is covered by " + cover.m_target.GetType().Name + "." + cover.m_handler + ": the tap does nothing\n";
         }
 
         /// <summary>

@@ -45,8 +45,7 @@ public class PlayerTests : IDisposable
     [Fact]
     public void APressPassesTheButtonsArgumentSoTheHubsLeaderboardTabShowsItsRows()
     {
-        var player = new GamePlayer();
-        player.Start();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         player.Execute("wait 5");
         // The hub's button stays hidden until PvP opens
@@ -70,7 +69,7 @@ public class PlayerTests : IDisposable
     [Fact]
     public void TypingFillsTheTappedInputFieldAndEndsItsEdit()
     {
-        new GamePlayer().Start();
+        TestData.NewGame();
         var first = Engine.Place("First", null, typeof(InputField)).GetComponent<InputField>();
         var second = Engine.Place("Second", null, typeof(InputField)).GetComponent<InputField>();
         string changed = null;
@@ -92,8 +91,7 @@ public class PlayerTests : IDisposable
     [Fact]
     public void ADefenderAssignedToARoomIsStillThereAfterQuitAndANewStart()
     {
-        var player = new GamePlayer();
-        player.Start();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         // An imp, as the first raid chest gives it
         Imp.AddDuplicates(1);

@@ -9,12 +9,6 @@ public class PvPTests : IDisposable
 {
     private static readonly string s_firstProfile = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
-    private static GamePlayer NewGame()
-    {
-        TestData.Wipe();
-        return TestData.Boot();
-    }
-
     public void Dispose()
     {
         TestData.Wipe();
@@ -51,7 +45,7 @@ public class PvPTests : IDisposable
     private static GamePlayer NewPvPProfile(string dataFolder)
     {
         UseProfile(dataFolder);
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
         ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.PvPRaids);
         ManagerCollection.Get<GameAreaManager>().UnlockArea(GameAreas.RaidedMessages);
@@ -207,7 +201,7 @@ public class PvPTests : IDisposable
     [Fact]
     public void TheOnlineRefreshRunsEveryFiveMinutesOfPlay()
     {
-        GamePlayer player = NewGame();
+        GamePlayer player = TestData.NewGame();
         player.Execute("wait 10");
         TestData.PCubedFile("Messages.json", "{\"Messages\": [{\"GUID\": \"refresh-gift\", \"RecipientType\": 0, \"MessageType\": 1, \"Data\": {\"title\": \"A gift\", \"PremiumCurrency\": 5}}]}");
         try
@@ -268,6 +262,8 @@ public class PvPTests : IDisposable
         Assert.Equal(0, gems.Value);
         Assert.True(ManagerCollection.Get<EnergyManager>().CanEarnMoreKeys());
         Assert.Equal(PVPHubPopupNew.PageType.AttackerPicker, ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PVPHubPopupNew>().CurrentPage.Type);
+        // The attacker picker shows no bars
+        Assert.DoesNotContain("RaidKeyCurrencyText: ", player.Execute("show"));
     }
 
     // After an attack the rooms show the player's own defenders again: the imp that died in the Lair, with its revive
@@ -285,6 +281,10 @@ public class PvPTests : IDisposable
         Run(player, "press AttackResultsPopup.OkayButtonPressed");
         Assert.Equal(0, imp.RoomIndex);
         string shown = player.Execute("show");
+        // Back in the hub, with its bars and wallets
+        Assert.Contains("Popup: PvPHub", shown);
+        Assert.Contains("RaidKeyCurrencyText: ", shown);
+        Assert.Equal(string.Empty, player.Execute("press BottomBar.OnPvPHubClicked"));
         Assert.Contains("ReviveCost: 1\n", shown);
         Assert.DoesNotContain("ReviveTime: 0s", shown);
     }

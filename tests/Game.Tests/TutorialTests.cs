@@ -30,9 +30,11 @@ public class TutorialTests : IDisposable
         Assert.Equal("APP_START", Tutorials.ActiveTutorialID);
         Assert.Contains("SpeechText: Welcome to your new dungeon", player.Execute("show"));
         Assert.Empty(Engine.FindAll<TutorialFinger>());
+        // The speech takes every tap while it is open
+        Assert.Equal("The screen is covered by TutorialPopup.OnInteraction: the tap does nothing\n", player.Execute("press RoomUIUnpurchasedState.OnBuyButton"));
 
-        // Tapping the speech away points the finger at the first room, the rest of the screen darkened
-        player.Execute("press TutorialPopup.OnInteraction");
+        // Sending the speech away (the back button, as a tap on it) points the finger at the first room, the rest of the screen darkened
+        player.Execute("back");
         player.Execute("wait 1");
         Assert.DoesNotContain("SpeechText:", player.Execute("show"));
         Assert.Single(Engine.FindAll<TutorialFinger>());
