@@ -24,7 +24,8 @@ namespace Player
                 return;
             }
             TutorialViewReferences views = Get<TutorialViewReferences>(manager, "m_tutorialViewPrefab");
-            views.gameObject.AddComponent<Canvas>();
+            // The tutorial is drawn over the game's screens and popups; only the SDK's own overlay lies over it
+            views.gameObject.AddComponent<Canvas>().sortingOrder = short.MaxValue - 1;
 
             TutorialPopup popup = Rename(Get<TutorialPopup>(views, "m_popup"), "SpeechPopup");
             Set(popup, "m_textFields", new[] { Engine.AddChild(popup.gameObject, "SpeechText", typeof(SmartText)).GetComponent<SmartText>() });

@@ -1,6 +1,7 @@
 // A button wired to a handler, as the scene file's click listener is: a tap on the button calls the handler. The
 // Player's press of a wired handler goes through its button, so a hidden or disabled button takes no press. A button
-// that covers the screen (the tutorial speech's tap-to-continue area) takes every tap while it is shown.
+// that covers the screen (the tutorial speech's tap-to-continue area) takes every tap while it is shown, but those on a
+// canvas drawn over it.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -46,8 +47,14 @@ namespace Player
         /// <summary>Why a tap meant for the target's handler does not reach it: a shown button that covers the screen over it; null when none does.</summary>
         public static string Covered(Component target, string handler)
         {
-            WiredButton cover = Engine.FindAll<WiredButton>().FirstOrDefault(w => w.m_coversScreen && (w.m_target != target || w.m_handler != handler));
+            WiredButton cover = Engine.FindAll<WiredButton>().FirstOrDefault(w => w.m_coversScreen && (w.m_target != target || w.m_handler != handler) && SortingOrder(w) >= SortingOrder(target));
             return cover == null ? null : "The screen is covered by " + cover.m_target.GetType().Name + "." + cover.m_handler + ": the tap does nothing\n";
+        }
+
+        // The sorting order of the canvas the object is drawn on: a higher one lies over a lower one
+        private static int SortingOrder(Component drawn)
+        {
+            return drawn.GetComponentInParent<Canvas>()?.sortingOrder ?? 0;
         }
 
         /// <summary>

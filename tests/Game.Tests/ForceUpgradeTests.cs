@@ -16,11 +16,14 @@ public class ForceUpgradeTests : IDisposable
     public void ABuildOlderThanTheRequiredVersionShowsTheDialogWhoseButtonOpensTheStoreAndACurrentOneShowsNothing()
     {
         TestData.PCubedFile("Client.json", "{\"RequiredVersion\": \"1.0.1\"}");
-        GamePlayer player = TestData.NewGame();
+        // A new profile, whose tutorial speech is open under the dialog
+        TestData.Wipe();
+        GamePlayer player = TestData.Boot();
         player.Execute("wait 5");
         string shown = player.Execute("show");
         Assert.Contains("Title: Update required", shown);
         Assert.Contains("Button: Update", shown);
+        Assert.Contains("SpeechText: Welcome", shown);
 
         string pressed = TestData.Logged(() => player.Execute("press UIModalMessageView.OnButtonPressed"));
         Assert.Contains("Application.OpenURL: " + DKCForcedUpgradeHandler.ForceUpgradeLink, pressed);

@@ -14,6 +14,8 @@ namespace MelriLor.PCubed
             var go = new GameObject("UIModalMessageView");
             // The SDK's dialog is its own overlay: it stays over every scene until its button is pressed
             DontDestroyOnLoad(go);
+            // and is drawn over them, the tutorial's speech too
+            go.AddComponent<Canvas>().sortingOrder = short.MaxValue;
             AddText(go, "Title", title);
             AddText(go, "Body", body);
             AddText(go, "Button", button);
