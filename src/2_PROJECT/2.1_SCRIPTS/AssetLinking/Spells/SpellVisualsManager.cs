@@ -234,7 +234,7 @@ public class SpellVisualsManager : MonoBehaviour
 							int roomCount = ManagerCollection.Get<Clicker.Core.CurrencyGeneratorManager>().MaxGeneratorsPerGroup;
 
 							// -1 UI, 0..n normal visuals.
-							for (int j = templateData.UI ? 0 : -1; j < roomCount; j++)
+							for (int j = templateData.UI ? -1 : 0; j < roomCount; j++)
 							{
 								spawnLocations.Add(FloorSpellLocations.GetLocation(ongoingEffect.CastEnvironmentIndex, j));
 							}
