@@ -356,7 +356,10 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 		m_currentPopUpName = activeScene.name;
 		m_currentPopupType = popupDefinition.Type;
 
-		m_popUpStack.Add(activeScene);
+		if (!IsPopupAlreadyInStack(activeScene.name))
+		{
+			m_popUpStack.Add(activeScene);
+		}
 
 		ToggleUI(popupDefinition.UIState);
 
@@ -759,7 +762,7 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 	private bool IsPopupAlreadyInStack(string screenName)
 	{
 		bool result = false;
-		for (int i = (m_popUpStack.Count - 1); i == 0; i--)
+		for (int i = (m_popUpStack.Count - 1); i >= 0; i--)
 		{
 			if (m_popUpStack[i].name == screenName)
 			{
@@ -776,6 +779,10 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 		// There needs to be atleast 2 popups open before we try this logic
 		while (m_popUpStack.Count > 1)
 		{
+			if (m_popUpStack[m_popUpStack.Count - 1].name == screenName)
+			{
+				return true;
+			}
 			int indexBelowTopPopup = m_popUpStack.Count - 2;
 			if (m_popUpStack[indexBelowTopPopup].name == screenName )
 			{
