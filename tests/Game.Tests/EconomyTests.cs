@@ -167,6 +167,24 @@ public class EconomyTests : IDisposable
         Assert.Equal(1.0, toSilver.Progress);
     }
 
+    // Bought at MAX past 200 units, the Lair goes from Bronze straight to Gold: the Silver it passes counts too
+    [Fact]
+    public void ARoomThatJumpsPastSilverStillMovesTheSilverMissionOn()
+    {
+        GamePlayer player = TestData.NewGame();
+        Mission toSilver = ManagerCollection.Get<MissionManager>().GetMissions((uint)MissionDefinition.Type.UpgradeLocationRarity)[0];
+        player.Execute("press RoomUIUnpurchasedState.OnBuyButton");
+        player.Execute("wait 1");
+        Gold.Add(12000000, EconomyTracking.Context.Debug);
+        for (int i = 0; i < 3; i++)
+        {
+            player.Execute("press MultiplierButton._ToggleMultiplier");
+        }
+        player.Execute("press RoomUIPurchasedState.OnBuyButton");
+        Assert.Equal(CurrencyGeneratorRarity.Gold, Rooms.GetGenerator(0, 0).CurrentLevel.Rarity);
+        Assert.Equal(1.0, toSilver.Progress);
+    }
+
     // The rules the jobs rest on
 
     // What the Lair's units from the first to the last count cost: each 7% more than the one before

@@ -127,19 +127,19 @@ public class MissionTracker : MonoBehaviour
                     var g = manager.GetGenerator(group, gen);
                     if (!g.IsPurchased) { break; }
                     
-                    if ((int)g.CurrentLevel.Rarity >= (int)newRarity) { upgradeCountAtRarity += 1; }
+                    if ((int)g.CurrentLevel.Rarity >= (int)i) { upgradeCountAtRarity += 1; }
                 }
             }
 
             var lifetimeStats = SingletonInstance<LifetimeStats>.Instance;
             var dict = lifetimeStats.MaxRoomUpgrades;
 
-            uint maxRecorded = dict[newRarity];
+            uint maxRecorded = dict[i];
 
             if(maxRecorded < upgradeCountAtRarity)
             {
-                dict[newRarity] = (uint)upgradeCountAtRarity;
-                UpgradeMissionsOfTypeWithParameter(newRarity.ToString(), upgradeCountAtRarity - maxRecorded, (uint)MissionDefinition.Type.UpgradeLocationRarity);
+                dict[i] = (uint)upgradeCountAtRarity;
+                UpgradeMissionsOfTypeWithParameter(i.ToString(), upgradeCountAtRarity - maxRecorded, (uint)MissionDefinition.Type.UpgradeLocationRarity);
             }
         }        
     }
