@@ -285,7 +285,15 @@ namespace AppServer
 						else
 						{
 							// Handle parameter errors.
-							responseData = JSON.Deserialise(json) as IDictionary<string, object>;
+							try
+							{
+								responseData = JSON.Deserialise(json) as IDictionary<string, object>;
+							}
+							catch (Exception e)
+							{
+								responseData = null;
+								DKCLog.Exception(e);
+							}
 							if (responseData == null)
 							{
 								status = new RequestStatus(error);
