@@ -50,6 +50,7 @@ public class LimitedTimeOfferDisplaySpawner : MonoBehaviour
         }
 
         List<LimitedTimeOffer> todaysOffers = m_offerManager.GetTodaysOffers();
+        int displayIndex = 0;
 
         for (int i = 0; i < todaysOffers.Count; ++i)
         {
@@ -60,15 +61,16 @@ public class LimitedTimeOfferDisplaySpawner : MonoBehaviour
 
             if(offerDefinition.BundleData != null)
             {
-                if (i < m_updaters.Count)
+                if (displayIndex < m_updaters.Count)
                 {
-                    updater = m_updaters[i];
+                    updater = m_updaters[displayIndex];
                 }
                 else
                 {
                     updater = GameObject.Instantiate(m_updaterTemplate, m_updaterContainer);
                     m_updaters.Add(updater);
                 }
+                ++displayIndex;
 
                 string iconID = null;
 
@@ -131,7 +133,7 @@ public class LimitedTimeOfferDisplaySpawner : MonoBehaviour
         }
 
         //disabled any old displays
-        for (int i = todaysOffers.Count; i < m_updaters.Count; ++i)
+        for (int i = displayIndex; i < m_updaters.Count; ++i)
         {
             LimitedTimeOfferDisplay updater = m_updaters[i];
 
