@@ -34,7 +34,7 @@ public class AnalyticsEventsCounter : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		m_text.gameObject.SetActive(false);
+		StartCoroutine(DoFPSCoroutine());
 	}
 
 	/// <summary>
