@@ -86,8 +86,10 @@ public class SpellEffectDefinition : DatabaseDefinition
     [SerializeField]
     private bool m_silence;
 
+    [SerializeField]
     private float m_spellShield;
 
+    [SerializeField]
     private float m_shortenAuditTimerSeconds;
 
     [SerializeField]
