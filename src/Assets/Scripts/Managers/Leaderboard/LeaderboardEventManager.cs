@@ -836,6 +836,10 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
         {
             DKCLog.Error(e);
         }
+        finally
+        {
+            m_isGettingDefenseResults = false;
+        }
     }
 
     public void MarkDefenseResultsAsRead()
@@ -868,7 +872,7 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
         }
 
         EventService eventService = ManagerCollection.Get<OnlineServiceManager>().GetService<EventService>();
-        AppServer.AsyncOperation<EventService.ClaimDailyRewardsResult> request = eventService.ClaimFinalReward(CurrentEventID);
+        AppServer.AsyncOperation<EventService.ClaimDailyRewardsResult> request = eventService.ClaimFinalReward(eventId);
         yield return request;
 
         if (!request.IsSuccessful)
@@ -901,7 +905,7 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
         // Remove from the server events (so this event won't be used again as it's been resolved to now be a thing we've received with the current event not having old result
         for (int i = 0; i < m_serverEvents.Count; ++i)
         {
-            if (m_serverEvents[i].ID == CurrentEventID)
+            if (m_serverEvents[i].ID == eventId)
             {
                 m_serverEvents.RemoveAt(i);
                 break;
