@@ -98,7 +98,7 @@ public class PrizeTierPopulator : MonoBehaviour
 
         ChestManager chestManager = ManagerCollection.Get<ChestManager>();
         var chest = chestManager.MakeChest(finalReward.ChestID);
-        if (m_tierIcon != null)
+        if (m_tierIcon != null && chest != null)
         {
             m_tierIcon.Show();
             if (m_useSmallTierImage)
@@ -163,7 +163,7 @@ public class PrizeTierPopulator : MonoBehaviour
         }
 
         ICollectable collectable = null;
-        if (rewardRef != null)
+        if (rewardRef != null && chest != null)
         {
             var id = rewardRef.RewardID;
             RewardDefinition chestReward = null;

@@ -84,7 +84,7 @@ public class ChestInfoPopup : Popup
     {
         m_chest = chest;
 
-        ChestDefinition chestInfo = m_chest.Definition;
+        ChestDefinition chestInfo = m_chest != null ? m_chest.Definition : null;
         if(chestInfo == null)
         {
             DKCLog.Warning("Chest specified for monster chest is invalid");
