@@ -205,6 +205,12 @@ public class RaiderPicker : MonoBehaviour
 
             slot.Initialise(lp);
             slot.MarkPicked(m_pickedCharacters);
+            slot.gameObject.SetVisible(true);
+        }
+
+        for (int i = m_allDefenders.Count; i < m_pickableMonsters.Count; i++)
+        {
+            m_pickableMonsters[i].gameObject.SetVisible(false);
         }
 
         if (!m_initialisedRaiderSlots)
@@ -257,7 +263,7 @@ public class RaiderPicker : MonoBehaviour
 
     public void AutoChoose()
     {
-        for (int i = 0; i < m_pickableMonsters.Count && m_pickedCharacters.Count < m_slots.Length; i++)
+        for (int i = 0; i < m_pickableMonsters.Count && i < m_allDefenders.Count && m_pickedCharacters.Count < m_slots.Length; i++)
         {
             RaiderPickerItem item = m_pickableMonsters[i];
             if (m_pickedCharacters.Contains(item.Item))
