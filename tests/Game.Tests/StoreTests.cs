@@ -85,6 +85,19 @@ public class StoreTests : IDisposable
         Assert.Equal(PopupType.Store, Scenes.CurrentPopupOrSectionType);
     }
 
+    // Each pack bought on sale puts the next one on sale; the last bought, no pack is on sale any more
+    [Fact]
+    public void OnceTheLastPackOnSaleIsBoughtNoSaleIsShown()
+    {
+        GamePlayer player = OpenStore();
+        for (int i = 0; i < 5; i++)
+        {
+            Assert.Contains("PackPriceOld", player.Execute("show"));
+            BuyPaid(player, "press IAPGemStoreItemPopulator._Purchase 1");
+        }
+        Assert.DoesNotContain("PackPriceOld", player.Execute("show"));
+    }
+
     [Fact]
     public void AutoTapWithoutGemsLeadsThroughNotEnoughGemsToTheStore()
     {

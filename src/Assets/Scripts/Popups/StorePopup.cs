@@ -338,6 +338,13 @@ public class StorePopup : Popup
             size.y = m_topSectionDefaultHeight;
             m_topSection.sizeDelta = size;
 
+            // Cleanup leftover populators.
+            for (int i = m_ltoDealPopulators.Count - 1; i >= 0; --i)
+            {
+                DestroyLtoDealPopulatorAt(i);
+            }
+            m_ltoDealPopulators.Clear();
+
             return;
         }
 
@@ -435,6 +442,14 @@ public class StorePopup : Popup
                         topHeight += ltoItemPopulator.GetComponent<RectTransform>().sizeDelta.y;
                     }
                 }
+                else
+                {
+                    DestroyLtoDealPopulatorAt(i);
+                }
+            }
+            else
+            {
+                DestroyLtoDealPopulatorAt(i);
             }
         }
 
@@ -454,6 +469,15 @@ public class StorePopup : Popup
         m_topSection.sizeDelta = topSectionSize;
     }
 
+    private void DestroyLtoDealPopulatorAt(int index)
+    {
+        if (m_ltoDealPopulators.Count > index && m_ltoDealPopulators[index] != null)
+        {
+            Destroy(m_ltoDealPopulators[index].gameObject);
+            m_ltoDealPopulators[index] = null;
+        }
+    }
+
     void PopulateGemPacks()
     {
         // Get the next discount tier.
@@ -467,6 +491,7 @@ public class StorePopup : Popup
         else
         {
             discountIndex = NUM_GEM_PACKS;
+            m_mainGemPackOfferSale.Hide();
             PopulateGemPack(m_mainGemPackOffer, NUM_GEM_PACKS, false);
         }
 
