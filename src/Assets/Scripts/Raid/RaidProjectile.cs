@@ -236,7 +236,7 @@ public sealed class RaidProjectile : RaidCharacter, IAnimationStateCompleteListe
         m_projectile.OnAnimationComplete();
 
 
-        if (m_visuals.HideInMidRange)
+        if (m_visuals != null && m_visuals.HideInMidRange)
         {
             if ((int)(m_projectile.Target is Raider ? ((Raider)m_projectile.Target).SlotRangeBand : ((Raider)m_projectile.Attacker).SlotRangeBand) <= (int)Range.Midrange)
                 gameObject.SetActive(false);
