@@ -9,6 +9,7 @@ public class AudioProducer : MonoBehaviour
     [SerializeField]
     private GameObject m_audioSourceContainer;
     private float m_defaultVolume;
+    private bool m_muted;
     [SerializeField]
     private bool m_soundEnabled = true;
 
@@ -166,7 +167,7 @@ public class AudioProducer : MonoBehaviour
     {
         target.playOnAwake = template.playOnAwake;
         target.outputAudioMixerGroup = template.outputAudioMixerGroup;
-        target.volume = m_defaultVolume;
+        target.volume = m_muted ? 0.0f : m_defaultVolume;
         target.dopplerLevel = template.dopplerLevel;
         target.rolloffMode = template.rolloffMode;
         target.minDistance = template.minDistance;
@@ -190,6 +191,7 @@ public class AudioProducer : MonoBehaviour
 
     public void ToggleMute(bool muted)
     {
+        m_muted = muted;
         for (int i = 0; i < m_audioSourcePool.Count; ++i)
         {
             if (muted)
