@@ -230,7 +230,6 @@ public class CollectionSoundManager : SingletonInstance<CollectionSoundManager>,
         else
         {
             AudioClip audio = GetRandomSound(group);
-            m_soundManager.PlayPokeSound(audio, group.Mixer);
             if (caller != null)
             {
                 caller.PlaySound(audio, group.Mixer, source);
