@@ -578,7 +578,7 @@ public class EventService : OnlineService
 
 	private static LimitedTimeEventService.RankedRewardResult ParseRankedRewardResult(Request request, Action<LimitedTimeEventService.RankedRewardResult> callback)
 	{
-		LimitedTimeEventService.RankedRewardResult rewardResult = LimitedTimeEventService.RankedRewardResult.CreateFromDataTree(request.RequestData, null);
+		LimitedTimeEventService.RankedRewardResult rewardResult = LimitedTimeEventService.RankedRewardResult.CreateFromDataTree(request.ResponseData, null);
 		if (callback != null)
 		{
 			callback(rewardResult);
