@@ -192,6 +192,11 @@ public class DailyLoginManager : MonoBehaviour, IDataLoadable, IProfileDelegate,
             {
                 yield break;
             }
+            def = this.CurrentCalendarDefinition;
+            if (def == null)
+            {
+                yield break;
+            }
         }
         Chest chest = ManagerCollection.Get<ChestManager>().MakeChest(def.Rewards[this.m_nextRewardIndex]);
         ManagerCollection.Get<ChestRewardManager>().ObtainChest(chest, EconomyTracking.Context.Calendar_Reward, null);
