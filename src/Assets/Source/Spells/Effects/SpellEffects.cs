@@ -33,6 +33,7 @@ public class SpellEffects
 			if ( ongoingEffect.ActiveMultiplier == null
 				&& ongoingEffect.ActiveSpeedMultiplier == null )
 			{
+				ongoingEffect.Terminate();
 				m_ongoingEffects.RemoveAt(i);
 			}
 		}
