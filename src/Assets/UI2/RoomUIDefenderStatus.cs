@@ -89,6 +89,19 @@ public class RoomUIDefenderStatus : MonoBehaviour
         ManagerCollection.Get<CharacterManager>().OnNewStatusChanged              -= HandleNewDefender;
         ManagerCollection.Get<DefenseSetupManager>().OnDefenderAssigned           -= OnDefenderChanged;
         ManagerCollection.Get<DefenseSetupManager>().OnTrapAssigned               -= OnTrapChanged;
+
+        if (m_currentTrap != null)
+        {
+            m_currentTrap.ChargesChanged -= TrapChargesChanges;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (m_currentTrap != null)
+        {
+            m_currentTrap.ChargesChanged -= TrapChargesChanges;
+        }
     }
 
     public void Update()
