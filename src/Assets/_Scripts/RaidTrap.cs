@@ -111,6 +111,14 @@ public sealed class RaidTrap : RaidCharacter
             m_trap.ChargesChanged -= HandleChargesChanged;
             m_trap.RechargeProgress -= HandleRechargeProgress;
             m_trap.SpecialAttack -= HandleSpecialAttack;
+            m_trap.AssignedStateChanged -= AssignedStateChanged;
+        }
+
+        if (m_raidManager != null)
+        {
+            m_raidManager.OnRaidStarted -= RaidStarted;
+            m_raidManager.OnRaidEnded -= RaidEnded;
+            m_raidManager.OnRaidStatusUpdated -= RaidStatusUpdated;
         }
     }
 
