@@ -132,6 +132,7 @@ public sealed partial class PVPAttackRaidManager : MonoBehaviour, IProfileDelega
             int totalPowerLevel = GetAttackPowerLevel();
 
             bool opponentIsBot = false;
+            m_currentOpponents = new EventService.GetOpponentsResult();
             if (m_botData != null && !m_isBotsDone && m_introBotIndex < m_botData.Count)
             {
                 int cooldownSeconds = ManagerCollection.Get<EnergyManager>().CooldownSeconds;
