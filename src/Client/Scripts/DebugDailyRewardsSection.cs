@@ -167,9 +167,8 @@ public class DebugDailyRewardsSection : DebugCollapsableSection
 	public void OnResetReward(DebugDailyRewardRow debugDailyRewardRow)
 	{
 		int day = debugDailyRewardRow.LeaderboardDailyReward.Day;
-		int tier = debugDailyRewardRow.LeaderboardDailyReward.Tier;
 
-		m_leaderboardEventManager.StartCoroutine(CollectButtonPressedCoroutine(day, tier, false));
+		m_leaderboardEventManager.StartCoroutine(ResetButtonPressedCoroutine(day));
 	}
 
 	IEnumerator ResetButtonPressedCoroutine(int day)
