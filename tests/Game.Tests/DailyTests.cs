@@ -201,6 +201,33 @@ public class DailyTests : IDisposable
         Assert.Equal(perSecond, GoldPerSecond, 6);
     }
 
+    // Where couriers sell their chests for gems: with the day's free chest taken (saved as the game saves it) and no gems,
+    // a pick asks for gems; that closed, the courier leaves with its popup
+    [Fact]
+    public void ACourierPickWithoutTheGemsItCostsClosesThePopup()
+    {
+        GamePlayer player = TestData.NewGame();
+        BuyRooms(player, 3);
+        player.Execute("quit");
+        KeyValueStorage.SetValue("PresentFactory.LastIviSpawn", DateTime.UtcNow.AddSeconds(1));
+        KeyValueStorage.SetValue("PresentManager.FreeChestTime", PresentManager.GetCurrentTime().AddDays(1d).Date);
+        KeyValueStorage.Flush();
+        player = TestData.Boot();
+        System.Threading.Thread.Sleep(1000);
+        Assert.True(WaitFor(player, () => ActiveCourier<IVIPresent>() != null, 10));
+        Restrict("m_replaceIVIWithPremiumCurrency", true);
+        Gems.Set(0);
+
+        player.Execute("press IVIPresent.PresentTapped");
+        player.Execute("wait 2");
+        player.Execute("press CourierPopup.ChooseSpellOne");
+        player.Execute("wait 2");
+        Assert.Contains("Popup: NotEnoughGems", player.Execute("show"));
+        player.Execute("press NotEnoughGemsPopup._Close");
+        player.Execute("wait 2");
+        Assert.DoesNotContain("Popup:", player.Execute("show"));
+    }
+
     #endregion
 
     #region Wheel

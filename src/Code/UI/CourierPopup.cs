@@ -173,6 +173,8 @@ public class CourierPopup : Popup
                 else
                 {
                     yield return StartCoroutine(NotEnoughGemsPopup.ShowCoroutine(this, "Bat_Not_Enough_Gems", CTAAnalyticGenerator.CTACategory.IAP));
+                    presentManager.FinishAllIVICouriers();
+                    CloseNow();
                     yield break;
                 }
             }
