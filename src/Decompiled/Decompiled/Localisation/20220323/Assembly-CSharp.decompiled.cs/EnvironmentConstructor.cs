@@ -145,6 +145,7 @@ public class EnvironmentConstructor : MonoBehaviour
 			gameObject.transform.SetParent(transform);
 			gameObject.transform.SetSiblingIndex(siblingIndex);
 			m_globalMaterials.AddInTransform(gameObject.transform);
+			m_dividers.Add(gameObject.GetComponent<Image>());
 			(gameObject.transform as RectTransform).anchoredPosition = new Vector2(0f, 211f);
 			if (i == m_roomParent.Count - 1)
 			{
@@ -152,6 +153,7 @@ public class EnvironmentConstructor : MonoBehaviour
 				gameObject.transform.SetParent(transform);
 				gameObject.transform.SetSiblingIndex(siblingIndex);
 				m_globalMaterials.AddInTransform(gameObject.transform);
+				m_dividers.Add(gameObject.GetComponent<Image>());
 			}
 		}
 	}
