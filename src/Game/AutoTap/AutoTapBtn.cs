@@ -140,7 +140,7 @@ public class AutoTapBtn : MonoBehaviour
                 CTAAnalyticGenerator.GenerateCTAAnalyticEvent("AutoTap_Button_With_Gems", CTAAnalyticGenerator.CountType.Conversion, CTAAnalyticGenerator.CTACategory.FeatureConsumption, audit.Definition.ID);
 
                 Wallet poisonWallet = SingletonInstance<Profile>.Instance.GetWallet(Currency.PoisonCurrency);
-                poisonWallet.Add(1, EconomyTracking.Context.Gems_to_Poison_Conversion);
+                poisonWallet.Add(m_poisonCost, EconomyTracking.Context.Gems_to_Poison_Conversion);
                 poisonWallet.Spend(m_poisonCost, EconomyTracking.Context.Poison_Use);
                 ManagerCollection.Get<AutoTapManager>().Activate(m_currentRaid);
                 Deactivate();
