@@ -235,7 +235,7 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
 
     public IEnumerator DisplayLimitedTimeOfferPopupsCoroutine(LimitedTimeOfferPopup.Origin originOverride = LimitedTimeOfferPopup.Origin.none)
     {
-        if (m_restrictionsManager != null)
+        if (m_restrictionsManager != null && m_restrictionsManager.Restrictions != null)
         {
             if (m_restrictionsManager.Restrictions.EnableLimitedTimeEventPopups ||
                 (originOverride == LimitedTimeOfferPopup.Origin.icon && m_restrictionsManager.Restrictions.EnableLimitedTimeEventIcons) ||
