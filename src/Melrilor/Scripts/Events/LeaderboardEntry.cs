@@ -101,8 +101,8 @@ public class LeaderboardEntry : IComparable<LeaderboardEntry>
         string json = "{"
                       + string.Format("\"id\": {0}, \"alias\": {1}, \"score\": {2}, \"rank\": {3}, \"partition\": {4}, " +
                                       "\"bot_type\": \"{5}\", \"monster_id\": {6}, \"power_level\": {7}, \"raided_count\": {8}",
-                                      id, alias == null ? "\"null\"" : alias, score, rank, partition, bot_type.ToString(), 
-                                      monster_id == null ? "\"null\"" : monster_id, power_level, raided_count);
+                                      id, MelriLor.Core.JSON.Serialise(alias, false, false), score, rank, partition, bot_type.ToString(), 
+                                      MelriLor.Core.JSON.Serialise(monster_id, false, false), power_level, raided_count);
         return json + "}";
     }
 
