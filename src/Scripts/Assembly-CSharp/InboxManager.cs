@@ -739,6 +739,7 @@ public class InboxManager : MonoBehaviour, IProfileDelegate, IInitialised
             saveMessage.RecipientType = (int)message.RecipientType;
             saveMessage.MessageType = (int)message.MessageType;
             saveMessage.EventID = message.EventID;
+            saveMessage.TypedMessageID = message.TypedMessageID;
             saveMessage.Data = new InboxData();
             saveMessage.ExpiryTime = message.ExpiryTime;
             foreach (KeyValuePair<string, object> item in message.Data)
