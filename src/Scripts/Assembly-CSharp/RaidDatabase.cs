@@ -46,7 +46,7 @@ public class RaidDatabase : SerializableDatabase<RaidDefinition>
 	public RaidDefinition FindRaidDefinition(string envId, int raidIndex)
 	{
 		RaidDefinition raidDefinition = null;
-		if (raidIndex < this.m_raidsByEnvironment[envId].Count)
+		if (this.m_raidsByEnvironment.ContainsKey(envId) && raidIndex < this.m_raidsByEnvironment[envId].Count)
 		{
 			int index = raidIndex;
 			raidDefinition = this.m_raidsByEnvironment[envId][index];
@@ -56,7 +56,7 @@ public class RaidDatabase : SerializableDatabase<RaidDefinition>
 			int index2 = raidIndex % this.m_loopingRaidsByEnvironment[envId].Count;
 			raidDefinition = this.m_loopingRaidsByEnvironment[envId][index2];
 		}
-		else
+		else if (this.m_raidsByEnvironment.ContainsKey(envId))
 		{
 			int index3 = raidIndex % this.m_raidsByEnvironment[envId].Count;
 			raidDefinition = this.m_raidsByEnvironment[envId][index3];
