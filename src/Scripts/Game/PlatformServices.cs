@@ -119,7 +119,7 @@ public class PlatformServices : Singleton<PlatformServices>
         if (OnQuittingGame != null)
         {
             OnQuittingGame();
-            yield return new WaitUntil(() => OnQuittingGame.GetInvocationList().Length == 0);
+            yield return new WaitUntil(() => OnQuittingGame == null);
         }
         
         Application.Quit();
