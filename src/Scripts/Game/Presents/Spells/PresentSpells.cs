@@ -81,7 +81,7 @@ public sealed class PresentSpells
         }
         newSpell.PlayerCast();
         m_activeSpells.Add(newSpell);
-        OnSpellStarted();
+        OnSpellStarted?.Invoke();
 
         return true;
     }
@@ -101,7 +101,7 @@ public sealed class PresentSpells
             if (!spell.HasOngoingEffects())
             {
                 m_activeSpells.RemoveAt(i);
-                OnSpellEnded();
+                OnSpellEnded?.Invoke();
             }
         }
     }
@@ -121,7 +121,7 @@ public sealed class PresentSpells
             if (!spell.HasOngoingEffects())
             {
                 m_activeSpells.RemoveAt(i);
-                OnSpellEnded();
+                OnSpellEnded?.Invoke();
             }
         }
     }
@@ -200,7 +200,7 @@ public sealed class PresentSpells
         {
             var spell = m_activeSpells[i];
             spell.Recast();
-            OnSpellStarted();
+            OnSpellStarted?.Invoke();
         }
     }
     #endregion
