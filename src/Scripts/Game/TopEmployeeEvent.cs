@@ -208,7 +208,7 @@ public class TopEmployeeEvent
     /// </summary>
     public LeaderboardTier GetTierForRank(int rank)
     {
-        if(rank > 0)
+        if(rank > 0 && Tiers != null)
         {
             for (int i = 0; i < Tiers.Count; i++)
             {
@@ -262,6 +262,6 @@ public class TopEmployeeEvent
     /// </summary>
     public void ClearUnclaimedDailyRewards()
     {
-        m_dailyRewardData.UnclaimedDailyRewards.Clear();
+        if (UnclaimedDailyRewards != null) { UnclaimedDailyRewards.Clear(); }
     }
 }

@@ -45,6 +45,10 @@ public static class LeaderboardEventManagerUtilities
             if (TEE.ID == entry.EventID)
             {
                 List<LeaderboardTier> theTiers = TEE.Tiers;
+                if (theTiers == null)
+                {
+                    continue;
+                }
                 foreach (LeaderboardTier tier in theTiers)
                 {
                     if (rank >= tier.MinRank)

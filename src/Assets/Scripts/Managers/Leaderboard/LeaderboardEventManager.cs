@@ -553,8 +553,8 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
             if (leaderboardEntry.id == localUserId)
             {
                 m_userScore.UpdateRankAndScore(leaderboardEntry);
-                int tier = lbEvent.GetTierForRank(leaderboardEntry.rank).Tier;
-                m_userScore.Tier = tier;
+                LeaderboardTier tier = lbEvent.GetTierForRank(leaderboardEntry.rank);
+                m_userScore.Tier = tier != null ? tier.Tier : 0;
                 m_userScore.IsLocalScore = true;
                 // Make sure we keep the user's name
                 if (m_userScore.alias == null)
