@@ -256,6 +256,30 @@ public class SettingsTests : IDisposable
         }
     }
 
+    [Fact]
+    public void AGMCommandWhoseParameterIsNoNumberLeavesTheGoldAndStaysInTheInbox()
+    {
+        TestData.PCubedFile("Messages.json", @"{""Messages"": [{""GUID"": ""gm-bad"", ""RecipientType"": 0, ""MessageType"": 2, ""ExpiryTime"": 0,
+            ""Data"": {""title"": ""GM"", ""text"": ""Gold set"", ""Command"": ""4"", ""CommandParameter"": ""lots""}}]}");
+        try
+        {
+            GamePlayer player = NewGame();
+            player.Execute("wait 2");
+            Gold.Add(1000, EconomyTracking.Context.Debug);
+            double gold = Gold.Value;
+            player.Execute("press TopBar.OnSettingsClicked");
+            player.Execute("wait 1");
+            player.Execute("press SettingsPopup.ShowTab(1)");
+            player.Execute("press InboxItem.CollectPressed 0");
+            Assert.Equal(gold, Gold.Value);
+            Assert.Contains("Title: GM\nBody: Gold set", player.Execute("show"));
+        }
+        finally
+        {
+            TestData.PCubedFile("Messages.json", null);
+        }
+    }
+
     private static string Logged(Action action) => TestData.Logged(action);
 
     [Fact]

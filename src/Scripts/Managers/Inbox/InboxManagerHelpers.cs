@@ -293,6 +293,7 @@ public class InboxManagerHelpers {
         double doubleAmount = 0;
         if (!double.TryParse(xpAmountString, out doubleAmount)) {
             DKCLog.Error("Can not parse " + xpAmountString + " to double");
+            return false;
         }
         PlayerLevel playerLevel = ManagerCollection.Get<PlayerLevel>();
         playerLevel.AddXP((int)doubleAmount);
@@ -307,6 +308,7 @@ public class InboxManagerHelpers {
         double doubleLevel = 0;
         if (!double.TryParse(xpAmountString, out doubleLevel)) {
             DKCLog.Error("Can not parse " + xpAmountString + " to double");
+            return false;
         }
         PlayerLevel playerLevel = ManagerCollection.Get<PlayerLevel>();
         int intLevel = (int)doubleLevel;
@@ -323,6 +325,7 @@ public class InboxManagerHelpers {
         double doubleAmount = 0;
         if (!double.TryParse(xpAmountString, out doubleAmount)) {
             DKCLog.Error("Can not parse " + xpAmountString + " to double");
+            return false;
         }
         Wallet wallet = SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency);
         wallet.Set(doubleAmount);
