@@ -269,7 +269,7 @@ public sealed class OnlineServiceManager : MonoBehaviour, IInitialised
 
     public AsyncOperation<EventService.OpenChestResult> AttemptToOpenChest(long eventId, int cooldownSeconds)
     {
-        var operation = m_appServer.EventService.OpenChest(0, 0);
+        var operation = m_appServer.EventService.OpenChest(eventId, cooldownSeconds);
         StartCoroutine(ProcessOpenChestOperation(operation));
         return operation;
     }
