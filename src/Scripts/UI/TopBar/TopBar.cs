@@ -74,6 +74,9 @@ public class TopBar : MonoBehaviour, IInitialised
         m_courierSpellDisplay.Shutdown();
         m_navigationBar.Shutdown();
         m_trophyEarnedDisplay.Shutdown();
+
+        ManagerCollection.Get<RaidManager>().OnRaidStarted -= OnRaidStarted;
+        ManagerCollection.Get<RaidManager>().OnRaidCleanUp -= OnRaidEnded;
     }
 
     private static bool HasFlag(UIStateFlags state, UIStateFlags flag)
