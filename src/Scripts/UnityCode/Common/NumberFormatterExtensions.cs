@@ -17,7 +17,7 @@ public static class NumberFormatterExtensions
 
     public static string ToStringStandard(this int value, string format)
     {
-        string result = value.ToString(format, LocalisationCultureInfo.CultureInfo);
+        string result = value.ToString(format, LocalisationCultureInfo.EnglishCultureInfo);
         return result.LocaliseNumberMarkings();
     }
 
