@@ -87,6 +87,16 @@ public class SettingsTests : IDisposable
     }
 
     [Fact]
+    public void TheMusicSliderMovedToItsEndSilencesTheMusic()
+    {
+        GamePlayer player = NewGame();
+        player.Execute("press TopBar.OnSettingsClicked");
+        player.Execute("wait 1");
+        player.Execute("press Slider.set_value(0) 0");
+        Assert.Equal(0f, ManagerCollection.Get<AudioManager>().GetChannel(VolumeControl.Channel.Music).GetVolumePercent(), 2);
+    }
+
+    [Fact]
     public void PickingFrenchShowsTheFrenchTextsAndKeepsThemAfterARestart()
     {
         GamePlayer player = NewGame();

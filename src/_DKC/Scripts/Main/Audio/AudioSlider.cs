@@ -28,7 +28,7 @@ public class AudioSlider : MonoBehaviour
 
     public void OnSliderChanged()
     {
-        float newValue = m_volumeSlider.value;
+        float newValue = Mathf.Max(m_volumeSlider.value, 0.001f);
         if(newValue >= 0.001f)
         {
             m_volumeControl.SetVolumePercent(newValue);
