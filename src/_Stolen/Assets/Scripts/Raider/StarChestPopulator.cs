@@ -20,7 +20,7 @@ public class StarChestPopulator : MonoBehaviour {
 
     void OnEnable()
     {
-
+        m_updateLockTimerCoroutine = null;
     }
 
     public void ShowSpinner()
