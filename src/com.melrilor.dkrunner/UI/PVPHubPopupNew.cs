@@ -196,6 +196,9 @@ public class PVPHubPopupNew : Popup
                 Darkenate(true, DarkenatorState.LoadingEvent);
                 return;
             }
+
+            Darkenate(false, DarkenatorState.LoadingEvent);
+            return;
         }
         else
         {
