@@ -56,7 +56,7 @@ public class PrestigeTests : IDisposable
         Assert.True(Engine.RunUntil(() => Menu != null, 5f));
     }
 
-    // The Player issue's job 1: with nothing to earn the menu disables its prestige button, which takes no press
+    // With nothing to earn the menu disables its prestige button, which takes no press
     [Fact]
     public void WithoutARewardThePrestigeButtonIsDisabledAndTakesNoPress()
     {

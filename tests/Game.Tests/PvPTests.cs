@@ -54,7 +54,7 @@ public class PvPTests : IDisposable
         return player;
     }
 
-    // Job 3 of the hub issue: the defender's changed setup is met by the next attack, whose result the defender sees at its next start
+    // The defender's changed setup is met by the next attack, whose result the defender sees at its next start
     [Fact]
     public void ARaidOnAnotherProfilesDungeonIsThatProfilesDefenceResultAtItsNextStart()
     {
@@ -106,7 +106,7 @@ public class PvPTests : IDisposable
         Assert.Equal(rooms - attackScore - 3, Keys.Value);
     }
 
-    // Job 3 of issue 27: a starter bot's name is English text on the opponent and results screens
+    // A starter bot's name is English text on the opponent and results screens
     [Fact]
     public void AStarterBotOpponentIsNamedInEnglish()
     {
@@ -118,7 +118,7 @@ public class PvPTests : IDisposable
         Assert.Contains("Grimble the Greedy", player.Execute("show"));
     }
 
-    // Job 1 of the hub issue: the player's rank, the pay grades with their rewards, and the PvP name typed (an empty one refused)
+    // The player's rank, the pay grades with their rewards, and the PvP name typed (an empty one refused)
     [Fact]
     public void TheHubShowsTheRankAndPayGradesAndTakesATypedName()
     {
@@ -156,7 +156,7 @@ public class PvPTests : IDisposable
         Assert.Equal("DUNGEON LORD", ManagerCollection.Get<OnlineServiceManager>().PCubed.UserService.CurrentUser.Alias);
     }
 
-    // Jobs 1 and 2 of the events issue: once the event has ended, the next refresh brings the day's reward, claimed once with its
+    // Once the event has ended, the next refresh brings the day's reward, claimed once with its
     // chest, then the event's result with the player's rank and tier, and its final reward chest, claimed once
     [Fact]
     public void AfterTheEventsEndTheNextRefreshShowsItsDailyRewardThenItsResult()
@@ -197,7 +197,7 @@ public class PvPTests : IDisposable
         Assert.False(ManagerCollection.Get<LeaderboardEventManager>().HasUnclaimedDailyRewards());
     }
 
-    // Job 4 of the events issue: what the operators send after the login's refresh comes with the refresh five minutes of play later
+    // What the operators send after the login's refresh comes with the refresh five minutes of play later
     [Fact]
     public void TheOnlineRefreshRunsEveryFiveMinutesOfPlay()
     {
@@ -228,7 +228,7 @@ public class PvPTests : IDisposable
             .SetValue(refresher, DateTime.UtcNow - ago);
     }
 
-    // Job 2 of the hub issue: with every key of the energy earned (kept across quit and restart), an attack asks to refill it
+    // With every key of the energy earned (kept across quit and restart), an attack asks to refill it
     // for gems, refused without enough of them
     [Fact]
     public void AnAttackWithTheEnergySpentOffersARefillForGems()

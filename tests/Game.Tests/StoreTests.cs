@@ -153,7 +153,7 @@ public class StoreTests : IDisposable
         Assert.DoesNotContain("OfferIconTimeLeft", player.Execute("show"));
     }
 
-    // Job 2 of issue 27: the offer's time reached during a PvP attack waits for its results, whose Okay submits them and adds the keys
+    // The offer's time reached during a PvP attack waits for its results, whose Okay submits them and adds the keys
     [Fact]
     public void TheFirstTimeOfferReachedInAPvPAttackOpensOnceTheAttackIsDone()
     {
@@ -188,7 +188,7 @@ public class StoreTests : IDisposable
         player.Execute("back");
         player.Execute("wait 1");
         Assert.Contains("OfferIconTimeLeft: 2d 23h\n", player.Execute("show"));
-        // Its HUD icon opens it again (the Player issue's job 7)
+        // Its HUD icon opens it again
         Assert.Equal(string.Empty, player.Execute("press LimitedTimeOfferDisplay._Pressed"));
         player.Execute("wait 1");
         Assert.Equal(PopupType.LimitedTimeEvent, Scenes.CurrentPopupOrSectionType);

@@ -345,7 +345,7 @@ public class UnitTests : IDisposable
         Assert.Empty(Engine.FindAll<SpellVisual>().Where(v => v.name.StartsWith("SpellVisual_fireball")));
     }
 
-    // The Player issue's job 6: a skeleton archer's arrows hit without an exception
+    // A skeleton archer's arrows hit without an exception
     [Fact]
     public void SkeletonArchersShootThroughAPvPAttackWithoutAnException()
     {
