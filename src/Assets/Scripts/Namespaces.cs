@@ -59,7 +59,7 @@ namespace DamageNumberUI
 
 namespace MelriLor.Analytics.Service
 {
-    // Exists so that `using MelriLor.Analytics.Service;` in DungeonRunHandler.cs compiles.
+    // Exists so that `using MelriLor.Analytics.Service;` in DKCForcedUpgradeHandler.cs compiles.
     internal static class ServiceNamespaceHolder
     {
     }
