@@ -162,8 +162,7 @@ namespace AppServer
 
 		private Dictionary<string, object> BuildRequestDataDict(Request r)
 		{
-			Dictionary<string, object> dict = new Dictionary<string, object>(r.RequestData);
-			return dict;
+			return new Dictionary<string, object>(r.RequestData);
 		}
 
 		private static string SafeGetError(WWW www)

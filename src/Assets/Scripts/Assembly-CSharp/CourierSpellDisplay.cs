@@ -122,10 +122,10 @@ public class CourierSpellDisplay : MonoBehaviour, IInitialised
     {
         SpellEffectDefinition effectDefinition = ManagerCollection.Get<CharacterManager>().SpellEffectDatabase.GetDefinitionByStringId(effectId, true);
 
-        if (SpellHelper.IsValidMultiplier(effectDefinition.TapDamageMultiplier)) { return (int)(Mathf.FloorToInt(effectDefinition.TapDamageMultiplier * 100)); }
-        if (SpellHelper.IsValidMultiplier(effectDefinition.GoldProductionSpeedMultiplier)) { return (int)(Mathf.FloorToInt(effectDefinition.GoldProductionSpeedMultiplier * 100)); }
-        if (SpellHelper.IsValidMultiplier(effectDefinition.GoldProductionMultiplier)) { return (int)(Mathf.FloorToInt(effectDefinition.GoldProductionMultiplier * 100)); }
-        if (SpellHelper.IsValidMultiplier(effectDefinition.GenerateGoldSeconds)) { return (int)(Mathf.FloorToInt(effectDefinition.GenerateGoldSeconds)); }
+        if (SpellHelper.IsValidMultiplier(effectDefinition.TapDamageMultiplier)) { return Mathf.FloorToInt(effectDefinition.TapDamageMultiplier * 100); }
+        if (SpellHelper.IsValidMultiplier(effectDefinition.GoldProductionSpeedMultiplier)) { return Mathf.FloorToInt(effectDefinition.GoldProductionSpeedMultiplier * 100); }
+        if (SpellHelper.IsValidMultiplier(effectDefinition.GoldProductionMultiplier)) { return Mathf.FloorToInt(effectDefinition.GoldProductionMultiplier * 100); }
+        if (SpellHelper.IsValidMultiplier(effectDefinition.GenerateGoldSeconds)) { return Mathf.FloorToInt(effectDefinition.GenerateGoldSeconds); }
 
         DKCLog.Error("Unhandled multiplier type for display in courier present spell effect.");
         return -1;

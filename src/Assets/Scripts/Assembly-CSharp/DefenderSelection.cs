@@ -306,27 +306,27 @@ public sealed class DefenderSelection : Popup
 
 	public static int SortDefendersGenerally(Defender a, Defender b)
 	{
-		int num = (int)(b.Definition.Rarity - a.Definition.Rarity);
-		if (num != 0)
+		int rarityComparison = (int)(b.Definition.Rarity - a.Definition.Rarity);
+		if (rarityComparison != 0)
 		{
-			return num;
+			return rarityComparison;
 		}
-		int num2 = b.Level - a.Level;
-		if (num2 != 0)
+		int levelComparison = b.Level - a.Level;
+		if (levelComparison != 0)
 		{
-			return num2;
+			return levelComparison;
 		}
 		return b.Definition.ID.CompareTo(a.Definition.ID);
 	}
 
 	public int SortDefendersForPickerRoom(Defender a, Defender b)
 	{
-		int num = (a.IsAssigned() ? 1 : 0);
-		int num2 = (b.IsAssigned() ? 1 : 0);
-		int num3 = num - num2;
-		if (num3 != 0)
+		int aAssigned = (a.IsAssigned() ? 1 : 0);
+		int bAssigned = (b.IsAssigned() ? 1 : 0);
+		int assignedComparison = aAssigned - bAssigned;
+		if (assignedComparison != 0)
 		{
-			return num3;
+			return assignedComparison;
 		}
 		if (a.GetActiveEnvironmentIndex() == m_environmentIndex && a.GetActiveRoomIndex() == m_roomIndex)
 		{
@@ -419,15 +419,15 @@ public sealed class DefenderSelection : Popup
 
 	public static int SortTrapsGenerally(Trap a, Trap b)
 	{
-		int num = (int)(b.Definition.Rarity - a.Definition.Rarity);
-		if (num != 0)
+		int rarityComparison = (int)(b.Definition.Rarity - a.Definition.Rarity);
+		if (rarityComparison != 0)
 		{
-			return num;
+			return rarityComparison;
 		}
-		int num2 = b.Level - a.Level;
-		if (num2 != 0)
+		int levelComparison = b.Level - a.Level;
+		if (levelComparison != 0)
 		{
-			return num2;
+			return levelComparison;
 		}
 		return b.Definition.ID.CompareTo(a.Definition.ID);
 	}
@@ -542,9 +542,9 @@ public sealed class DefenderSelection : Popup
 
 	private void RefreshNavigationArrows()
 	{
-		int num = (m_inDefendeSetup ? 7 : GetIndexOfDeepestUnlockedRoom());
+		int indexOfDeepestUnlockedRoom = (m_inDefendeSetup ? 7 : GetIndexOfDeepestUnlockedRoom());
 		m_leftArrowObject.SetActive(m_roomIndex > 0);
-		m_rightArrowObject.SetActive(m_roomIndex < num);
+		m_rightArrowObject.SetActive(m_roomIndex < indexOfDeepestUnlockedRoom);
 	}
 
 	public void _OnLeftArrowPressed()

@@ -88,24 +88,24 @@ public class EnvironmentConstructor : MonoBehaviour
 		m_roomParent.Configure(m_data.RoomSpacing);
 		for (int i = 0; i < m_data.Rooms.Length; i++)
 		{
-			GameObject obj = Object.Instantiate(m_data.BaseRoomTemplate, m_roomParent.transform);
-			obj.name = "Room_" + i;
-			RectTransform obj2 = obj.transform as RectTransform;
-			obj2.localPosition = new Vector3(0f, i * m_data.RoomSpacing, 0f);
-			obj2.localScale = Vector3.one;
-			obj2.localRotation = Quaternion.identity;
-			obj2.offsetMin = new Vector2(0f, obj2.offsetMin.y);
-			obj2.offsetMax = new Vector2(0f, obj2.offsetMax.y);
-			obj2.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 640f);
-			Canvas component = obj.GetComponent<Canvas>();
-			component.worldCamera = SingletonInstance<Cameras>.Instance.EnvironmentCamera;
-			component.sortingOrder = (i + 1) * m_data.RoomSortOffset;
+			GameObject roomObject = Object.Instantiate(m_data.BaseRoomTemplate, m_roomParent.transform);
+			roomObject.name = "Room_" + i;
+			RectTransform roomRect = roomObject.transform as RectTransform;
+			roomRect.localPosition = new Vector3(0f, i * m_data.RoomSpacing, 0f);
+			roomRect.localScale = Vector3.one;
+			roomRect.localRotation = Quaternion.identity;
+			roomRect.offsetMin = new Vector2(0f, roomRect.offsetMin.y);
+			roomRect.offsetMax = new Vector2(0f, roomRect.offsetMax.y);
+			roomRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 640f);
+			Canvas roomCanvas = roomObject.GetComponent<Canvas>();
+			roomCanvas.worldCamera = SingletonInstance<Cameras>.Instance.EnvironmentCamera;
+			roomCanvas.sortingOrder = (i + 1) * m_data.RoomSortOffset;
 			RoomMaterials roomMaterials = new RoomMaterials();
-			BuildRoom(obj, m_data.Rooms[i], roomMaterials, i);
+			BuildRoom(roomObject, m_data.Rooms[i], roomMaterials, i);
 			m_roomMaterials.Add(roomMaterials);
-			RoomUI component2 = obj.GetComponent<RoomUI>();
-			BuildRoomLocators(i, component2);
-			m_roomParent.AddRoom(component2);
+			RoomUI roomUI = roomObject.GetComponent<RoomUI>();
+			BuildRoomLocators(i, roomUI);
+			m_roomParent.AddRoom(roomUI);
 		}
 		BuildDividers();
 		PositionCamera(m_roomParent.GetRoom(0));
@@ -113,14 +113,14 @@ public class EnvironmentConstructor : MonoBehaviour
 
 	private void PositionCamera(RoomUI room)
 	{
-		RectTransform component = room.GetComponent<RectTransform>();
-		float xMin = component.rect.xMin;
-		float z = component.position.z;
-		float num = m_camera.fieldOfView * ((float)Mathf.PI / 180f) / 2f;
-		float num2 = Mathf.Tan(num) * m_camera.aspect;
-		float num3 = Mathf.Abs(xMin / num2);
-		float z2 = z - num3;
-		m_camera.transform.position = new Vector3(m_camera.transform.position.x, m_camera.transform.position.y, z2);
+		RectTransform roomRect = room.GetComponent<RectTransform>();
+		float xMin = roomRect.rect.xMin;
+		float z = roomRect.position.z;
+		float halfFovRadians = m_camera.fieldOfView * (Mathf.PI / 180f) / 2f;
+		float halfWidthPerDepth = Mathf.Tan(halfFovRadians) * m_camera.aspect;
+		float cameraDistance = Mathf.Abs(xMin / halfWidthPerDepth);
+		float cameraZ = z - cameraDistance;
+		m_camera.transform.position = new Vector3(m_camera.transform.position.x, m_camera.transform.position.y, cameraZ);
 	}
 
 	private void BuildRoomLocators(int index, RoomUI room)
@@ -140,8 +140,8 @@ public class EnvironmentConstructor : MonoBehaviour
 			RoomUI room = m_roomParent.GetRoom(i);
 			Transform transform = room.transform.Find("2D");
 			GameObject gameObject = Object.Instantiate(m_data.RoomSeperatorTemplate, transform, worldPositionStays: false);
-			Transform transform2 = transform.Find("RoomUI");
-			int siblingIndex = transform2.GetSiblingIndex() + 1;
+			Transform roomUITransform = transform.Find("RoomUI");
+			int siblingIndex = roomUITransform.GetSiblingIndex() + 1;
 			gameObject.transform.SetParent(transform);
 			gameObject.transform.SetSiblingIndex(siblingIndex);
 			m_globalMaterials.AddInTransform(gameObject.transform);
@@ -162,18 +162,18 @@ public class EnvironmentConstructor : MonoBehaviour
 	{
 		Transform transform = roomObject.transform.Find("2D");
 		GameObject gameObject = Spawn2DUI(transform, roomData.FacadeTemplate);
-		Transform transform2 = transform.Find("RoomUI");
-		gameObject.transform.SetSiblingIndex(transform2.GetSiblingIndex());
+		Transform roomUITransform = transform.Find("RoomUI");
+		gameObject.transform.SetSiblingIndex(roomUITransform.GetSiblingIndex());
 		m_globalMaterials.AddInTransform(gameObject);
 		Spawn2DUI(transform, m_data.PurchasedTemplate);
 		Spawn2DUI(transform, m_data.UnPurchasedTemplate);
-		Transform transform3 = roomObject.transform.Find("3D");
-		Spawn3DChild(transform3, m_data.RoomDarkenatorTemplate, resetPosition: false);
-		GameObject obj = Spawn3DChild(transform3, roomData.RoomTemplate);
-		materials.AddInTransform(obj);
+		Transform transform3D = roomObject.transform.Find("3D");
+		Spawn3DChild(transform3D, m_data.RoomDarkenatorTemplate, resetPosition: false);
+		GameObject roomModel = Spawn3DChild(transform3D, roomData.RoomTemplate);
+		materials.AddInTransform(roomModel);
 		if (roomIndex != 7)
 		{
-			Animator[] componentsInChildren = transform3.GetComponentsInChildren<Animator>();
+			Animator[] componentsInChildren = transform3D.GetComponentsInChildren<Animator>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
 				componentsInChildren[i].cullingMode = AnimatorCullingMode.CullCompletely;
@@ -207,9 +207,9 @@ public class EnvironmentConstructor : MonoBehaviour
 	private void EmptyContainer(Transform parent)
 	{
 		int childCount = parent.childCount;
-		for (int num = childCount - 1; num >= 0; num--)
+		for (int i = childCount - 1; i >= 0; i--)
 		{
-			Object.Destroy(parent.GetChild(num).gameObject);
+			Object.Destroy(parent.GetChild(i).gameObject);
 		}
 	}
 }

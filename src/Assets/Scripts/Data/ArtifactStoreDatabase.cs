@@ -8,13 +8,13 @@ public class ArtifactStoreDatabase : SerializableDatabase<ArtifactStoreDefinitio
     public ArtifactStoreDefinition GetDataForLevel(int level)
     {
         ArtifactStoreDefinition artifactStoreDefinition = null;
-        int num = Mathf.Max(0, level - 1);
-        if (num < this.m_definitions.Count)
+        int index = Mathf.Max(0, level - 1);
+        if (index < this.m_definitions.Count)
         {
-            ArtifactStoreDefinition artifactStoreDefinition2 = this.m_definitions[num];
-            if (artifactStoreDefinition2.Value == level)
+            ArtifactStoreDefinition definitionAtIndex = this.m_definitions[index];
+            if (definitionAtIndex.Value == level)
             {
-                artifactStoreDefinition = artifactStoreDefinition2;
+                artifactStoreDefinition = definitionAtIndex;
             }
         }
         if (artifactStoreDefinition == null)

@@ -353,8 +353,8 @@ public class StorePopup : Popup
 
         var lifetimeStats = ManagerCollection.Get<LifetimeStats>();
         bool UsingNewUserTierSetup = lifetimeStats.TotalSeconds < DAY_IN_SECONDS * m_introDays;
-        var siblingIndex = UsingNewUserTierSetup ? m_ltoDealSectionsComeAfterForNewUsers : m_ltoDealSectionsComeAfter;
-        var newSiblingIndex = siblingIndex == null ? 0 : siblingIndex.GetSiblingIndex() + 1;
+        var precedingSection = UsingNewUserTierSetup ? m_ltoDealSectionsComeAfterForNewUsers : m_ltoDealSectionsComeAfter;
+        var newSiblingIndex = precedingSection == null ? 0 : precedingSection.GetSiblingIndex() + 1;
 
         for (int i = 0; i < offers.Count; ++i)
         {

@@ -541,8 +541,7 @@ public class RaidManager : MonoBehaviour, IInitialised, IUpdatable, IProfileDele
         // to emulate existing behaviour, this will filter out inactive raids, possibly returning an empty enumeration
         // this should now be a very cheap way to get a truthy 'list' of current raids - just iterate over a set of 1
 
-        var enumerator = new SingleRaidEnumerator(m_currentRaid);
-        return enumerator;
+        return new SingleRaidEnumerator(m_currentRaid);
     }
 
     public static bool IsRaiding(Raid raid)
@@ -560,8 +559,7 @@ public class RaidManager : MonoBehaviour, IInitialised, IUpdatable, IProfileDele
         // to emulate existing behaviour, this will filter out inactive and non-raiding raids, possibly returning an empty enumeration
         // this should now be a very cheap way to get a truthy 'list' of current raids where the current setup is actively raiding - just iterate over a set of 1
 
-        var enumerator = new SingleRaidEnumerator(m_currentRaid, Raid.State.Raiding);
-        return enumerator;
+        return new SingleRaidEnumerator(m_currentRaid, Raid.State.Raiding);
     }
 
     public int RaidingRaidsCount()

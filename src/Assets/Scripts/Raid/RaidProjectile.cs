@@ -27,8 +27,8 @@ public sealed class RaidProjectile : RaidCharacter, IAnimationStateCompleteListe
 
         CharacterDefinition definition = ManagerCollection.Get<CharacterManager>().CharacterDatabase.GetDefinitionByStringId(projectile.Attacker.Definition.ID);
 
-        SpawnFacingDirection m_facingDirection = (projectile.Attacker is Defender) ? SpawnFacingDirection.Left : SpawnFacingDirection.Right;
-        InitialiseVisualsFromDefinition(definition.ID, m_facingDirection, CharacterType.Projectile);
+        SpawnFacingDirection facingDirection = (projectile.Attacker is Defender) ? SpawnFacingDirection.Left : SpawnFacingDirection.Right;
+        InitialiseVisualsFromDefinition(definition.ID, facingDirection, CharacterType.Projectile);
 
         m_visuals = VisualComponents as ProjectileVisualComponents;
         if (m_visuals != null)
@@ -86,8 +86,8 @@ public sealed class RaidProjectile : RaidCharacter, IAnimationStateCompleteListe
 
         CharacterDefinition definition = ManagerCollection.Get<CharacterManager>().CharacterDatabase.GetDefinitionByStringId(projectile.Attacker.Definition.ID);
 
-        SpawnFacingDirection m_facingDirection = (projectile.Attacker is Defender) ? SpawnFacingDirection.Left : SpawnFacingDirection.Right;
-        InitialiseVisualsFromDefinition(definition.ID, m_facingDirection, CharacterType.ProjectileImpact);
+        SpawnFacingDirection facingDirection = (projectile.Attacker is Defender) ? SpawnFacingDirection.Left : SpawnFacingDirection.Right;
+        InitialiseVisualsFromDefinition(definition.ID, facingDirection, CharacterType.ProjectileImpact);
 
         bool isFriendly = projectile.Attacker is Raider;
         float roomPosition = m_floor.RaidLocators.GetLogicalPosition(startPosition.x, isFriendly);

@@ -272,8 +272,7 @@ public class PVPHubRaidingTab : PVPTabContent, IAnimationStateCompleteListener
 
     bool CanStartRaid()
     {
-        bool ret = m_leaderboardEventManager.HasEvent && m_leaderboardEventManager.RemainingSecondsInCurrentEvent > 0;
-        return ret; 
+        return m_leaderboardEventManager.HasEvent && m_leaderboardEventManager.RemainingSecondsInCurrentEvent > 0;
     }
 
     #endregion
@@ -347,9 +346,9 @@ public class PVPHubRaidingTab : PVPTabContent, IAnimationStateCompleteListener
 
     void OnLeveledUp(PlayerLevel playerLevel)
     {
-        int precent;
-        int xp;
-        int level = playerLevel.DetermineLevel(out xp, out precent);
+        int requiredXp;
+        int unspentXp;
+        int level = playerLevel.DetermineLevel(out unspentXp, out requiredXp);
         if (!playerLevel.ViewedLevelUp && level > 1)
         {
             StartCoroutine(ShowLevelUpRoutine(playerLevel));

@@ -59,7 +59,7 @@ public class TapDamageManager : MonoBehaviour, IInitialised
 	// Finds a free tap damage visual and positions it in the game.
 	private void SpawnTapDamageVisual(Transform room, Transform target, Vector3 spawnPosition)
 	{
-		TapDamageAnimator closestAnimator = null;
+		TapDamageAnimator freeAnimator = null;
 		int activeIndex = 0;
 		// Find an unused object to play the animation.
 		for (int i = 0; i < m_tapDamageAnimators.Count; i++)
@@ -71,17 +71,17 @@ public class TapDamageManager : MonoBehaviour, IInitialised
 			}
 		}
 
-		closestAnimator = m_tapDamageAnimators[activeIndex];
+		freeAnimator = m_tapDamageAnimators[activeIndex];
 
 		m_tapDamageAnimators[activeIndex] = m_tapDamageAnimators[m_tapDamageAnimators.Count - 1];
-		m_tapDamageAnimators[m_tapDamageAnimators.Count - 1] = closestAnimator;
+		m_tapDamageAnimators[m_tapDamageAnimators.Count - 1] = freeAnimator;
 
 		// Setup the Tap damage visual so it is positioned over the clicked character
 		// In case we have different roomLocators
-		closestAnimator.transform.SetParent(room, false);
-		closestAnimator.transform.position = spawnPosition;
+		freeAnimator.transform.SetParent(room, false);
+		freeAnimator.transform.position = spawnPosition;
 		// Play the next animation.
-		m_currentTapDamageAnimation = closestAnimator.PlayNext(m_currentTapDamageAnimation);
+		m_currentTapDamageAnimation = freeAnimator.PlayNext(m_currentTapDamageAnimation);
 	}
 
 	// Attempts to poke the enemy at the characterLocator. If the screen position
@@ -206,7 +206,7 @@ public class TapDamageManager : MonoBehaviour, IInitialised
 		bool directHit = true;
 		RaidDefender target = GetClosestToTap<RaidDefender>(out pokePosition, tappedPosition, locators.DefenderLocator, directHit);
 
-		// As we currently (DKC-7153) don't fix the position or direction hit, we may miss close characters and have
+		// As we currently don't fix the position or direction hit, we may miss close characters and have
 		// to fallback to a relaxed position check.
 		if (target == null)
 		{
@@ -378,8 +378,7 @@ public class TapDamageManager : MonoBehaviour, IInitialised
             tapDamage *= tapMultiplier;
         }
 
-        int tapDamageAsint = Mathf.FloorToInt(tapDamage);
-        return tapDamageAsint;
+        return Mathf.FloorToInt(tapDamage);
     }
 
     public static void TriggerOnTapDamageForCharactersInRoom(int environment, int room)

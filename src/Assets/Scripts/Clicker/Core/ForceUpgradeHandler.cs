@@ -42,7 +42,7 @@ namespace MelriLor.PCubed.AppIntegration
 		/// Call to show the dialog when a user attempts to reconnect but finds an updated version of the client exists on the market
 		/// </summary>
         public static void ShowForceUpgradeDialog() {
-            // GHDD-2975 - Turn off the server retry loading screen
+            // Turn off the server retry loading screen
             UIServerRequestIndicator indicator = ManagerCollection.Get<OnlineServiceManager>().CurrentContextUI;
             UIServerRequestDarkenator darkenator = ManagerCollection.Get<UIServerRequestDarkenator>();
 

@@ -343,9 +343,7 @@ public struct PredicateEnumerator<T> : IEnumerable<T>, IEnumerator<T>, System.Co
 
 	public PredicateEnumerator<T> GetEnumerator()
 	{
-		var obj = new PredicateEnumerator<T>(m_collection, m_predicate);
-
-		return obj;
+		return new PredicateEnumerator<T>(m_collection, m_predicate);
 	}
 
 	#region IEnumerator
@@ -435,9 +433,7 @@ public struct PredicateEnumerator<T, P1> : IEnumerable<T>, IEnumerator<T>, Syste
 	
 	public PredicateEnumerator<T, P1> GetEnumerator()
 	{
-		var obj = new PredicateEnumerator<T, P1>(m_collection, m_predicate, m_p1);
-
-		return obj;
+		return new PredicateEnumerator<T, P1>(m_collection, m_predicate, m_p1);
 	}
 
 	#region IEnumerator

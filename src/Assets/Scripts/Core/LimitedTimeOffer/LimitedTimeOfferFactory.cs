@@ -108,7 +108,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
 
         if (def == null && m_ltoManager.Database != null)
         {
-            def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+            def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         }
 
         if (def == null) { return null; }
@@ -294,7 +294,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
 
     public LeaderboardReward GetLeaderboardReward(string eventID, int leaderboardIndex)
     {
-        var def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+        var def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         if (def == null)
         {
             return null;
@@ -541,7 +541,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
             return -1;
         }
 
-        LimitedTimeOfferDefinition def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+        LimitedTimeOfferDefinition def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         if (def == null)
         {
             return -1;
@@ -571,7 +571,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
             return null;
         }
 
-        LimitedTimeOfferDefinition def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+        LimitedTimeOfferDefinition def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         if (def == null)
         {
             return null;
@@ -637,7 +637,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
             return -1;
         }
 
-        LimitedTimeOfferDefinition def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+        LimitedTimeOfferDefinition def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         return GetBundleTier(product, def, -1);
     }
 
@@ -651,7 +651,7 @@ public class LimitedTimeOfferFactory : MonoBehaviour, IProfileDelegate
                 return null;
             }
 
-            def = (LimitedTimeOfferDefinition)m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
+            def = m_ltoManager.Database.GetDefinitionByStringId(eventID, true);
         }
 
         EventBundleData eventBundleData = new EventBundleData();

@@ -77,7 +77,7 @@ public class SuperChargerManager : MonoBehaviour, IProfileDelegate, IInitialised
             ManagerCollection.Get<CurrencyGeneratorManager>().ClearFinishedMultipliers(MultiplierTypes.Wheel);
 
             m_multiplierBonus = DEFAULT_MULTIPLIER;
-            m_spellModifiedMultiplierBonus = 1;
+            m_spellModifiedMultiplierBonus = DEFAULT_MULTIPLIER;
             m_rolledMultiplerBonus = DEFAULT_MULTIPLIER;
 
             OnMultiplierChanged();
@@ -260,7 +260,7 @@ public class SuperChargerManager : MonoBehaviour, IProfileDelegate, IInitialised
         }
 
         m_multiplierBonus = DEFAULT_MULTIPLIER;
-        m_spellModifiedMultiplierBonus = 1;
+        m_spellModifiedMultiplierBonus = DEFAULT_MULTIPLIER;
         m_rolledMultiplerBonus = DEFAULT_MULTIPLIER;
 
         OnMultiplierChanged();

@@ -168,9 +168,9 @@ public class CTAAnalyticGenerator
                 break;
         }
         int maxWheelTime = ManagerCollection.Get<MiscValuesManager>().TimerValues.IVIWheelSeconds;
-        int timeRemaining = maxWheelTime - (int)scm.MultiplierTimeRemaining;
+        int secondsElapsed = maxWheelTime - (int)scm.MultiplierTimeRemaining;
 
-        return string.Format("{0}_{1}", subCategory, timeRemaining);
+        return string.Format("{0}_{1}", subCategory, secondsElapsed);
     }
     #endregion
 

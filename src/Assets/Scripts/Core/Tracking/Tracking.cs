@@ -125,7 +125,7 @@ public class Tracking
         appEvent.Add("Investor", investorManager != null && investorManager.IsInvestor);
         if (lifetimeStats != null)
         {
-            appEvent.AddInt("LifetimePurchases", (int)lifetimeStats.LifetimePurchases);
+            appEvent.AddInt("LifetimePurchases", lifetimeStats.LifetimePurchases);
         }
         appEvent.Send();
     }

@@ -37,7 +37,7 @@ public class DataTutorial : Tutorial
     {
         for (int i = 0; i < m_data.Actions.Count; ++i)
         {
-            AddAction(TutorialActionFactory.CreateCondition(m_data.Actions[i]));
+            AddAction(TutorialActionFactory.CreateAction(m_data.Actions[i]));
         }
     }
 }

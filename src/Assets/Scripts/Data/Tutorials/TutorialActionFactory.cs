@@ -5,7 +5,7 @@ using System.Globalization;
 /// </summary>
 public static class TutorialActionFactory
 {
-    public static TutorialAction CreateCondition(TutorialActionData data)
+    public static TutorialAction CreateAction(TutorialActionData data)
     {
         string[] p = data.Parameters;
         TutorialAction action = null;

@@ -162,11 +162,11 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
     {
         get
         {
-            int num = 0;
+            int secondsUntilPayout = 0;
             TimeService pCubedService = ManagerCollection.Get<OnlineServiceManager>().GetPCubedService<TimeService>();
             if (pCubedService != null && m_currentEvent != null)
-                num = (int)((m_currentEvent.NextDailyRewardsTimestamp) - pCubedService.ComputedCurrentServerTimeRaw);
-            return num;
+                secondsUntilPayout = (int)((m_currentEvent.NextDailyRewardsTimestamp) - pCubedService.ComputedCurrentServerTimeRaw);
+            return secondsUntilPayout;
         }
     }
     public int TotalUnclaimedDailyRewards()
@@ -394,7 +394,7 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
     public void SelectCurrentEvent()
     {
         m_currentEvent = null;
-        m_currentEventID = -1;
+        m_currentEventID = s_invalidEvent;
 
         TopEmployeeEvent firstEvent = null;
         for (int i = 0; i < m_serverEvents.Count; i++)
@@ -417,10 +417,10 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
     private void SetCurrentEvent(TopEmployeeEvent leaderboardEvent)
     {
         m_currentEvent = leaderboardEvent;
-        int ogId = m_currentEventID;
+        int previousEventID = m_currentEventID;
         if (m_currentEvent == null)
         {
-            m_currentEventID = -1;
+            m_currentEventID = s_invalidEvent;
             return;
         }
         else
@@ -430,9 +430,9 @@ public sealed class LeaderboardEventManager : MonoBehaviour, IInitialised, IProf
             LoadUserStateFromEventData(leaderboardEvent);
         }
 
-        DKCLog.Log(string.Format("LeaderboardEventManager::SetCurrentEvent Event has changed Prev: {0}, Curr: {1}", ogId, m_currentEventID));
+        DKCLog.Log(string.Format("LeaderboardEventManager::SetCurrentEvent Event has changed Prev: {0}, Curr: {1}", previousEventID, m_currentEventID));
         UpdateBadge();
-        if (ogId != m_currentEventID && CurrentEventChanged != null)
+        if (previousEventID != m_currentEventID && CurrentEventChanged != null)
         {
             CurrentEventChanged();
         }

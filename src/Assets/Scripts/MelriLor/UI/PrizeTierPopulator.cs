@@ -147,19 +147,19 @@ public class PrizeTierPopulator : MonoBehaviour
         if (dailyReward != null)
         {
             var dailyChestDef = chestManager.GetChestDefinition(dailyReward.ChestID);
-            var dailyReward2 = ManagerCollection.Get<RewardManager>().FindReward(dailyChestDef.RewardID);
+            var dailyChestReward = ManagerCollection.Get<RewardManager>().FindReward(dailyChestDef.RewardID);
 
-            m_softCurrenctContainer.gameObject.SetActive(dailyReward2.SoftCurrencyMin > 0);
-            m_softCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyReward2.SoftCurrencyMin, 2, true));
+            m_softCurrenctContainer.gameObject.SetActive(dailyChestReward.SoftCurrencyMin > 0);
+            m_softCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyChestReward.SoftCurrencyMin, 2, true));
 
-            m_premCurrenctContainer.gameObject.SetActive(dailyReward2.PremiumCurrencyMin > 0);
-            m_premCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyReward2.PremiumCurrencyMin, 0, true));
+            m_premCurrenctContainer.gameObject.SetActive(dailyChestReward.PremiumCurrencyMin > 0);
+            m_premCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyChestReward.PremiumCurrencyMin, 0, true));
 
-            m_keysCurrenctContainer.gameObject.SetActive(dailyReward2.RaidKeysCurrencyMin > 0);
-            m_keysCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyReward2.RaidKeysCurrencyMin, 0, true));
+            m_keysCurrenctContainer.gameObject.SetActive(dailyChestReward.RaidKeysCurrencyMin > 0);
+            m_keysCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyChestReward.RaidKeysCurrencyMin, 0, true));
 
-            m_poisonCurrenctContainer.gameObject.SetActive(dailyReward2.PoisonCurrencyMin > 0);
-            m_poisonCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyReward2.PoisonCurrencyMin, 0, true));
+            m_poisonCurrenctContainer.gameObject.SetActive(dailyChestReward.PoisonCurrencyMin > 0);
+            m_poisonCurrenctText.SetText(NumberFormatterExtensions.CurrencyToString(dailyChestReward.PoisonCurrencyMin, 0, true));
         }
 
         ICollectable collectable = null;

@@ -31,8 +31,7 @@ public struct PredicateArrayEnumerator<T> : IEnumerator<T>, IEnumerable<T>
     /// <returns>A PredicateEnumerator.</returns>
     public PredicateArrayEnumerator<T> GetEnumerator()
     {
-        var val = new PredicateArrayEnumerator<T>(m_collection, m_predicate);
-        return val;
+        return new PredicateArrayEnumerator<T>(m_collection, m_predicate);
     }
 
     /// <summary>
@@ -58,14 +57,14 @@ public struct PredicateArrayEnumerator<T> : IEnumerator<T>, IEnumerable<T>
     /// <returns>If iterator has succeeded in moving to the next element.</returns>
     public bool MoveNext()
     {
-        var val = true;
+        var keepGoing = true;
         do
         {
             m_index++;
-            val = m_collection != null && !(m_index > m_collection.Length);
-        } while (val && !m_predicate(m_collection[m_index - 1]));
+            keepGoing = m_collection != null && !(m_index > m_collection.Length);
+        } while (keepGoing && !m_predicate(m_collection[m_index - 1]));
 
-        return val;
+        return keepGoing;
     }
 
     /// <summary>

@@ -35,8 +35,7 @@ public struct PredicateEnumerator<T, P1, P2> : IEnumerator<T>, IEnumerable<T>
     /// <returns>A PredicateEnumerator.</returns>
     public PredicateEnumerator<T, P1, P2> GetEnumerator()
     {
-        var val = new PredicateEnumerator<T, P1, P2>(m_collection, m_predicate, m_p1, m_p2);
-        return val;
+        return new PredicateEnumerator<T, P1, P2>(m_collection, m_predicate, m_p1, m_p2);
     }
 
     /// <summary>
@@ -62,14 +61,14 @@ public struct PredicateEnumerator<T, P1, P2> : IEnumerator<T>, IEnumerable<T>
     /// <returns>If iterator has succeeded in moving to the next element.</returns>
     public bool MoveNext()
     {
-        var val = true;
+        var keepGoing = true;
         do
         {
             m_index++;
-            val = m_collection != null && !(m_index > m_collection.Count);
-        } while (val && !m_predicate(m_collection[m_index - 1], m_p1, m_p2));
+            keepGoing = m_collection != null && !(m_index > m_collection.Count);
+        } while (keepGoing && !m_predicate(m_collection[m_index - 1], m_p1, m_p2));
 
-        return val;
+        return keepGoing;
     }
 
     /// <summary>

@@ -18,12 +18,12 @@ public static class WeightUtil
         }
         List<IWeighted> sortedList = GetSortedList(weightedItems);
 
-        int num = int.MaxValue;
+        int lowestPlayCount = int.MaxValue;
         int sum = 0;
         for (int i = 0; i < count; i++)
         {
-            if (sortedList[i].ItemPlayCount() > num) break; // Bail as we don't care about the rest.
-            num = Mathf.Min(num, (int)sortedList[i].ItemPlayCount());
+            if (sortedList[i].ItemPlayCount() > lowestPlayCount) break; // Bail as we don't care about the rest.
+            lowestPlayCount = Mathf.Min(lowestPlayCount, (int)sortedList[i].ItemPlayCount());
             sum+= sortedList[i].ItemWeight();
         }
 
@@ -33,7 +33,7 @@ public static class WeightUtil
 
         for (int i = 0; i < limit; i++)
         {
-            if (sortedList[i].ItemPlayCount() > num) break; // Bail as we don't care about the rest.
+            if (sortedList[i].ItemPlayCount() > lowestPlayCount) break; // Bail as we don't care about the rest.
             runningCount += sortedList[i].ItemWeight();
             if (rand < runningCount)
                 return (T)sortedList[i];

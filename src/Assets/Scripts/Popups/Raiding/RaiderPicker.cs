@@ -184,7 +184,7 @@ public class RaiderPicker : MonoBehaviour
         m_allDefenders.Sort(DefenderSelection.SortDefendersGenerally);
         for (int i = 0; i < m_allDefenders.Count; i++)
         {
-            Defender lp = m_allDefenders[i];
+            Defender defender = m_allDefenders[i];
 
             RaiderPickerItem slot = null;
             if (i < m_pickableMonsters.Count)
@@ -203,7 +203,7 @@ public class RaiderPicker : MonoBehaviour
                 m_pickableMonsters.Add(slot);
             }
 
-            slot.Initialise(lp);
+            slot.Initialise(defender);
             slot.MarkPicked(m_pickedCharacters);
             slot.gameObject.SetVisible(true);
         }
@@ -341,15 +341,15 @@ public class RaiderPicker : MonoBehaviour
     {
         var sceneManager = ManagerCollection.Get<SceneTransitionManager>();
         yield return StartCoroutine(sceneManager.LoadPopupAysnc(PopupType.CollectableInfo));
-        var m_infoPopup = sceneManager.GetCurrentPopup<CollectableInfoPopup>();
-        if (m_infoPopup == null)
+        var infoPopup = sceneManager.GetCurrentPopup<CollectableInfoPopup>();
+        if (infoPopup == null)
         {
             yield break;
         }
 
-        if (m_infoPopup != null)
+        if (infoPopup != null)
         {
-            m_infoPopup.PopulateDefender(m_allDefenders, defender, SelectMenu.RaidSelect, SelectRaider, m_pickedCharacters);
+            infoPopup.PopulateDefender(m_allDefenders, defender, SelectMenu.RaidSelect, SelectRaider, m_pickedCharacters);
         }
     }
 
@@ -363,15 +363,15 @@ public class RaiderPicker : MonoBehaviour
     {
         var sceneManager = ManagerCollection.Get<SceneTransitionManager>();
         yield return StartCoroutine(sceneManager.LoadPopupAysnc(PopupType.CollectableInfo));
-        var m_infoPopup = sceneManager.GetCurrentPopup<CollectableInfoPopup>();
-        if (m_infoPopup == null)
+        var infoPopup = sceneManager.GetCurrentPopup<CollectableInfoPopup>();
+        if (infoPopup == null)
         {
             yield break;
         }
 
-        if (m_infoPopup != null)
+        if (infoPopup != null)
         {
-            m_infoPopup.PopulateSpellCard(m_allSpellCards, spellCard, SelectMenu.RaidSelect, SelectSpellCard, m_pickedSpellCards);
+            infoPopup.PopulateSpellCard(m_allSpellCards, spellCard, SelectMenu.RaidSelect, SelectSpellCard, m_pickedSpellCards);
         }
     }
 

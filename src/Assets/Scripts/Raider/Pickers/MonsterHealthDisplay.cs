@@ -19,7 +19,7 @@ public class MonsterHealthDisplay : MonoBehaviour
             return;
         }
 
-        float ratio = Mathf.Clamp01((float)character.HealthRatio);
+        float ratio = Mathf.Clamp01(character.HealthRatio);
 
         if (m_healthFill != null)
         {

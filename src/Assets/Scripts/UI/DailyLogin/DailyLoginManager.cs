@@ -378,8 +378,8 @@ public class DailyLoginManager : MonoBehaviour, IDataLoadable, IProfileDelegate,
         DictionaryValue dictionaryValue = null;
         if (KeyValueStorage.TryGetKeyValue<DictionaryValue>("dkc:dyln", out dictionaryValue))
         {
-            int value = dictionaryValue.Get<int>("c", 0);
-            for (int i = 0; i < value; i++)
+            int calendarCount = dictionaryValue.Get<int>("c", 0);
+            for (int i = 0; i < calendarCount; i++)
             {
                 string type = dictionaryValue.Get<string>(string.Empty + i + ".y", DailyLoginManager.DAILY_LOGIN_TYPE_DEFAULT);
                 int definitionIndex = dictionaryValue.Get<int>(string.Empty + i + ".i", 0);
@@ -404,20 +404,20 @@ public class DailyLoginManager : MonoBehaviour, IDataLoadable, IProfileDelegate,
     public int DEBUG_SetCurrentDatabaseIndex(int index)
     {
         List<DailyLoginDefinition> definitionsOfType = this.m_database.GetDefinitionsOfType(this.CurrentCycleType);
-        int num = (definitionsOfType != null) ? definitionsOfType.Count : 0;
-        int num2 = Mathf.Clamp(index, 0, num - 1);
-        this.CurrentDefinitionIndex = num2;
+        int definitionCount = (definitionsOfType != null) ? definitionsOfType.Count : 0;
+        int clampedIndex = Mathf.Clamp(index, 0, definitionCount - 1);
+        this.CurrentDefinitionIndex = clampedIndex;
         SingletonInstance<Profile>.Instance.QueueSave(this);
-        return num2;
+        return clampedIndex;
     }
 
     public int DEBUG_SetNextRewardIndex(int index)
     {
-        int num = this.CurrentCalendarDefinition.Rewards.Length;
-        int num2 = Mathf.Clamp(index, 0, num - 1);
-        this.m_nextRewardIndex = num2;
+        int rewardCount = this.CurrentCalendarDefinition.Rewards.Length;
+        int clampedIndex = Mathf.Clamp(index, 0, rewardCount - 1);
+        this.m_nextRewardIndex = clampedIndex;
         SingletonInstance<Profile>.Instance.QueueSave(this);
-        return num2;
+        return clampedIndex;
     }
 
     public void DEBUG_SetCycleType(string newType)

@@ -77,25 +77,25 @@ public class PrestigeManager : MonoBehaviour, IDataLoadable
 
     public PrestigeManager.PrestigeReward GetCurrentPrestigeReward()
     {
-        double num = Math.Floor(this.PrestigeEarnedByUnlockingRooms());
-        double num2 = Math.Floor(this.PrestigeEarnedByUpgradingRooms());
+        double roomUnlockPrestige = Math.Floor(this.PrestigeEarnedByUnlockingRooms());
+        double roomUpgradePrestige = Math.Floor(this.PrestigeEarnedByUpgradingRooms());
         RaidManager raidManager = ManagerCollection.Get<RaidManager>();
         int auditRaidsWonThisPrestige = raidManager.AuditRaidsWonThisPrestige;
-        double num3 = Math.Floor(this.PrestigeEarnedByRaids(auditRaidsWonThisPrestige));
+        double auditPrestige = Math.Floor(this.PrestigeEarnedByRaids(auditRaidsWonThisPrestige));
         int pVPRaidsWonThisPrestige = raidManager.PVPRaidsWonThisPrestige;
-        double num4 = Math.Floor(this.PrestigeEarnedByPVPRaids(pVPRaidsWonThisPrestige));
-        double num5 = num + num2 + num3 + num4;
+        double pvpRaidPrestige = Math.Floor(this.PrestigeEarnedByPVPRaids(pVPRaidsWonThisPrestige));
+        double total = roomUnlockPrestige + roomUpgradePrestige + auditPrestige + pvpRaidPrestige;
         CharacterEffectManager characterEffectManager = ManagerCollection.Get<CharacterEffectManager>();
-        double num6 = characterEffectManager.GlobalDungeonDollarsPrestigeMultiplier();
-        double num7 = Math.Floor(num5 * num6);
-        double num8 = num7 - num5;
-        num5 = num7;
+        double prestigeMultiplier = characterEffectManager.GlobalDungeonDollarsPrestigeMultiplier();
+        double multipliedTotal = Math.Floor(total * prestigeMultiplier);
+        double spellBonus = multipliedTotal - total;
+        total = multipliedTotal;
         PrestigeManager.PrestigeReward result = default(PrestigeManager.PrestigeReward);
-        result.Upgrades = num + num2;
-        result.Audits = num3;
-        result.Raids = num4;
-        result.SpellBonus = num8;
-        result.Total = num5;
+        result.Upgrades = roomUnlockPrestige + roomUpgradePrestige;
+        result.Audits = auditPrestige;
+        result.Raids = pvpRaidPrestige;
+        result.SpellBonus = spellBonus;
+        result.Total = total;
         return result;
     }
 
@@ -108,9 +108,9 @@ public class PrestigeManager : MonoBehaviour, IDataLoadable
 
     private double PrestigeEarnedByUpgradingRooms()
     {
-        double value = (double)ManagerCollection.Get<Clicker.Core.CurrencyGeneratorManager>().CalculateTotalRoomLevel();
+        double totalRoomLevel = (double)ManagerCollection.Get<Clicker.Core.CurrencyGeneratorManager>().CalculateTotalRoomLevel();
         double multiplierPerStar = this.m_balancing.MultiplierPerStar;
-        return this.CalculateAmount(value, multiplierPerStar);
+        return this.CalculateAmount(totalRoomLevel, multiplierPerStar);
     }
 
     private double PrestigeEarnedByRaids(int auditsWon)
@@ -118,8 +118,8 @@ public class PrestigeManager : MonoBehaviour, IDataLoadable
         double multiplierPerRaid = this.m_balancing.MultiplierPerRaid;
         double bonusPerRaid = this.m_balancing.BonusPerRaid;
         CharacterEffectManager characterEffectManager = ManagerCollection.Get<CharacterEffectManager>();
-        double num = characterEffectManager.GlobalDungeonDollarsAddOn(false);
-        return this.CalculateAmount((double)auditsWon, multiplierPerRaid) + this.CalculateRaidBonus((double)auditsWon, bonusPerRaid) + num * (double)auditsWon;
+        double addOnPerRaid = characterEffectManager.GlobalDungeonDollarsAddOn(false);
+        return this.CalculateAmount((double)auditsWon, multiplierPerRaid) + this.CalculateRaidBonus((double)auditsWon, bonusPerRaid) + addOnPerRaid * (double)auditsWon;
     }
 
     private double PrestigeEarnedByPVPRaids(int pvpsWon)
@@ -127,8 +127,8 @@ public class PrestigeManager : MonoBehaviour, IDataLoadable
         double basePVPMultiplier = this.m_balancing.BasePVPMultiplier;
         double bonusPerPVPRaid = this.m_balancing.BonusPerPVPRaid;
         CharacterEffectManager characterEffectManager = ManagerCollection.Get<CharacterEffectManager>();
-        double num = characterEffectManager.GlobalDungeonDollarsAddOn(true);
-        return this.CalculateAmount((double)pvpsWon, basePVPMultiplier) + this.CalculateRaidBonus((double)pvpsWon, bonusPerPVPRaid) + num * (double)pvpsWon;
+        double addOnPerRaid = characterEffectManager.GlobalDungeonDollarsAddOn(true);
+        return this.CalculateAmount((double)pvpsWon, basePVPMultiplier) + this.CalculateRaidBonus((double)pvpsWon, bonusPerPVPRaid) + addOnPerRaid * (double)pvpsWon;
     }
 
     private double CalculateRaidBonus(double count, double muliplier)
@@ -145,18 +145,18 @@ public class PrestigeManager : MonoBehaviour, IDataLoadable
     public double GetLastRaidPrestigeEarnAmount()
     {
         RaidManager raidManager = ManagerCollection.Get<RaidManager>();
-        double num = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige - 1)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
-        double num2 = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
-        double num3 = num2 - num;
-        return Math.Floor(num3);
+        double earnedBefore = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige - 1)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
+        double earnedNow = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
+        double earnedByLast = earnedNow - earnedBefore;
+        return Math.Floor(earnedByLast);
     }
 
     public double GetLastPVPRaidPrestigeEarnAmount()
     {
         RaidManager raidManager = ManagerCollection.Get<RaidManager>();
-        double num = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige - 1));
-        double num2 = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
-        double num3 = num2 - num;
-        return Math.Floor(num3);
+        double earnedBefore = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige - 1));
+        double earnedNow = Math.Floor(this.PrestigeEarnedByRaids(raidManager.AuditRaidsWonThisPrestige)) + Math.Floor(this.PrestigeEarnedByPVPRaids(raidManager.PVPRaidsWonThisPrestige));
+        double earnedByLast = earnedNow - earnedBefore;
+        return Math.Floor(earnedByLast);
     }
 }

@@ -37,33 +37,33 @@ public static class SpellFormatter
             FillSpellEffect2Parameters(caster, effect2, parameters, durationOverride, precision);
         }
 
-        var cdDouble = spellDefinition.CooldownSeconds;
+        var cooldownSeconds = spellDefinition.CooldownSeconds;
 
-        var timeInMinutes = (cdDouble / 60d);
+        var timeInMinutes = (cooldownSeconds / 60d);
         bool isWholeMinuteCooldown = ((timeInMinutes % 1) == 0);
 
         precision = isWholeMinuteCooldown ? 0 : precision;
-        parameters[(int)SpellValue.SpellCooldown] = cdDouble.TimeToString(precision);
+        parameters[(int)SpellValue.SpellCooldown] = cooldownSeconds.TimeToString(precision);
 
         return string.Format(format, parameters);
     }
 
     public static void FillSpellEffect1Parameters(ISpellCaster caster, SpellEffectDefinition spellEffect, object[] parameters, double durationOverride, int precision)
     {
-        double resultFloat = GetSpellEffectValue(caster, spellEffect);
+        double effectValue = GetSpellEffectValue(caster, spellEffect);
 
         string resultString = string.Empty;
         string resultStringNoPercent = string.Empty;
         if (spellEffect.StunDurationSeconds > 0)
         {
-            resultString = resultFloat.TimeToString(precision);
-            resultStringNoPercent = (resultFloat * 100.0d).TimeToString(precision);
+            resultString = effectValue.TimeToString(precision);
+            resultStringNoPercent = (effectValue * 100.0d).TimeToString(precision);
         }
         else
         {
-            resultFloat = Math.Abs(resultFloat);
-            resultString = resultFloat.CurrencyToString(2, true, true);
-            resultStringNoPercent = (resultFloat * 100.0d).CurrencyToString(0, true, true);
+            effectValue = Math.Abs(effectValue);
+            resultString = effectValue.CurrencyToString(2, true, true);
+            resultStringNoPercent = (effectValue * 100.0d).CurrencyToString(0, true, true);
         }
         parameters[(int)SpellValue.Effect1Value] = resultString;
         parameters[(int)SpellValue.Effect1ValueFormatted] = resultStringNoPercent;
@@ -74,20 +74,20 @@ public static class SpellFormatter
 
     public static void FillSpellEffect2Parameters(ISpellCaster caster, SpellEffectDefinition spellEffect, object[] parameters, double durationOverride, int precision)
     {
-        double resultFloat = GetSpellEffectValue(caster, spellEffect);
+        double effectValue = GetSpellEffectValue(caster, spellEffect);
         string resultString = string.Empty;
         string resultStringNoPercent = string.Empty;
 
         if (spellEffect.StunDurationSeconds > 0)
         {
-            resultString = resultFloat.TimeToString(precision);
-            resultStringNoPercent = (resultFloat * 100.0d).TimeToString(precision);
+            resultString = effectValue.TimeToString(precision);
+            resultStringNoPercent = (effectValue * 100.0d).TimeToString(precision);
         }
         else
         {
-            resultFloat = Math.Abs(resultFloat);
-            resultString = resultFloat.CurrencyToString(2, true, true);
-            resultStringNoPercent = (resultFloat * 100.0d).CurrencyToString(0, true, true);
+            effectValue = Math.Abs(effectValue);
+            resultString = effectValue.CurrencyToString(2, true, true);
+            resultStringNoPercent = (effectValue * 100.0d).CurrencyToString(0, true, true);
         }
         parameters[(int)SpellValue.Effect2Value] = resultString;
         parameters[(int)SpellValue.Effect2ValueFormatted] = resultStringNoPercent;

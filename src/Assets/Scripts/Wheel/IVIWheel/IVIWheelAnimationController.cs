@@ -140,8 +140,7 @@ public class IVIWheelAnimationController : MonoBehaviour
 				}
 				else
 				{
-					float currentAcceleration = Mathf.Lerp(0, m_maxSpeed, elapsed / m_accelerationTime);
-					currentSpeed = currentAcceleration;
+					currentSpeed = Mathf.Lerp(0, m_maxSpeed, elapsed / m_accelerationTime);
 				}
 			}
 

@@ -34,7 +34,7 @@ public class AnalyticsEventsCounter : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		StartCoroutine(DoFPSCoroutine());
+		StartCoroutine(UpdateCountCoroutine());
 	}
 
 	/// <summary>
@@ -49,7 +49,7 @@ public class AnalyticsEventsCounter : MonoBehaviour
 	/// Update the display
 	/// </summary>
 	/// <returns>Iterator</returns>
-	private IEnumerator DoFPSCoroutine()
+	private IEnumerator UpdateCountCoroutine()
 	{
 		while (true)
 		{

@@ -61,7 +61,7 @@ public static class GoldProductionSpeedEffect {
 		MultiplierTypes type = effect.Caster is PresentSpells.PresentSpellCaster ? MultiplierTypes.Present : MultiplierTypes.UpdatableActionableSpell;
 		CurrencyGeneratorMultiplier active = null;
 		if (effect.DurationSeconds >= 2147483637d) {
-			active = collection.AddTimed(type, effect.Definition.MultiplierAppState, (double)multiplier, System.DateTime.MinValue, System.DateTime.MaxValue);
+			active = collection.AddTimed(type, effect.Definition.MultiplierAppState, multiplier, System.DateTime.MinValue, System.DateTime.MaxValue);
 		}
 		else {
 			System.DateTime time = DKCTime.UtcNow - System.TimeSpan.FromSeconds(effect.ElapsedTime);
