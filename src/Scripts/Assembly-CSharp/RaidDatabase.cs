@@ -48,8 +48,7 @@ public class RaidDatabase : SerializableDatabase<RaidDefinition>
 		RaidDefinition raidDefinition = null;
 		if (this.m_raidsByEnvironment.ContainsKey(envId) && raidIndex < this.m_raidsByEnvironment[envId].Count)
 		{
-			int index = raidIndex;
-			raidDefinition = this.m_raidsByEnvironment[envId][index];
+			raidDefinition = this.m_raidsByEnvironment[envId][raidIndex];
 		}
 		else if (this.m_loopingRaidsByEnvironment != null && this.m_loopingRaidsByEnvironment.ContainsKey(envId) && this.m_loopingRaidsByEnvironment[envId].Count > 0)
 		{

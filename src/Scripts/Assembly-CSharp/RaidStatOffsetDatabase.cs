@@ -20,7 +20,7 @@ public class RaidStatOffsetDatabase : SerializableDatabase<RaidStatOffsetDefinit
 	{
 		for (int i = 0; i < this.m_definitions.Count; i++)
 		{
-			if (powerLevel <= (float)this.m_definitions[i].LifeTimePrestigeGained)
+			if (powerLevel <= (float)this.m_definitions[i].DungeonPowerLevelThreshold)
 			{
 				return this.m_definitions[i];
 			}

@@ -16,7 +16,7 @@ public class RaidStatOffsetDefinition : DatabaseDefinition
 		}
 	}
 
-	public int LifeTimePrestigeGained
+	public int DungeonPowerLevelThreshold
 	{
 		get
 		{

@@ -56,24 +56,24 @@ public class CollectableDuplicateDisplay : MonoBehaviour
         Defender defender = collectable as Defender;
         if (defender != null)
         {
-            owned = (int)defender.Duplicates;
-            required = (int)defender.DuplicatesRequiredForNextLevel();
+            owned = defender.Duplicates;
+            required = defender.DuplicatesRequiredForNextLevel();
             return;
         }
 
         SpellCard spellCard = collectable as SpellCard;
         if (spellCard != null)
         {
-            owned = (int)spellCard.Duplicates;
-            required = (int)spellCard.DuplicatesRequiredForNextLevel();
+            owned = spellCard.Duplicates;
+            required = spellCard.DuplicatesRequiredForNextLevel();
             return;
         }
 
         Trap trap = collectable as Trap;
         if (trap != null)
         {
-            owned = (int)trap.Duplicates;
-            required = (int)trap.DuplicatesRequiredForNextLevel();
+            owned = trap.Duplicates;
+            required = trap.DuplicatesRequiredForNextLevel();
         }
     }
 }

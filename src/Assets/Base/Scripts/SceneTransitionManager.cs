@@ -916,7 +916,7 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 		if (newScene.isLoaded)
 		{
 			GameObject[] roots = newScene.GetRootGameObjects();
-			Popup moreThanOnePopup = null;
+			Popup fallbackPopup = null;
 
 			for (int i = 0; i < roots.Length; i++)
 			{
@@ -933,14 +933,14 @@ public sealed class SceneTransitionManager : SingletonInstance<SceneTransitionMa
 					{
 						return popup;
 					}
-					else if (moreThanOnePopup == null)
+					else if (fallbackPopup == null)
 					{
-						moreThanOnePopup = popup;
+						fallbackPopup = popup;
 					}
 				}
 			}
 
-			return moreThanOnePopup;
+			return fallbackPopup;
 		}
 		else
 		{

@@ -98,7 +98,7 @@ public class MissionTracker : MonoBehaviour
         UpgradeMissionsOfType(1, (uint)MissionDefinition.Type.UnlockArtifact);
     }
 
-    public void OnRoomCountChanged(CurrencyGenerator generator, double changeChangeAmount)
+    public void OnRoomCountChanged(CurrencyGenerator generator, double count)
     {
         UpgradeMissionsOfType(1, (uint)MissionDefinition.Type.UnlockRoom);
     }

@@ -46,8 +46,8 @@ public class PresentManager : MonoBehaviour, IInitialised, IUpdatable, IDataLoad
     private void Awake()
     {
         m_spells = new PresentSpells();
-        m_spells.OnSpellStarted += m_SpellStarted;
-        m_spells.OnSpellEnded += m_SpellEnded;
+        m_spells.OnSpellStarted += HandleSpellStarted;
+        m_spells.OnSpellEnded += HandleSpellEnded;
     }
 
     private IEnumerator Start()
@@ -387,12 +387,12 @@ public class PresentManager : MonoBehaviour, IInitialised, IUpdatable, IDataLoad
 
     #region Spell 
 
-    private void m_SpellStarted()
+    private void HandleSpellStarted()
     {
         OnIVISpellStart();
     }
 
-    private void m_SpellEnded()
+    private void HandleSpellEnded()
     {
         OnIVISpellEnded();
         SingletonInstance<Profile>.Instance.QueueSave(this);

@@ -273,8 +273,7 @@ public class InboxManagerHelpers {
         data.Add(InboxManager.Fields.Title, "Fake LimitedTimeOffer Message");
         data.Add(InboxManager.Fields.EventID, eventID);
         data.Add(InboxManager.Fields.ProductID, productID);
-        string signature = Guid.NewGuid().ToString();
-        var msg = new ClientOnlyInboxMessage(signature, InboxMessageType.LimitedTimeOffer, 0, data);
+        var msg = new ClientOnlyInboxMessage(Guid.NewGuid().ToString(), InboxMessageType.LimitedTimeOffer, 0, data);
         msg.RecipientType = MessageRecipientType.ClientOnly;
         msg.SetExpiryDate(endTime);
         msg.GUID = Guid.NewGuid().ToString();
@@ -301,13 +300,13 @@ public class InboxManagerHelpers {
     }
 
     public static bool SetPlayerLevel(IInboxMessage message) {
-        string xpAmountString = message.Get(InboxManager.Fields.CommandParameter, string.Empty);
-        if (xpAmountString.Length < 1) {
+        string levelString = message.Get(InboxManager.Fields.CommandParameter, string.Empty);
+        if (levelString.Length < 1) {
             return false;
         }
         double doubleLevel = 0;
-        if (!double.TryParse(xpAmountString, out doubleLevel)) {
-            DKCLog.Error("Can not parse " + xpAmountString + " to double");
+        if (!double.TryParse(levelString, out doubleLevel)) {
+            DKCLog.Error("Can not parse " + levelString + " to double");
             return false;
         }
         PlayerLevel playerLevel = ManagerCollection.Get<PlayerLevel>();
@@ -318,13 +317,13 @@ public class InboxManagerHelpers {
     }
 
     public static bool SetSoftCurrency(IInboxMessage message) {
-        string xpAmountString = message.Get(InboxManager.Fields.CommandParameter, string.Empty);
-        if (xpAmountString.Length < 1) {
+        string amountString = message.Get(InboxManager.Fields.CommandParameter, string.Empty);
+        if (amountString.Length < 1) {
             return false;
         }
         double doubleAmount = 0;
-        if (!double.TryParse(xpAmountString, out doubleAmount)) {
-            DKCLog.Error("Can not parse " + xpAmountString + " to double");
+        if (!double.TryParse(amountString, out doubleAmount)) {
+            DKCLog.Error("Can not parse " + amountString + " to double");
             return false;
         }
         Wallet wallet = SingletonInstance<Profile>.Instance.GetWallet(Currency.SoftCurrency);
@@ -540,11 +539,11 @@ public class InboxManagerHelpers {
         ManagerCollection.Get<ChestRewardManager>().ObtainInboxMultipleRewards(monthlyCardChest, monthlyCardRewards, fakeChest);
     }
 
-    static char[] m_skipRegex = new char[] { ' ', '\n', '\t', '|', ',' };
+    static char[] s_separators = new char[] { ' ', '\n', '\t', '|', ',' };
     static List<Chest> GetChests(string chestID) {
         List<Chest> chests = new List<Chest>();
         if (chestID.Length > 1) {
-            string[] chestIDs = chestID.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
+            string[] chestIDs = chestID.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < chestIDs.Length; i++) {
                 Chest chest = ManagerCollection.Get<ChestManager>().MakeChest(chestIDs[i]);
                 if (chest == null) {
@@ -560,7 +559,7 @@ public class InboxManagerHelpers {
     static List<string> GetRewardIds(string rewardID) {
         List<string> rewardIds = new List<string>();
         if (rewardID.Length > 1) {
-            string[] rewardStrings = rewardID.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
+            string[] rewardStrings = rewardID.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < rewardStrings.Length; i++) {
                 rewardIds.Add(rewardStrings[i]);
             }
@@ -578,10 +577,10 @@ public class InboxManagerHelpers {
         string defenderDuplicates = message.Get(InboxManager.Fields.DefenderDuplicates, "0").Trim();
         string defenderType = message.Get(InboxManager.Fields.DefenderType, InboxManager.Fields.DefenderTypeDefender).Trim();
 
-        string[] defenderIdsSplit = defenderId.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
-        string[] defenderLevelsSplit = defenderLevel.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
-        string[] defenderDuplicatesSplit = defenderDuplicates.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
-        string[] defenderTypeSplit = defenderType.Split(m_skipRegex, StringSplitOptions.RemoveEmptyEntries);
+        string[] defenderIdsSplit = defenderId.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
+        string[] defenderLevelsSplit = defenderLevel.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
+        string[] defenderDuplicatesSplit = defenderDuplicates.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
+        string[] defenderTypeSplit = defenderType.Split(s_separators, StringSplitOptions.RemoveEmptyEntries);
 
         if (defenderIdsSplit.Length == 0) {
             return true; //no defenders, but that is ok message should still be claimable

@@ -26,9 +26,6 @@ public class OfferVisualCollection : SerializableDatabase<OfferVisualDefinition>
 
 	protected override int SortBy(OfferVisualDefinition objectA, OfferVisualDefinition objectB)
 	{
-		var def1 = (OfferVisualDefinition) objectA;
-		var def2 = (OfferVisualDefinition) objectB;
-
-		return def1.ID.CompareTo(def2.ID);
+		return objectA.ID.CompareTo(objectB.ID);
 	}
 }

@@ -150,7 +150,7 @@ public class DKCCloudSaveHelper : SingletonInstance<DKCCloudSaveHelper>
         Profile profile = SingletonInstance<Profile>.Instance;
         LifetimeStats lifetimeStats = SingletonInstance<LifetimeStats>.Instance;
 
-        double totalSeconds = lifetimeStats != null ? (double)lifetimeStats.TotalSeconds : 0.0;
+        double totalSeconds = lifetimeStats != null ? lifetimeStats.TotalSeconds : 0.0;
         double premiumCurrency = profile != null ? profile.GetWallet(Currency.PremiumCurrency).Value : 0.0;
         double softCurrency = profile != null ? profile.GetWallet(Currency.SoftCurrency).Value : 0.0;
 
