@@ -171,7 +171,7 @@ public class RoomUIPurchasedState : RoomUIState
 			return false;
 		}
 
-		Raid raid = ManagerCollection.Get<RaidManager>().GetRaidInEnvironment( EnvironmentManager.CurrentEnvironmentIndex ) as Raid;
+		Raid raid = ManagerCollection.Get<RaidManager>().GetRaidInEnvironment( EnvironmentManager.CurrentEnvironmentIndex );
 		
 		if( RaidManager.IsActive( raid ) && raid.RoomIndexReached >= m_generator.Index )
 		{

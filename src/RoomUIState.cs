@@ -49,8 +49,7 @@ public abstract class RoomUIState : MonoBehaviour
 			if (m_confetti == null )
 			{
 				if (m_confettiPrefab != null) {
-					var parent = this.transform;
-					var confetti = GameObject.Instantiate<GameObject>(m_confettiPrefab, parent);
+					var confetti = GameObject.Instantiate<GameObject>(m_confettiPrefab, this.transform);
 
 					m_confetti = confetti.GetComponent<ParticleSystem>();
 

@@ -237,11 +237,11 @@ public class MonthlyCardPopulator : MonoBehaviour
     {
 
         InboxManager inbox = ManagerCollection.Get<InboxManager>();
-        List<IInboxMessage> messagetype = inbox.GetMessages(InboxMessageType.CustomerSupport);
+        List<IInboxMessage> messages = inbox.GetMessages(InboxMessageType.CustomerSupport);
 
-        for (int i = 0; i < messagetype.Count; i++)
+        for (int i = 0; i < messages.Count; i++)
         {
-            if (messagetype[i].IsBoolToggled(InboxManager.Fields.MonthlyCardReward))
+            if (messages[i].IsBoolToggled(InboxManager.Fields.MonthlyCardReward))
             {
                 return true;
             }

@@ -81,12 +81,12 @@ public class ArtifactManager : MonoBehaviour, IUpdatable, IProfileDelegate, IDat
 
     public uint TotalArtifactsLevel()
     {
-        uint num = 0u;
+        uint totalLevel = 0u;
         for (int i = 0; i < m_ownedArtifacts.Count; i++)
         {
-            num += (uint)m_ownedArtifacts[i].Level;
+            totalLevel += (uint)m_ownedArtifacts[i].Level;
         }
-        return num;
+        return totalLevel;
     }
 
     public Artifact GetArtifactByID(string id)
@@ -113,12 +113,12 @@ public class ArtifactManager : MonoBehaviour, IUpdatable, IProfileDelegate, IDat
 
     private float CalculateRelicPowerLevel(List<Artifact> relics)
     {
-        float num = 0f;
+        float powerLevel = 0f;
         for (int i = 0; i < relics.Count; i++)
         {
-            num += relics[i].DeterminePowerLevel();
+            powerLevel += relics[i].DeterminePowerLevel();
         }
-        return num;
+        return powerLevel;
     }
 
     public void UpdateTime(double deltaTime)
@@ -168,8 +168,7 @@ public class ArtifactManager : MonoBehaviour, IUpdatable, IProfileDelegate, IDat
         for (int i = 0; i < userState.rel.Count; i++)
         {
             AppServer.Relic relic = userState.rel[i];
-            string s = relic.id;
-            ArtifactDefinition definitionByStringId = m_artifactsDatabase.GetDefinitionByStringId(s, true);
+            ArtifactDefinition definitionByStringId = m_artifactsDatabase.GetDefinitionByStringId(relic.id, true);
             if (definitionByStringId == null)
             {
                 return false;
@@ -267,8 +266,8 @@ public class ArtifactManager : MonoBehaviour, IUpdatable, IProfileDelegate, IDat
 
     public bool LevelArtifact(Artifact artifact)
     {
-        bool flag = artifact.LevelUp();
-        if (!flag)
+        bool levelledUp = artifact.LevelUp();
+        if (!levelledUp)
         {
             return false;
         }
@@ -345,11 +344,11 @@ public class ArtifactManager : MonoBehaviour, IUpdatable, IProfileDelegate, IDat
 
     internal void DEBUG_ResetAll()
     {
-        for (int num = m_ownedArtifacts.Count - 1; num >= 0; num--)
+        for (int i = m_ownedArtifacts.Count - 1; i >= 0; i--)
         {
-            Artifact artifact = m_ownedArtifacts[num];
+            Artifact artifact = m_ownedArtifacts[i];
             artifact.ResetArtifact();
-            m_ownedArtifacts.RemoveAt(num);
+            m_ownedArtifacts.RemoveAt(i);
             m_notOwnedArtifacts.Add(artifact);
         }
     }

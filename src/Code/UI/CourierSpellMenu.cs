@@ -65,16 +65,16 @@ public class CourierSpellMenu : MonoBehaviour
         Refresh();
     }
 
-    public void Populate(SpellDefinition[] m_spellChoices, RewardContent[] m_rewardChoices)
+    public void Populate(SpellDefinition[] spellChoices, RewardContent[] rewardChoices)
     {
-        m_leftButtonText.SetText(GetDescription(0, m_spellChoices, m_rewardChoices));
-        m_rightButtonText.SetText(GetDescription(1, m_spellChoices, m_rewardChoices));
+        m_leftButtonText.SetText(GetDescription(0, spellChoices, rewardChoices));
+        m_rightButtonText.SetText(GetDescription(1, spellChoices, rewardChoices));
 
         // Loop through the spell visualisation table.
         for (int i = 0; i < m_spellVisuals.Count; ++i)
         {
             // If the visual is equal to the spell, set the sprite.
-            if(m_spellChoices[0] != null && m_spellVisuals[i].SpellID == m_spellChoices[0].ID)
+            if(spellChoices[0] != null && m_spellVisuals[i].SpellID == spellChoices[0].ID)
             {
                 Sprite choiceOneSprite = m_spellVisuals[i].SpriteIcon;
                 for (int j = 0; j < m_leftButtonIcons.Length; j++)
@@ -83,7 +83,7 @@ public class CourierSpellMenu : MonoBehaviour
                 }
             }
 
-            if (m_spellChoices[1] != null && m_spellVisuals[i].SpellID == m_spellChoices[1].ID)
+            if (spellChoices[1] != null && m_spellVisuals[i].SpellID == spellChoices[1].ID)
             {
                 Sprite choiceTwoSprite = m_spellVisuals[i].SpriteIcon;
                 for (int j = 0; j < m_rightButtonIcons.Length; j++)
@@ -123,16 +123,16 @@ public class CourierSpellMenu : MonoBehaviour
     }
 
     // A description is an image and a number.
-    private string GetDescription(int index, SpellDefinition[] m_spellChoices, RewardContent[] m_rewardChoices)
+    private string GetDescription(int index, SpellDefinition[] spellChoices, RewardContent[] rewardChoices)
     {
         // If the spell is valid, get the name from it.
-        if (m_spellChoices[index] != null)
+        if (spellChoices[index] != null)
         {
-            return LocalisationStrings.GetFullCourierSpellDescription(m_presentManager.SpellController.Caster, m_spellChoices[index]);
+            return LocalisationStrings.GetFullCourierSpellDescription(m_presentManager.SpellController.Caster, spellChoices[index]);
         }
 
         // Otherwise, get the reward and make an icon description.
-        RewardContent content = m_rewardChoices[index];
+        RewardContent content = rewardChoices[index];
         if (content.SoftCurrency > 0)
         {
             return "<img=premium/>" + content.SoftCurrency;

@@ -76,8 +76,7 @@ public class AutoTapCaster : NonCharacterCaster
     private int DetermineDamage()
     {
         TapDamageManager tapDamageManager = ManagerCollection.Get<TapDamageManager>();
-        int damage = tapDamageManager.CalculateTapDamage(m_environmentIndex, m_roomIndex);
-        return damage;
+        return tapDamageManager.CalculateTapDamage(m_environmentIndex, m_roomIndex);
     }
 
     public override bool IsAlive()

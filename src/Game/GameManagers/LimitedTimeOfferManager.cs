@@ -500,9 +500,7 @@ public class LimitedTimeOfferManager : MonoBehaviour, IProfileDelegate, IInitial
         if (!this.EventIDToInboxMessages.TryGetValue(eventID, out message))
             return -1;
 
-        int index = m_ltoFactory.GetLeaderboardIndex(m_ltoDatabase.GetDefinitionByStringId(eventID, true), message);
-
-        return index;
+        return m_ltoFactory.GetLeaderboardIndex(m_ltoDatabase.GetDefinitionByStringId(eventID, true), message);
     }
 
     public void DEBUG_ShowOffer(string eventID, int lastPurchaseBundleIndex, int daysPast, LimitedTimeOfferPopup.Origin origin)

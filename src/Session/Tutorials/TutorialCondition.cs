@@ -10,9 +10,7 @@ public static class TutorialConditionFactory
 {
 	public static TutorialCondition CreateCondition(TutorialConditionData data)
 	{
-        TutorialCondition condition = CreateCondition(data.ConditionType, data.Parameters);
-
-		return condition;
+		return CreateCondition(data.ConditionType, data.Parameters);
 	}
 
     public static TutorialCondition CreateCondition(TutorialConditionTypes type, string[] paramSplit)

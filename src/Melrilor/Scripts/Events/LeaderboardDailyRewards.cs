@@ -71,8 +71,7 @@ public class LeaderboardDailyReward : IComparable<LeaderboardDailyReward>
         result.m_isFinalReward = true;
         result.m_tier = tier;
 
-        var r = JSON.Deserialise(rewardJson);
-        var reward = r as Dictionary<string,object>;
+        var reward = JSON.Deserialise(rewardJson) as Dictionary<string,object>;
 
         reward.TryGetTypedValue("ChestReward", string.Empty, out result.m_chestID);
 

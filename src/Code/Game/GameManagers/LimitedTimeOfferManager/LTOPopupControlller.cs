@@ -188,13 +188,13 @@ public class LTOPopupControlller : MonoBehaviour, IProfileDelegate
         m_beingDisplayed.Clear();
     }
 
-    public void QueueToDisplayOfferPopups(List<LimitedTimeOffer> m_availableOffers, LimitedTimeOfferPopup.Origin origin, bool forceShow = false)
+    public void QueueToDisplayOfferPopups(List<LimitedTimeOffer> offers, LimitedTimeOfferPopup.Origin origin, bool forceShow = false)
     {
         DKCLog.Debug("**LTO** ShowOfferPopups called");
 
-        for (int i = 0; i < m_availableOffers.Count; i++)
+        for (int i = 0; i < offers.Count; i++)
         {
-            QueueToDisplayOfferPopup(m_availableOffers[i], origin, forceShow);
+            QueueToDisplayOfferPopup(offers[i], origin, forceShow);
         }
     }
 

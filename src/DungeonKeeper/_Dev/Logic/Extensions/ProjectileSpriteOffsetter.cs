@@ -28,10 +28,10 @@ public class ProjectileSpriteOffsetter : SpriteOffsetter
 
 	protected override void UpdateSortOrder()
 	{
-		int num = (int)m_parentTransform.position.z * -10;
+		int offset = (int)m_parentTransform.position.z * -OFFSET_MULTIPLIER;
 		for (int i = 0; i < m_renderers.Count; i++)
 		{
-			m_renderers[i].sortingOrder = m_startinSortingOrder[i] + num;
+			m_renderers[i].sortingOrder = m_startinSortingOrder[i] + offset;
 		}
 	}
 }

@@ -77,8 +77,8 @@ public class Audit : Raid
     public override bool IsDefeated()
     {
         // If they are all dead.
-        bool anyAliveRaider = (m_raidingParty.AliveRaiders.Count == 0);
-        return anyAliveRaider;
+        bool isDefeated = m_raidingParty.AliveRaiders.Count == 0;
+        return isDefeated;
     }
 
     public override bool IsVictorious()

@@ -137,8 +137,8 @@ public class PresentFactory : MonoBehaviour, IInitialised
 						if (ManagerCollection.Get<RaidManager> ().EnvironmentIsBeingRaided (i))
 								continue;
 
-						BasePresent branch = SpawnPresent (PresentDefinition.Type.Ivi, i, true, lifeSpan);
-						listToFill.Add (branch);
+						BasePresent present = SpawnPresent (PresentDefinition.Type.Ivi, i, true, lifeSpan);
+						listToFill.Add (present);
 				}
 
 				ResetIVISpawnTime();

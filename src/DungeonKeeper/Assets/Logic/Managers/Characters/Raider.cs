@@ -112,7 +112,7 @@ public sealed class Raider : Character
 	public void Update(double deltaTime)
 	{
 		m_cooldownTimeElapsed += deltaTime;
-		bool flag = DetermineIfStunned();
+		bool isStunned = DetermineIfStunned();
 		if (IsAlive())
 		{
 			if (m_currentState == State.Dead)
@@ -131,7 +131,7 @@ public sealed class Raider : Character
 				m_activeSpell.OnTimer();
 				m_passiveSpell.OnTimer();
 			}
-			if (flag)
+			if (isStunned)
 			{
 				SetState(State.Stunned);
 			}
@@ -167,7 +167,7 @@ public sealed class Raider : Character
 			}
 			break;
 		case State.Stunned:
-			if (!flag)
+			if (!isStunned)
 			{
 				SetState(m_previousState);
 				break;
@@ -238,11 +238,11 @@ public sealed class Raider : Character
 				FireProjectile(defenderInCurrentRoom);
 				return;
 			}
-			float num = GenerateRandomUnmodifiedAttackDamage();
-			float num2 = ModifyAttackDamage(num);
-			int damage = Mathf.FloorToInt(num2);
+			float baseDamage = GenerateRandomUnmodifiedAttackDamage();
+			float modifiedDamage = ModifyAttackDamage(baseDamage);
+			int damage = Mathf.FloorToInt(modifiedDamage);
 			DamageInfo info = new DamageInfo(damage, DamageType.Raider);
-			bool flag = defenderInCurrentRoom.Damage(info);
+			bool killed = defenderInCurrentRoom.Damage(info);
 			if (DealDamageTarget != null)
 			{
 				DealDamageTarget();
@@ -251,7 +251,7 @@ public sealed class Raider : Character
 			defenderInCurrentRoom.PassiveSpell.WhenAttacked(this);
 			m_activeSpell.OnAttack(defenderInCurrentRoom);
 			m_passiveSpell.OnAttack(defenderInCurrentRoom);
-			if (flag)
+			if (killed)
 			{
 				m_activeSpell.OnKilledEnemy();
 				m_passiveSpell.OnKilledEnemy();
@@ -261,16 +261,16 @@ public sealed class Raider : Character
 
 	public override void Knockback(float pushInRoomUnits)
 	{
-		float num = 1f - m_definition.PushbackResistancePercentage;
-		float num2 = Mathf.Max(0f, num * pushInRoomUnits);
-		KnockBackTo(m_roomPosition - num2);
+		float pushFactor = 1f - m_definition.PushbackResistancePercentage;
+		float pushDistance = Mathf.Max(0f, pushFactor * pushInRoomUnits);
+		KnockBackTo(m_roomPosition - pushDistance);
 	}
 
 	public void KnockBackTo(float roomPosition)
 	{
 		m_knockbackTargetPosition = Mathf.Clamp01(roomPosition);
-		float num = Mathf.Abs(m_roomPosition - roomPosition);
-		m_knockbackMoveTime = num / KNOCKBACK_SPEED;
+		float distance = Mathf.Abs(m_roomPosition - roomPosition);
+		m_knockbackMoveTime = distance / KNOCKBACK_SPEED;
 		if (m_knockbackTargetPosition != m_roomPosition)
 		{
 			SetState(State.KnockBack);
@@ -306,8 +306,7 @@ public sealed class Raider : Character
 
 	public bool CanAttackFromCurrentSlot()
 	{
-		bool result = SlotIndex != -1 && SlotRangeBand <= GetCurrentAttackRangeBand();
-		return result;
+		return SlotIndex != -1 && SlotRangeBand <= GetCurrentAttackRangeBand();
 	}
 
 	public void LeaveAttackSlot()
@@ -338,8 +337,8 @@ public sealed class Raider : Character
 
 	private void MoveForward(double deltatime)
 	{
-		float f = DetermineModifiedMovementSpeedInRoomUnits();
-		m_roomPosition += Mathf.Max(0f, (float)((double)f * deltatime));
+		float speed = DetermineModifiedMovementSpeedInRoomUnits();
+		m_roomPosition += Mathf.Max(0f, (float)((double)speed * deltatime));
 	}
 
 	private void UpdateEnteringEnvironment()
@@ -375,9 +374,9 @@ public sealed class Raider : Character
 			return;
 		}
 		EnterAttackSlot();
-		float num = DetermineAttackPosition();
-		m_targetPosition = num;
-		if (m_roomPosition < num)
+		float attackPosition = DetermineAttackPosition();
+		m_targetPosition = attackPosition;
+		if (m_roomPosition < attackPosition)
 		{
 			Refresh();
 		}
@@ -407,14 +406,14 @@ public sealed class Raider : Character
 				return;
 			}
 			EnterAttackSlot();
-			float num = DetermineAttackPosition();
-			m_targetPosition = num;
-			if (m_roomPosition < num)
+			float attackPosition = DetermineAttackPosition();
+			m_targetPosition = attackPosition;
+			if (m_roomPosition < attackPosition)
 			{
 				SetState(State.MovingThroughRoom);
 				return;
 			}
-			m_roomPosition = num;
+			m_roomPosition = attackPosition;
 			Refresh();
 			if (CanAttackFromCurrentSlot() && m_cooldownTimeElapsed > DetermineAttackCooldownTime())
 			{
@@ -454,10 +453,10 @@ public sealed class Raider : Character
 	{
 		if (m_currentState == State.Victory)
 		{
-			float num = 10f;
+			float maxSpeed = 10f;
 			if (m_roomPosition < m_targetPosition)
 			{
-				m_roomPosition = Mathf.SmoothDamp(m_roomPosition, m_targetPosition, ref m_currentKnockbackVelocity, 1f, num, (float)deltatime);
+				m_roomPosition = Mathf.SmoothDamp(m_roomPosition, m_targetPosition, ref m_currentKnockbackVelocity, 1f, maxSpeed, (float)deltatime);
 				Refresh();
 			}
 		}
@@ -487,8 +486,7 @@ public sealed class Raider : Character
 
 	private Defender GetDefenderInCurrentRoom()
 	{
-		Defender defender = ManagerCollection.Get<CharacterManager>().GetDefender(m_environment.Index, m_roomIndex);
-		return defender;
+		return ManagerCollection.Get<CharacterManager>().GetDefender(m_environment.Index, m_roomIndex);
 	}
 
 	private void CompleteAttack()

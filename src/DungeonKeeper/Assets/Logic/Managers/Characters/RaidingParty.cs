@@ -43,10 +43,10 @@ public sealed class RaidingParty
 		for (int i = 0; i < raiderDefinitions.Count; i++)
 		{
 			CharacterDefinition definitionByStringId = ManagerCollection.Get<CharacterManager>().CharacterDatabase.GetDefinitionByStringId(raiderDefinitions[i].Id, true);
-			int num = Mathf.Min(raiderDefinitions[i].Level + levelOffset, definitionByStringId.MaxLevel);
-			if (num > 0)
+			int level = Mathf.Min(raiderDefinitions[i].Level + levelOffset, definitionByStringId.MaxLevel);
+			if (level > 0)
 			{
-				Raider raider = new Raider(ManagerCollection.Get<CharacterManager>(), definitionByStringId, num, i, environment);
+				Raider raider = new Raider(ManagerCollection.Get<CharacterManager>(), definitionByStringId, level, i, environment);
 				m_aliveRaiders.Add(raider);
 				float delaySeconds = raiderDefinitions[i].DelaySeconds;
 				if (m_spawner.Count == 0)
@@ -99,22 +99,22 @@ public sealed class RaidingParty
 	public Raider Spawn(Character character)
 	{
 		Raider result = null;
-		int num = -1;
+		int spawnerIndex = -1;
 		if (character != null)
 		{
 			for (int i = 0; i < m_spawner.Count; i++)
 			{
 				if (m_spawner[i].Raider.Definition == character.Definition)
 				{
-					num = i;
+					spawnerIndex = i;
 					break;
 				}
 			}
 		}
-		if (num != -1)
+		if (spawnerIndex != -1)
 		{
-			SpawnDelay spawnDelay = m_spawner[num];
-			m_spawner.RemoveAt(num);
+			SpawnDelay spawnDelay = m_spawner[spawnerIndex];
+			m_spawner.RemoveAt(spawnerIndex);
 			result = spawnDelay.Raider;
 			result.Spawn();
 			RefreshAutoSpawnTimer();
@@ -132,8 +132,8 @@ public sealed class RaidingParty
 		}
 		for (int j = 0; j < DeadRaiders.Count; j++)
 		{
-			Raider raider2 = DeadRaiders[j];
-			raider2.StopAllEffects();
+			Raider raider = DeadRaiders[j];
+			raider.StopAllEffects();
 		}
 		m_projectiles.Clear();
 		m_aliveRaiders.Clear();
@@ -166,13 +166,13 @@ public sealed class RaidingParty
 		{
 			return;
 		}
-		for (int num = m_aliveRaiders.Count - 1; num >= 0; num--)
+		for (int i = m_aliveRaiders.Count - 1; i >= 0; i--)
 		{
-			if (m_aliveRaiders[num].Health <= 0f)
+			if (m_aliveRaiders[i].Health <= 0f)
 			{
-				m_aliveRaiders[num].LeaveAttackSlot();
-				m_deadRaiders.Add(m_aliveRaiders[num]);
-				m_aliveRaiders.RemoveAt(num);
+				m_aliveRaiders[i].LeaveAttackSlot();
+				m_deadRaiders.Add(m_aliveRaiders[i]);
+				m_aliveRaiders.RemoveAt(i);
 			}
 		}
 	}

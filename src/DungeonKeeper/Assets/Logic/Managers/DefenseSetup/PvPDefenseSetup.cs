@@ -33,10 +33,10 @@ public abstract class PvPDefenseSetup : DefenseSetup
 
 	protected override string GetAssignedID(List<List<Assignment>> assignments, int location, int room)
 	{
-		int num = ValidateLocationIndex(location);
-		if (location == num)
+		int validatedLocation = ValidateLocationIndex(location);
+		if (location == validatedLocation)
 		{
-			return base.GetAssignedID(assignments, num, room);
+			return base.GetAssignedID(assignments, validatedLocation, room);
 		}
 		return string.Empty;
 	}

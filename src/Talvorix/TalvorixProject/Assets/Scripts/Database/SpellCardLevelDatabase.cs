@@ -6,19 +6,19 @@ public class SpellCardLevelDatabase : SerializableDatabase<SpellCardLevelDefinit
 
 	public SpellCardLevelDefinition GetDataForLevel(int level)
 	{
-		int num = Mathf.Max(0, level - 1);
-		if (num < this.m_definitions.Count)
+		int index = Mathf.Max(0, level - 1);
+		if (index < this.m_definitions.Count)
 		{
-			SpellCardLevelDefinition spellCardLevelDefinition = this.m_definitions[num];
-			if (spellCardLevelDefinition.Level == level)
+			SpellCardLevelDefinition definition = this.m_definitions[index];
+			if (definition.Level == level)
 			{
-				return spellCardLevelDefinition;
+				return definition;
 			}
 		}
 		for (int i = 0; i < this.m_definitions.Count; i++)
 		{
-			SpellCardLevelDefinition spellCardLevelDefinition2 = this.m_definitions[i];
-			if (spellCardLevelDefinition2.Level == level)
+			SpellCardLevelDefinition definition = this.m_definitions[i];
+			if (definition.Level == level)
 			{
 				return this.m_definitions[i];
 			}

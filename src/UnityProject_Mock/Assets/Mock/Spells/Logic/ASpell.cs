@@ -19,12 +19,12 @@ public abstract class ASpell : ISpell
 	{
 		get
 		{
-			double num = TotalCooldown - m_secondsElapsedSinceCast;
-			if (num <= 0.0)
+			double remaining = TotalCooldown - m_secondsElapsedSinceCast;
+			if (remaining <= 0.0)
 			{
-				num = 0.0;
+				remaining = 0.0;
 			}
-			return num;
+			return remaining;
 		}
 	}
 
@@ -140,8 +140,8 @@ public abstract class ASpell : ISpell
 
 	public bool CanSaveProfile()
 	{
-		bool num = SpellHelper.IsConstantCast(m_caster, m_definition) && TotalCooldown <= 0.0;
-		return !num;
+		bool isPassive = SpellHelper.IsConstantCast(m_caster, m_definition) && TotalCooldown <= 0.0;
+		return !isPassive;
 	}
 
 	public void SaveProfile(DictionaryValue profileData)
@@ -182,7 +182,7 @@ public abstract class ASpell : ISpell
 
 	protected void Cast(ISpellTarget target, SpellCastTrigger trigger, double initialElapsedTime)
 	{
-		bool num = IsPassive();
+		bool isPassive = IsPassive();
 		if (SpellHelper.CasterIsDead(m_caster) && trigger != SpellCastTrigger.OnDeath)
 		{
 			return;
@@ -192,21 +192,21 @@ public abstract class ASpell : ISpell
 			return;
 		}
 		int spellCasts = 0;
-		if (num)
+		if (isPassive)
 		{
 			spellCasts = 1;
 		}
 		else
 		{
 			double totalCooldown = TotalCooldown;
-			bool flag = totalCooldown <= 0.0 || m_secondsElapsedSinceCast >= totalCooldown;
-			if (flag)
+			bool isOffCooldown = totalCooldown <= 0.0 || m_secondsElapsedSinceCast >= totalCooldown;
+			if (isOffCooldown)
 			{
 				double secondsElapsedSinceCast = m_secondsElapsedSinceCast;
-				int num2 = 1;
+				int castAttempts = 1;
 				double initialSinceTime = secondsElapsedSinceCast;
-				double num3 = Math.Max(secondsElapsedSinceCast - initialSinceTime, 0.0);
-				for (int i = 0; i < num2; i++)
+				double leftoverSeconds = Math.Max(secondsElapsedSinceCast - initialSinceTime, 0.0);
+				for (int i = 0; i < castAttempts; i++)
 				{
 					float sucessChance = m_definition.SuccessChance;
 					if (UnityEngine.Random.value <= sucessChance)
@@ -214,7 +214,7 @@ public abstract class ASpell : ISpell
 						spellCasts++;
 					}
 				}
-				m_secondsElapsedSinceCast = num3;
+				m_secondsElapsedSinceCast = leftoverSeconds;
 				m_secondsElapsedSinceCast += initialElapsedTime;
 			}
 		}

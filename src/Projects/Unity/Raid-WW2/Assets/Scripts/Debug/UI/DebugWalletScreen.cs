@@ -227,9 +227,7 @@ public class DebugWalletScreen : DebugMenuTab
 
 	double GetAmountEntered()
 	{
-		double result = Math.Pow(10, GetExponentAmount()) * m_amountSlider.value;
-		
-		return result; 
+		return Math.Pow(10, GetExponentAmount()) * m_amountSlider.value;
 	}
 
 	Wallet GetWallet(int type)
@@ -410,8 +408,7 @@ public class DebugWalletScreen : DebugMenuTab
 
 	public void ChangeGPSSeconds(int seconds)
 	{
-		string stringSeconds = seconds.ToString();
-		m_gpsInput.text = stringSeconds;
+		m_gpsInput.text = seconds.ToString();
 		UpdateGPS();
 	}
 
