@@ -34,6 +34,17 @@ public class PvPTests : IDisposable
         player.Execute("wait 5");
     }
 
+    // Points the game at another app server URL, as when its server is out of reach; gives the URL it had
+    private static string ServerUrl(string url)
+    {
+        var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        AppServer.RequestManager requests = ManagerCollection.Get<OnlineServiceManager>().GetComponentInChildren<ServerManager>().RequestManager;
+        var config = (AppServer.ConnectionConfig)typeof(AppServer.RequestManager).GetField("m_connectionConfig", flags).GetValue(requests);
+        string old = config.ServerURL;
+        typeof(AppServer.ConnectionConfig).GetProperty("ServerURL").SetValue(config, url);
+        return old;
+    }
+
     // Another profile's data folder, as another process would have it (the cloud save platform is found again)
     private static void UseProfile(string dataFolder)
     {
@@ -258,7 +269,13 @@ public class PvPTests : IDisposable
 
         Run(player, "back");
         gems.Add(ManagerCollection.Get<EnergyManager>().RefillGemCost, EconomyTracking.Context.Debug);
+        // With the server out of reach the refill shows the error, and goes again on Continue once the server is back
+        string serverUrl = ServerUrl("http://127.0.0.1:1");
         Run(player, "press PVPHubRaidingTab._StartRaidClicked", "press EnergyPurchasePopup._Purchase");
+        Assert.Contains("Popup: ErrorMessage", player.Execute("show"));
+        Assert.NotEqual(0, gems.Value);
+        ServerUrl(serverUrl);
+        Run(player, "press GenericErrorPopup.ContinuePressed");
         Assert.Equal(0, gems.Value);
         Assert.True(ManagerCollection.Get<EnergyManager>().CanEarnMoreKeys());
         Assert.Equal(PVPHubPopupNew.PageType.AttackerPicker, ManagerCollection.Get<SceneTransitionManager>().GetCurrentPopup<PVPHubPopupNew>().CurrentPage.Type);

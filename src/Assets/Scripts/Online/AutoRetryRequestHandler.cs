@@ -74,8 +74,7 @@ namespace DKC.Online
                 {
                     if (Application.internetReachability == NetworkReachability.NotReachable)
                     {
-                        m_retryingConnection = true;
-                        yield return new WaitWhile(() => { return m_retryingConnection; });
+                        yield return HandleRetryErrorDialogAndDarkenator(null);
                         m_retryingRequest = m_retryingRequest && m_retryCount > 0;
                         continue;
                     }
@@ -93,7 +92,15 @@ namespace DKC.Online
         private IEnumerator HandleRetryErrorDialogAndDarkenator(MelriLor.PCubed.UIServerRequestDarkenator darkenator)
         {
             m_retryingConnection = true;
-            yield return new WaitWhile(() => { return m_retryingConnection; });
+            SceneTransitionManager sceneManager = ManagerCollection.Get<SceneTransitionManager>();
+            yield return sceneManager.LoadPopupAysnc(PopupType.ErrorMessage);
+            GenericErrorPopup popup = sceneManager.GetCurrentPopup<GenericErrorPopup>();
+            if (popup != null)
+            {
+                popup.Populate("ERROR", m_request.Status.Description, GenericErrorPopup.Options.Continue);
+                yield return popup.WaitForClose();
+            }
+            m_retryingConnection = false;
         }
     }
 }
