@@ -213,10 +213,10 @@ namespace Player
             Rename(Get<Text>(item, "m_timerText"), "TimeLeft").transform.SetParent(timer.transform, false);
             Rename(Get<GameObject>(item, "m_pinnedBadge"), "PinnedBadge");
             GameObject collect = Rename(Get<GameObject>(item, "m_collectButton"), "CollectButton");
-            collect.AddComponent<Button>();
+            WiredButton.Wire(collect, item, "CollectPressed").AddComponent<Button>();
             Keyed(collect, "Label", "INBOX_COLLECT");
             GameObject go = Rename(Get<GameObject>(item, "m_goButton"), "GoButton");
-            go.AddComponent<Button>();
+            WiredButton.Wire(go, item, "GoPressed").AddComponent<Button>();
             Keyed(go, "Label", "INBOX_GO");
         }
 

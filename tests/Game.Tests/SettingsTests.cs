@@ -290,6 +290,28 @@ public class SettingsTests : IDisposable
         }
     }
 
+    [Fact]
+    public void TheGoButtonOfAGMCommandRunsIt()
+    {
+        TestData.PCubedFile("Messages.json", @"{""Messages"": [{""GUID"": ""gm-go"", ""RecipientType"": 0, ""MessageType"": 2, ""ExpiryTime"": 0,
+            ""Data"": {""title"": ""GM"", ""text"": ""Gold set"", ""Command"": ""4"", ""CommandParameter"": ""12345""}}]}");
+        try
+        {
+            GamePlayer player = NewGame();
+            player.Execute("wait 2");
+            player.Execute("press TopBar.OnSettingsClicked");
+            player.Execute("wait 1");
+            player.Execute("press SettingsPopup.ShowTab(1)");
+            player.Execute("press InboxItem.GoPressed 0");
+            Assert.Equal(12345.0, Gold.Value);
+            Assert.Contains("Text: No messages", player.Execute("show"));
+        }
+        finally
+        {
+            TestData.PCubedFile("Messages.json", null);
+        }
+    }
+
     private static string Logged(Action action) => TestData.Logged(action);
 
     [Fact]

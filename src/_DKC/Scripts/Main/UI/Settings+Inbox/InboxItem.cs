@@ -106,9 +106,9 @@ public class InboxItem : MonoBehaviour
         }
 
         InboxManager inboxManager = ManagerCollection.Get<InboxManager>();
-        if (m_message.MessageType == InboxMessageType.ExternalDeeplink)
+        if (m_message.MessageType == InboxMessageType.ExternalDeeplink || m_message.MessageType == InboxMessageType.CommandMessage)
         {
-            // Opens the link; the message stays
+            // Opens the link (the message stays) or runs the command
             inboxManager.ClaimMessage(m_message);
         }
         else
