@@ -276,7 +276,7 @@ namespace MelriLor.Core.Storage
         private void EnsureLoaded()
         {
             string text = PlayerPrefs.GetString(k_playerPrefsKey, string.Empty);
-            if (m_loaded && (m_dirty || ReferenceEquals(text, m_savedText)))
+            if (m_loaded && (m_dirty || text == m_savedText))
             {
                 return;
             }
