@@ -79,7 +79,7 @@ namespace Player
 
             // The claim button (wired to DailyLoginItem.ClaimButtonPressed), the timer and the claimed mark
             GameObject ready = Rename(Get<GameObject>(item, "m_readyToClaimContainer"), "ReadyToClaim");
-            Localised(Label(Engine.AddChild(ready, "ClaimButton", typeof(Button)), "Label"), "DAILY_LOGIN_CLAIM");
+            Localised(Label(WiredButton.Wire(Engine.AddChild(ready, "ClaimButton", typeof(Button)), item, "ClaimButtonPressed"), "Label"), "DAILY_LOGIN_CLAIM");
             GameObject timer = Rename(Get<GameObject>(item, "m_timerContainer"), "Timer");
             LocaliseText timerText = Get<LocaliseText>(item, "m_timerText");
             Rename(timerText, "TimeToNext").transform.SetParent(timer.transform, false);

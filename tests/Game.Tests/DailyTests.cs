@@ -64,6 +64,8 @@ public class DailyTests : IDisposable
         Assert.Contains("Popup: Mission", shown);
         Assert.Contains("DayNumber: Day 1\nRewardCount: 1\nType: Common Monster\nLabel: Claim\nDayNumber: Day 2\nRewardGems: <img=premium/> 10", shown);
         Assert.Contains("DayNumber: Day 7\nGems: <img=premium/> 50", shown);
+        // Only today's day takes a tap
+        Assert.Equal("The button of DailyLoginItem.ClaimButtonPressed is hidden: the tap does nothing\n", player.Execute("press DailyLoginItem.ClaimButtonPressed 1"));
 
         // Day 1's chest: 5 to 10 minutes of gold and a common monster
         double gold = Gold.Value, perSecond = GoldPerSecond;
@@ -249,6 +251,18 @@ public class DailyTests : IDisposable
         info.SetValue(restrictions, value);
     }
 
+    // The game started again half an hour after the wheel's spin (the spin saved as that long ago)
+    private static GamePlayer HalfAnHourLater()
+    {
+        DictionaryValue saved = KeyValueStorage.GrabDictionary("SuperCharger");
+        saved.BulkSet("StartTimestamp", saved.Get<DateTime>("StartTimestamp") - TimeSpan.FromMinutes(31));
+        saved.FinishBulk();
+        KeyValueStorage.Flush();
+        GamePlayer player = TestData.Boot();
+        player.Execute("wait 1");
+        return player;
+    }
+
     [Fact]
     public void TheWheelSpunByVideoMultipliesGoldUntilItsTimeIsUpAndTheDailyCapRefusesASecondSpin()
     {
@@ -291,12 +305,7 @@ public class DailyTests : IDisposable
         player.Execute("press SuperChargerPopup._Close");
         player.Execute("wait 1");
         Assert.DoesNotContain("Exception", TestData.Logged(() => player.Execute("quit")));
-        DictionaryValue saved = KeyValueStorage.GrabDictionary("SuperCharger");
-        saved.BulkSet("StartTimestamp", saved.Get<DateTime>("StartTimestamp") - TimeSpan.FromMinutes(31));
-        saved.FinishBulk();
-        KeyValueStorage.Flush();
-        player = TestData.Boot();
-        player.Execute("wait 1");
+        player = HalfAnHourLater();
         Assert.False(ManagerCollection.Get<SuperChargerManager>().IsMultiplierBonusActive);
         Assert.Equal(perSecond, GoldPerSecond, 6);
     }
@@ -339,6 +348,14 @@ public class DailyTests : IDisposable
         player.Execute("wait 2");
         Assert.Contains("Popup: NotEnoughGems", player.Execute("show"));
         Assert.Equal(5, Gems.Value);
+
+        // Once the bonus is over (the spin saved as half an hour ago) the next spin still shows its cost
+        player.Execute("quit");
+        player = HalfAnHourLater();
+        player.Execute("press IVIDisplay.OnSuperChargerClicked");
+        player.Execute("wait 1");
+        Assert.False(ManagerCollection.Get<SuperChargerManager>().IsMultiplierBonusActive);
+        Assert.Contains("Cost: 10", player.Execute("show"));
     }
 
     #endregion

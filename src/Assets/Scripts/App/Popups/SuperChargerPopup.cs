@@ -291,6 +291,17 @@ public class SuperChargerPopup : Popup
 
     private void RefreshInfo()
     {
+        switch (m_currentChargerState)
+        {
+            case State.PayToSpin:
+            case State.PayToRespin:
+                string gemCostString = m_superCharger.GetGemCost().CurrencyToString();
+
+                m_payToSpinCostText.SetText(gemCostString);
+                m_payToRespinCostText.SetText(gemCostString);
+                break;
+        }
+
         if (!m_superCharger.IsMultiplierBonusActive)
         {
             m_2xMultipler.Hide();
@@ -337,17 +348,6 @@ public class SuperChargerPopup : Popup
         m_multiplerInfoDeactive.Hide();
 
         m_multiplerTimerInfo.SetText(m_superCharger.MultiplierTimeRemaining.TimeToString());
-
-        switch (m_currentChargerState)
-        {
-            case State.PayToSpin:
-            case State.PayToRespin:
-                string gemCostString = m_superCharger.GetGemCost().CurrencyToString();
-
-                m_payToSpinCostText.SetText(gemCostString);
-                m_payToRespinCostText.SetText(gemCostString);
-                break;
-        }
     }
 
     private void RefreshCarrotText()
