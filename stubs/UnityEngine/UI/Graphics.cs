@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI Graphic, MaskableGraphic, Text and Image: keep their state, nothing is drawn.
+// Stand-in for Unity's UnityEngine.UI Graphic, MaskableGraphic, Text, Image and VertexHelper: keep their state, nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -37,6 +37,19 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => transform as RectTransform;
+
+        // Fills the mesh the graphic is drawn with (in Unity a quad over its rect); nothing is drawn here
+        protected virtual void OnPopulateMesh(VertexHelper vh)
+        {
+        }
+    }
+
+    // The mesh a graphic fills to be drawn; nothing is drawn here, so it holds nothing
+    public class VertexHelper
+    {
+        public void Clear()
+        {
+        }
     }
 
     public abstract class MaskableGraphic : Graphic

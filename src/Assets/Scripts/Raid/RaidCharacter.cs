@@ -109,6 +109,7 @@ public abstract class RaidCharacter : MonoBehaviour
     {
         if (m_visualInstance != null)
         {
+            m_visualInstance.transform.SetParent(null, false);
             Destroy(m_visualInstance);
             m_visualInstance = null;
         }

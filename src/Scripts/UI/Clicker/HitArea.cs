@@ -5,4 +5,8 @@ using UnityEngine.UI;
 /// </summary>
 public class HitArea : Graphic
 {
+    protected override void OnPopulateMesh(VertexHelper vh)
+    {
+        vh.Clear();
+    }
 }

@@ -223,6 +223,13 @@ public class CollectionSoundManager : SingletonInstance<CollectionSoundManager>,
             return;
         }
 
+        if (source == null)
+        {
+            SoundManager.PlaySoundAtPoint soundHolder = m_soundManager.Get3DAudioSource();
+            soundHolder.WorldObject.transform.position = position;
+            source = soundHolder.Source;
+        }
+
         if (group.RedirectSoundKey != SFXAudioKey.None)
         {
             m_soundManager.Play3DSoundType(group.RedirectSoundKey, source, false, false);

@@ -116,6 +116,10 @@ public class MusicManager : MonoBehaviour
         if (m_followingTrack == key)
         {
             player.Play(0f);
+            if (m_pauses.Count > 0)
+            {
+                player.Mute();
+            }
         }
         else if (m_followingTrack == MusicKey.NotPlaying)
         {
